@@ -1,0 +1,46 @@
+using DRAVANOR.Device;
+using DRAVANOR.GUI;
+
+namespace DRAVANOR.MobileSens.SerialIf.GUI
+{
+    public class LogListViewModel : ViewModelBase
+    {
+        public LogListViewModel(LogViewModel[] logs)
+        {
+            Logs = logs;
+            // logs must hold at least one entry, or indexing throws.
+            SelectedLog = logs[0];
+        }
+        public LogViewModel[] Logs { get; }
+
+        public LogViewModel SelectedLog
+        {
+            get => selectedLog;
+            set
+            {
+                // Selecting a log also selects its first record, so any non-null log must have at
+                // least one record.
+                SetExecuteProperty(ref selectedLog, value);
+                if (value == null)
+                {
+                    SelectedRecord = null;
+                }
+                else
+                {
+                    SelectedRecord = value.Records[0];
+                }
+                OnPropertiesChanged(nameof(HasMultipleRecords));
+            }
+        }
+        private LogViewModel selectedLog;
+
+        public bool HasRecords => (SelectedLog?.NumRecords ?? 0) != 0;
+        public bool HasMultipleRecords => (SelectedLog?.NumRecords ?? 0) > 1;
+        public LogRecordViewModel SelectedRecord
+        {
+            get => selectedRecord;
+            set => SetExecuteProperty(ref selectedRecord, value);
+        }
+        private LogRecordViewModel selectedRecord;
+    }
+}

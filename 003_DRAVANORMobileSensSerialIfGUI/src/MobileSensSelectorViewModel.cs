@@ -1,0 +1,106 @@
+#nullable enable
+
+using System.Threading.Tasks;
+
+using DRAVANOR.GUI;
+using DRAVANOR.SerialIf;
+
+namespace DRAVANOR.MobileSens.SerialIf.GUI
+{
+    /// <summary>
+    /// A ViewModel, which provides a <dravanor cref="MobileSensCollectorViewModel"/> to select
+    /// and control a <dravanor cref="MobileSensViewModel">SelectedDevice</dravanor>.
+    /// </summary>
+    public class MobileSensSelectorViewModel : MobileSensCollectionHandlerViewModel
+    {
+        /// <inheritdoc cref="MobileSensCollectionHandlerViewModel.HasMoreThanOneDeviceSelectable"/>
+        public bool HasMoreThanOneDeviceSelectable2 => Devices?.Count > 1;
+
+        /// <summary>
+        /// The <dravanor cref="AsyncRelayCommand"/> to toggle the connection (<dravanor cref="IMobileSensViewModelProvider.IsOpen"/>) to the <dravanor cref="IMobileSensViewModelProvider.DeviceVM">SelectedDevice</dravanor>.<br/>
+        /// Is valid when <dravanor cref="IMobileSensViewModelProvider.HasDevice"/> is <dravanor langword="true"/>.
+        /// </summary>
+        /// <seealso cref="AsyncRelayCommand"/>
+        public AsyncRelayCommand CmdToggleConnection { get; }
+
+        /// <summary>
+        /// Is <dravanor langword="true"/> when the ViewModel should try to open the <dravanor cref="DeviceVM">SelectedDevice</dravanor> on change.
+        /// Otherwise it is <dravanor langword="false"/>.
+        /// </summary>
+        public bool AutoConnect
+        {
+            get => _AutoConnect;
+            set => SetProperty(ref _AutoConnect, value);
+        }
+        private bool _AutoConnect = true;
+
+        /// <inheritdoc cref="MobileSensSelectorViewModel"/>
+        /// <param name="collector">The <dravanor cref="MobileSensCollectorViewModel"/> to create and provide ViewModels for all 
+        /// connected <dravanor cref="MobileSens"/>devices through its <dravanor cref="MobileSensCollectorViewModel.Devices"/> Collection.</param>
+        public MobileSensSelectorViewModel(MobileSensCollectorViewModel collector) : base(collector)
+        {
+            // CanExecute depends only on whether a device is selected, not on its open state.
+            CmdToggleConnection = new AsyncRelayCommand(ToggleConnectionAsync, () => HasDevice);
+        }
+
+        /// <inheritdoc cref="MobileSensSelectorViewModel(MobileSensCollectorViewModel)"/>
+        /// <param name="openCloseHandler">A <dravanor cref="IMobileSensOpenCloseHandler"/> to customize the open and close methods of the <dravanor cref="MobileSensViewModel.DeviceVM">SelectedDevice</dravanor></param>
+        public MobileSensSelectorViewModel(MobileSensCollectorViewModel collector, IMobileSensOpenCloseHandler openCloseHandler) : base(collector, openCloseHandler)
+        {
+            // Passing this ties the command to CanExecuteChanged raised by this view model.
+            CmdToggleConnection = new AsyncRelayCommand(ToggleConnectionAsync, () => HasDevice, this);
+        }
+
+        /// <summary>
+        /// An <dravanor langword="async"/> delegate, which closes the <dravanor cref="DeviceVM">SelectedDevice</dravanor>.
+        /// </summary>
+        /// <returns>A <dravanor cref="Task"/> to handle the operation, which resolves to
+        /// a <dravanor cref="Result{TError}"/><dravanor cref="SerialIfError"/>, which describes the result of the operation.</returns>
+        protected async Task<Result<SerialIfError>> CloseDeviceAsync()
+        {
+            if (!HasDevice)
+            {
+                return SerialIfError.NotAvailable;
+            }
+            // HasDevice guarantees a non-null TaskHandler through its nullable attributes.
+            return await TaskHandler.Execute((device, token) => OpenCloseHandler.CloseAsync(device));
+        }
+
+        /// <summary>
+        /// An <dravanor langword="async"/> delegate, which toggles the connection of the <dravanor cref="DeviceVM">SelectedDevice</dravanor> between open and close.
+        /// </summary>
+        /// <returns>A <dravanor cref="Task"/> to handle the operation, which resolves to
+        /// a <dravanor cref="Result{TError}"/><dravanor cref="SerialIfError"/>, which describes the result of the operation.</returns>
+        public async Task<Result<SerialIfError>> ToggleConnectionAsync()
+        {
+            if (!HasDevice)
+            {
+                return SerialIfError.NotAvailable;
+            }
+            // The toggle direction is decided from the cached IsOpen at the moment of the call.
+            if (IsOpen)
+            {// Device is open
+                return await CloseDeviceAsync();
+            }
+            else
+            {// Device is NOT open
+                return await OpenDeviceAsync();
+            }
+        }
+
+        /// <inheritdoc/>
+        /// <remarks>Automatically opens the <dravanor cref="MobileSensViewModel.DeviceVM">SelectedDevice</dravanor>, if <dravanor cref="AutoConnect"/> is <dravanor langword="true"/>.</remarks>
+        protected override void SelectedDeviceChanged()
+        {
+            // Without auto connect or a selection, only command states are refreshed.
+            if (!AutoConnect || !HasDevice || (!IsConnected && IsOpen))
+            {
+                OnCanExecuteChanged();
+                return;
+            }
+            // The open result is discarded; failures are reported only through the handler's
+            // logging and device events.
+            _ = OpenDeviceAsync();
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.IO;
+using OxyPlot;
+
+namespace DRAVANOR.Plot.GUI.oxy
+{
+    /// <summary>
+    /// ITimeDataSource Helpers
+    /// </summary>
+    public static class TimeDataProviderHelpers
+    {
+        /// <summary>
+        /// Create Report from DataSource
+        /// </summary>
+        /// <param name="tds">Time Data Source</param>
+        /// <param name="wr">Report Writer</param>
+        public static void ToReport(this ITimeDataSource tds, StreamWriter wr)
+        {
+
+        }
+
+        /// <summary>
+        /// Convert Tick to Double X value
+        /// </summary>
+        /// <param name="point">TimeDataPoint to convert</param>
+        /// <returns>Converted Time value</returns>
+        public static double GetTime(this TimeDataPoint point) => point.TimeSource.GetXTimeValue(point.Tick);
+    }
+}
