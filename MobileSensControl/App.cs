@@ -1,0 +1,7 @@
+using System.Windows;
+
+namespace MobileSensControl;
+
+public class App : Application
+{
+}
