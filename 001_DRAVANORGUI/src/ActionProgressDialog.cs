@@ -115,7 +115,9 @@ namespace DRAVANOR.GUI
             _dialog.Loaded += (sender, e) =>
             {
                 action();
-                actionVM.Complete();
+                // As in the async variant: completes the group and, on success, closes the dialog
+                // after the delay.
+                actionVM.FinishAction();
             };
             _dialog.ShowDialog();
         }

@@ -9,7 +9,7 @@ namespace DRAVANOR.GUI
 		public T Result { get; set; }
 
 		protected override Task OnOkAsync() {
-			if (!CanOk) return Task.CompletedTask;
+			if (!AllowOk) return Task.CompletedTask;
 			Ok(Result);
             return Task.CompletedTask;
 		}

@@ -134,21 +134,21 @@ namespace DRAVANOR.GUI
         }
 
         /// <summary>
-        /// Closing waits for the running work first; a faulted task rethrows here before the base
-        /// close runs.
+        /// Closing waits for the running work first. A failure of the work is not rethrown here
+        /// (the caller of ShowDialogAsync gets it), so OK or Cancel still close the dialog.
         /// </summary>
         protected override async Task OnCloseAsync()
         { 
             if(Task is not null)
             {
-                await Task;
+                await Task.ConfigureAwait(ConfigureAwaitOptions.SuppressThrowing | ConfigureAwaitOptions.ContinueOnCapturedContext);
             }
             await base.OnCloseAsync();
         }
 
         #region IActionGroup
 
-        public ObservableCollection<ActionViewModel> Actions { get; private set; }
+        public ObservableCollection<ActionViewModel> Actions => Group.Actions;
         /// <summary>
         /// A null action list is exposed as empty so callers can enumerate without checking.
         /// </summary>
@@ -202,9 +202,7 @@ namespace DRAVANOR.GUI
         public ActionGroupViewModel(IActionGroupHandler group):base(group)
         {
             _group = group;
-            // Subscribes to updates before SubActionsAdded, so it also gets a second subscription
-            // from the base constructor.
-            StartAction();
+            // The base constructor already subscribed to the updates.
             _group.SubActionsAddedEv += SubActionsAdded;
         }
 

@@ -35,7 +35,7 @@ namespace DRAVANOR.GUI
             // when it is shown.
             DispatcherHelper.CheckBeginInvokeOnUI(() => {
                 // The title is followed by the message type name in brackets.
-                Send(ActiveWindow, type, $"{title}[{MessageTypeHelper.GetName(type)}]".ToFixedString(), msg);
+                Send(ActiveWindow, type, $"{title.Value}[{MessageTypeHelper.GetName(type)}]".ToFixedString(), msg);
             });
         }
 

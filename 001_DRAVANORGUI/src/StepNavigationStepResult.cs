@@ -3,12 +3,18 @@ using System.Xml.Serialization;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// Outcome of one import step: continue, stop by choice, or stop on failure.
+    /// Outcome of one import step: continue, stop by choice, stop on failure, or go back to the
+    /// step before (from the first step: leave the wizard).
     /// </summary>
     public enum StepNavigationStepResult
     {
         Ok,
         Abort,
-        Error
+        Error,
+        GoBack,
+        /// <summary>Older name of <dravanor cref="Ok"/>.</summary>
+        Finish = Ok,
+        /// <summary>Older name of <dravanor cref="Abort"/>.</summary>
+        Canceled = Abort,
     }
 }

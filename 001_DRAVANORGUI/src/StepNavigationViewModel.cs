@@ -24,24 +24,24 @@ namespace DRAVANOR.GUI
             // step runs.
             Steps = steps;
             CmdPrevious = new RelayCommand(
-                _Execute: OnPrevious,
-                _CanExecute: () => CanPrevious,
-                _CanExecuteChangedSource: this);
+                execute: OnPrevious,
+                canExecute: () => CanPrevious,
+                iCanExecChangeSource: this);
 
             CmdNext = new RelayCommand(
-                _Execute: OnNext,
-                _CanExecute: () => CanNext,
-                _CanExecuteChangedSource: this);
+                execute: OnNext,
+                canExecute: () => CanNext,
+                iCanExecChangeSource: this);
 
             CmdCancel = new RelayCommand(
-                _Execute: OnCancel,
-                _CanExecute: () => CanCancel,
-                _CanExecuteChangedSource: this);
+                execute: OnCancel,
+                canExecute: () => CanCancel,
+                iCanExecChangeSource: this);
 
             CmdOk = new RelayCommand(
-                _Execute: OnOk,
-                _CanExecute: () => CanOk,
-                _CanExecuteChangedSource: this);
+                execute: OnOk,
+                canExecute: () => CanOk,
+                iCanExecChangeSource: this);
 
             WaitOk = waitOk;
         }
@@ -166,7 +166,7 @@ namespace DRAVANOR.GUI
                 {
                     step--;
                 }
-                else if (next == NextAction.Ok && IsLastStep)
+                else if (next == NextAction.Ok && step >= NumSteps - 1)
                 {
                     return true;
                 }
@@ -184,7 +184,7 @@ namespace DRAVANOR.GUI
             // The step is started before StepIdx moves, so an invalid step never becomes current.
             Task<StepNavigationStepResult>? task = Steps[step].ExecuteStepAsync(null);
             if (task == null)
-                return IsLastStep ? NextAction.Ok : NextAction.Next;
+                return step >= NumSteps - 1 ? NextAction.Ok : NextAction.Next;
 
             // Set after starting the step; the yield at the start of the step lets the view show
             // it before long work runs.
@@ -210,7 +210,11 @@ namespace DRAVANOR.GUI
                         return NextAction.Ok;
                     }
                     break;
-                // Any non-Ok result marks the wizard failed, which disables Next, Previous and Ok
+                // Back to the step before without marking a failure; the first step has none, so
+                // the wizard is left as on cancel.
+                case StepNavigationStepResult.GoBack:
+                    return StepIdx > 0 ? NextAction.Previous : NextAction.Cancel;
+                // Any other result marks the wizard failed, which disables Next, Previous and Ok
                 // and enables Cancel; Abort exits at once.
                 default:
                     IsSuccess = false;

@@ -47,9 +47,9 @@ namespace DRAVANOR.GUI
             // Every factory button is disabled while Name is empty; the command parameter plays no
             // part in the check.
             CmdSelectFactory = new RelayCommand<string>
-                (_Execute: OnSelectFactory,
-                _CanExecute: (e) => Name.Length > 0,
-                _CanExecuteChangedSource: this);
+                (execute: OnSelectFactory,
+                canExecute: (e) => Name.Length > 0,
+                iCanExecChangeSource: this);
         }
 
         /// <summary>

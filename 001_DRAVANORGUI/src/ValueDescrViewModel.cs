@@ -1,6 +1,4 @@
-using CommunityToolkit.Mvvm.Input;
 using Microsoft.Win32;
-using DRAVANOR.UI.SystemInformation;
 using System;
 using System.Collections.Generic;
 using System.Data.Common;

@@ -33,7 +33,7 @@ namespace DRAVANOR.MobileSens.SerialIf
         public static Result<IString> CreateSetupFile(string path, IControlData controlData, SectorCollectionOptions options, IProgressAction action)
         {
             using var p = action;
-            var file = SectorFileControlFactory.CreateFromData(path, controlData, SectorFileType.MobileSensSetup, options);
+            var file = SectorFileControlFactory.CreateFromData(path, controlData, SectorFileType.SETUP, options);
             return ControlDataWriter.Write(file, action) ? Result.Ok : Result.FromError("Failed to write sector file");
         }
 
@@ -92,7 +92,7 @@ namespace DRAVANOR.MobileSens.SerialIf
         {
             var data = new ControlData(MobileSens.DeviceBrand);
             FillPriControl(priInfo, exportData, data);
-            return SectorFileControlFactory.CreateFromData(path, data, SectorFileType.MobileSensMode, options);
+            return SectorFileControlFactory.CreateFromData(path, data, SectorFileType.PRI, options);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace DRAVANOR.MobileSens.SerialIf
         {
             var data = new ControlData(MobileSens.DeviceBrand);
             FillConfigControl(configData, data);
-            return SectorFileControlFactory.CreateFromData(path, data, SectorFileType.MobileSensConfig, options);
+            return SectorFileControlFactory.CreateFromData(path, data, SectorFileType.CONFIG, options);
         }
 
         public static void FillConfigControl(DeviceConfigData configData, IControlData data)

@@ -37,10 +37,13 @@ namespace DRAVANOR.Plot.GUI
             }
 
             // The requested location is replaced by the x of a point of the series, so the cursor
-            // always sits on a data point.
+            // always sits on a data point; on an empty series it stays where requested.
             DataPoint p = Series.GetNextXAlignedPoint(location);
 
-            location = p.X;
+            if (p.IsDefined())
+            {
+                location = p.X;
+            }
 
             // Only the snapped x reaches the base cursor.
             base.Move(location);

@@ -1,4 +1,3 @@
-using OxyPlot;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -15,9 +14,9 @@ namespace DRAVANOR.Plot.GUI
         /// <summary>
         /// Shows one data point; its axis units come from UnitX and UnitY.
         /// </summary>
-        public DataPoint DataPoint
+        public DataPointViewModel DataPoint
         {
-            get => (DataPoint)GetValue(DataPointProperty);
+            get => (DataPointViewModel)GetValue(DataPointProperty);
             set => SetValue(DataPointProperty, value);
         }
 

@@ -61,10 +61,13 @@ namespace DRAVANOR.Plot.GUI
                 last = color.Upper;
             }
 
-            // Throws on an empty range list because First() needs at least one element; the axis
-            // also needs ascending Upper values to form gapless bands.
-            axis.LowColor = colors.First().Color.ToOxyColor();
-            axis.HighColor = colors.Last().Color.ToOxyColor();
+            // An empty range list leaves the axis' low and high colours as they are; the axis
+            // needs ascending Upper values to form gapless bands.
+            if (colors.Any())
+            {
+                axis.LowColor = colors.First().Color.ToOxyColor();
+                axis.HighColor = colors.Last().Color.ToOxyColor();
+            }
         }
         public static void AddColor(this RangeColorAxis axis, EventColorRange color, double lower)
         {

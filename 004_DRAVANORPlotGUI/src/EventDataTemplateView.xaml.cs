@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 
 using DRAVANOR.GUI;
-using DRAVANOR.GUI.ViewModels;
 
 namespace DRAVANOR.Plot.GUI
 {

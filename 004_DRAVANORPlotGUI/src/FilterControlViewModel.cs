@@ -206,7 +206,7 @@ namespace DRAVANOR.Plot.GUI
                     };
                     // The series is configured before data is merged so that the merged points use
                     // its settings.
-                    _ = newSeries.Configure();
+                    newSeries.Configure();
 
                     // Filtered y values are paired with the x values of the source series, so both
                     // arrays must match point for point.

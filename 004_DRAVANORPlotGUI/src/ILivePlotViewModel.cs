@@ -64,6 +64,18 @@ namespace DRAVANOR.Plot.GUI
         /// Series were configured
         /// </summary>
         Configured,
+        /// <summary>
+        /// Series were hidden
+        /// </summary>
+        Hide,
+        /// <summary>
+        /// Series were shown
+        /// </summary>
+        Show,
+        /// <summary>
+        /// The configuration of the series' source changed, and with it the series
+        /// </summary>
+        TypeChange,
     }
 
     /// <summary>

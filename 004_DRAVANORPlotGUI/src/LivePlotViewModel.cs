@@ -93,9 +93,7 @@ namespace DRAVANOR.Plot.GUI
                         xAxisTime.AbsoluteMaximum = xAxisTime.Maximum;
                         if (AutoPan)
                         {
-                            // Subtracts MaxRangeTime directly, without
-                            // TimeRangeProvider.FromSeconds, unlike the other bounds.
-                            xAxisTime.Minimum = xAxisTime.Maximum - MaxRangeTime;
+                            xAxisTime.Minimum = xAxisTime.Maximum - TimeRangeProvider.FromSeconds(MaxRangeTime);
                         }
                     }
                 }

@@ -137,7 +137,7 @@ namespace DRAVANOR.Plot.GUI
             }
             // The location is not passed on; the base Add creates the annotation, and
             // CreateAnnotation reads the cursor positions set by the Move above.
-            base.Add(annotationHandler, XAxisKey, YAxisKey);
+            base.Add(annotationHandler, XAxisKey, YAxisKey, null);
             // Recomputes the rectangle and the measurements now that the pair is added, because
             // the earlier Move ran before Rectangle existed.
             Moved();

@@ -100,13 +100,19 @@ namespace DRAVANOR.Plot.GUI
         {
             this.Model.ResetAllAxes();
             // With more than one axis, each axis is also set to its absolute bounds after the
-            // reset.
+            // reset, where such a bound is set (not the unlimited default).
             if (this.Model.Axes.Count > 1)
             {
                 foreach (Axis axis in this.Model.Axes)
                 {
-                    axis.Minimum = axis.AbsoluteMinimum;
-                    axis.Maximum = axis.AbsoluteMaximum;
+                    if (axis.AbsoluteMinimum > double.MinValue)
+                    {
+                        axis.Minimum = axis.AbsoluteMinimum;
+                    }
+                    if (axis.AbsoluteMaximum < double.MaxValue)
+                    {
+                        axis.Maximum = axis.AbsoluteMaximum;
+                    }
                 }
             }
 
@@ -124,6 +130,7 @@ namespace DRAVANOR.Plot.GUI
 
         public virtual void SettingsUpdated()
         {
+            Model.PlotAreaBackground = PlotGUISettings.Current.Plot.PlotAreaBackground;
             foreach (var series in Model.Series)
             {
                 series.Configure();

@@ -47,6 +47,22 @@ public static class Errors
     public const String IfHalErrorDescr = "If: HAL Error";
     public const String IfCongestionDescr = "If: Message Congestion";
     public const String IfInvalidVersionDescr = "If: Invalid Version";
+    public const String IfInvalidProtoDescr = "If: Invalid Protocol";
+    public const String DisconnectedDescr = "Disconnected";
+    public const String PortInUseDescr = "Port in use";
+    public const String NotAvailableDescr = "Not available";
+    public const String NoDeviceDescr = "No device";
+    public const String NotOpenDescr = "Not open";
+    public const String FileNotFoundDescr = "File not found";
+    public const String DeviceExportErrorWrongModeDescr = "Export: wrong device mode";
+    public const String WrongSByteOrderDescr = "Wrong byte order";
+    public const String RemoteTimeoutDescr = "Device timeout";
+    public const String NoPermissionDescr = "No permission";
+    public const String NoDataDescr = "No data";
+    public const String InvalidValueDescr = "Invalid value";
+    public const String InvalidArgumentDescr = "Invalid argument";
+    public const String ErrorExDescr = "Exception";
+    public const String DeviceInvalidReferenceDescr = "Invalid device reference";
 
     /// <summary>
     /// Maps a device error code to its text. Any code above AuthFailed (0x0A) throws
@@ -104,6 +120,22 @@ public static class Errors
             SerialIfError.IfHalError => FixedStringHelpers.ToFixedString(IfHalErrorDescr),
             SerialIfError.IfCongestion => FixedStringHelpers.ToFixedString(IfCongestionDescr),
             SerialIfError.IfInvalidVersion => FixedStringHelpers.ToFixedString(IfInvalidVersionDescr),
+            SerialIfError.IfInvalidProto => FixedStringHelpers.ToFixedString(IfInvalidProtoDescr),
+            SerialIfError.Disconnected => FixedStringHelpers.ToFixedString(DisconnectedDescr),
+            SerialIfError.PortInUse => FixedStringHelpers.ToFixedString(PortInUseDescr),
+            SerialIfError.NotAvailable => FixedStringHelpers.ToFixedString(NotAvailableDescr),
+            SerialIfError.NoDevice => FixedStringHelpers.ToFixedString(NoDeviceDescr),
+            SerialIfError.NotOpen => FixedStringHelpers.ToFixedString(NotOpenDescr),
+            SerialIfError.FileNotFound => FixedStringHelpers.ToFixedString(FileNotFoundDescr),
+            SerialIfError.DeviceExportErrorWrongMode => FixedStringHelpers.ToFixedString(DeviceExportErrorWrongModeDescr),
+            SerialIfError.WrongSByteOrder => FixedStringHelpers.ToFixedString(WrongSByteOrderDescr),
+            SerialIfError.RemoteTimeout => FixedStringHelpers.ToFixedString(RemoteTimeoutDescr),
+            SerialIfError.NoPermission => FixedStringHelpers.ToFixedString(NoPermissionDescr),
+            SerialIfError.NoData => FixedStringHelpers.ToFixedString(NoDataDescr),
+            SerialIfError.InvalidValue => FixedStringHelpers.ToFixedString(InvalidValueDescr),
+            SerialIfError.InvalidArgument => FixedStringHelpers.ToFixedString(InvalidArgumentDescr),
+            SerialIfError.ErrorEx => FixedStringHelpers.ToFixedString(ErrorExDescr),
+            SerialIfError.DeviceInvalidReference => FixedStringHelpers.ToFixedString(DeviceInvalidReferenceDescr),
             _ => throw new ArgumentException("Invalid SerialIfError", nameof(error)),
         };
     }

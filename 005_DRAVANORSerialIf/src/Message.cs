@@ -3,7 +3,7 @@ using System.Buffers.Binary;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using DRAVANOR.SerialIf;
-using SerialIfProtocol;
+using static DRAVANOR.SerialIf.SerialIfProtocol;
 
 namespace DRAVANOR.SerialIf
 {
@@ -64,6 +64,13 @@ namespace DRAVANOR.SerialIf
         /// starts on a 4-byte boundary.
         /// </summary>
         public const ushort Alignment = 4;
+
+        /// <summary>
+        /// Device error codes the protocol handles itself (see <see cref="Errors"/>).
+        /// </summary>
+        public const uint ErrorCodeInvalidCommandError = Errors.InvalidMsg;
+        public const uint ErrorCodeCRCMissmatchError = Errors.CRCMismatch;
+        public const uint ErrorCodeReqIDMismatchError = Errors.ReqIDMismatch;
 
         /// <summary>
         /// Holds header, padded payload and CRC; may be longer than one message when wrapped around

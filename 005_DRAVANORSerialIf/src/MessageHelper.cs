@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using DRAVANOR.SerialIf;
-using SerialIfProtocol;
+using static DRAVANOR.SerialIf.SerialIfProtocol;
 
 namespace DRAVANOR.SerialIf
 {

@@ -15,7 +15,7 @@ namespace DRAVANOR.SerialIf
     /// Device wrapper over the serial link. Every public operation that changes state holds the
     /// single access slot, and any events it raises are delivered only after the slot is released.
     /// </summary>
-    public class SerialIfDevice : SerialIfDeviceBaseProto, ISerialIfDeviceEventProvider, IEquatable<ISerialIfDevice>,
+    public class SerialIfDevice : SerialIfDeviceBaseProto, ISerialIfDevice, ISerialIfDeviceEventProvider, IEquatable<ISerialIfDevice>,
                                   IEquatable<SerialIfDevice>
     {
         /// <summary>
@@ -710,7 +710,7 @@ namespace DRAVANOR.SerialIf
                 if (IsOpen)
                 {
                     // try to close the link
-                    await CloseAsync();
+                    await _CloseAsync();
                 }
 
                 if (!IsDisposed)

@@ -13,7 +13,7 @@ namespace DRAVANOR.SerialIf
     /// </summary>
     [SuppressMessage("ReSharper", "InconsistentlySynchronizedField")]
     public abstract class SerialIfDeviceHandlerBase
-        : SerialIfDeviceBaseProto, ISerialIfDeviceHandler,
+        : SerialIfDeviceBaseProto, ISerialIfDevice, ISerialIfDeviceHandler,
             IEquatable<SerialIfDeviceHandlerBase>, IEquatable<SerialIfDevice>
     {
         #region Abstract Methods and Properties
@@ -27,6 +27,16 @@ namespace DRAVANOR.SerialIf
         public SerialIfDevice SerialIfDevice { get; }
 
         #endregion
+
+        /// <summary>
+        /// Wraps the device: shares its protocol and becomes its handler, so mode changes call back
+        /// into this object.
+        /// </summary>
+        protected SerialIfDeviceHandlerBase(SerialIfDevice serialIfDevice) : base(serialIfDevice.SerialIf)
+        {
+            SerialIfDevice = serialIfDevice;
+            serialIfDevice.DeviceHandler = this;
+        }
 
         #region ISerialIfDevice
 

@@ -141,6 +141,81 @@ namespace DRAVANOR.SerialIf
         /// The protocol is invalid.
         ///</summary>
         IfInvalidProto,
+
+        ///<summary>
+        /// The device was disconnected.
+        ///</summary>
+        Disconnected,
+
+        ///<summary>
+        /// The port is in use by another operation.
+        ///</summary>
+        PortInUse,
+
+        ///<summary>
+        /// The device is not available.
+        ///</summary>
+        NotAvailable,
+
+        ///<summary>
+        /// No device is selected or attached.
+        ///</summary>
+        NoDevice,
+
+        ///<summary>
+        /// The device is not open.
+        ///</summary>
+        NotOpen,
+
+        ///<summary>
+        /// The file was not found.
+        ///</summary>
+        FileNotFound,
+
+        ///<summary>
+        /// The device is in the wrong mode for the export.
+        ///</summary>
+        DeviceExportErrorWrongMode,
+
+        ///<summary>
+        /// The data has the wrong byte order.
+        ///</summary>
+        WrongSByteOrder,
+
+        ///<summary>
+        /// The device timed out.
+        ///</summary>
+        RemoteTimeout,
+
+        ///<summary>
+        /// The permission was not granted.
+        ///</summary>
+        NoPermission,
+
+        ///<summary>
+        /// No data is available.
+        ///</summary>
+        NoData,
+
+        ///<summary>
+        /// A value is invalid.
+        ///</summary>
+        InvalidValue,
+
+        ///<summary>
+        /// An argument is invalid.
+        ///</summary>
+        InvalidArgument,
+
+        ///<summary>
+        /// An exception occurred.
+        ///</summary>
+        ErrorEx,
+
+        ///<summary>
+        /// The device reference is invalid.
+        ///</summary>
+        DeviceInvalidReference,
     }
 
     /// <summary>

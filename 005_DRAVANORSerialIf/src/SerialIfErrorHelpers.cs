@@ -1,5 +1,3 @@
-using DRAVANOR.Utilities;
-
 using System;
 using System.Diagnostics.CodeAnalysis;
 

@@ -2,7 +2,6 @@ using System.Text;
 using System.Text.Json;
 using System.Diagnostics.CodeAnalysis;
 using DRAVANOR.Cryptography;
-using DRAVANOR.IO;
 using DRAVANOR.Logging;
 using DRAVANOR.Device;
 
@@ -1238,7 +1237,11 @@ namespace DRAVANOR.SerialIf
         public async Task<Result<MemoryStream, SerialIfError>> ReceiveStreamAsync(Message req, int readTimeout, ICountAction? action = null)
         {
             var stream = new MemoryStream();
-            await StreamCopyTo(stream, req, readTimeout, action);
+            var error = await StreamCopyTo(stream, req, readTimeout, action);
+            if (error.IsOk)
+            {
+                return error.Value;
+            }
             stream.Position = 0;
             return stream;
         }

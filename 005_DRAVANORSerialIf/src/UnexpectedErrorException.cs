@@ -1,6 +1,3 @@
-using DRAVANOR.Utilities;
-
-
 namespace DRAVANOR.SerialIf;
 
 public class UnexpectedErrorException : UnexpectedAnswerException

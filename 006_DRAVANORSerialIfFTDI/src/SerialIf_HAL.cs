@@ -75,13 +75,13 @@ namespace DRAVANOR.SerialIf.FTDI
       {
         case FlowControl.None:
           return 0x0000;
-        case FlowControl.RTSCTS:
+        case FlowControl.RTS_CTS:
           // These are the D2XX flow-control codes. The XOn and XOff characters are passed as 0 in
           // OpenAsync.
           return 0x0100;
-        case FlowControl.DTSDSR:
+        case FlowControl.DTR_DSR:
           return 0x0200;
-        case FlowControl.XOnXOff:
+        case FlowControl.XON_XOFF:
           return 0x0400;
         default:
           throw new ArgumentException("Invalid enum valaue " + Enum.GetName(flowControl) + " for FlowControl");
@@ -177,8 +177,8 @@ namespace DRAVANOR.SerialIf.FTDI
       Stopwatch timer = new();
       if (IsOpen && cts != null) {
         var cts2 = CancellationTokenSource.CreateLinkedTokenSource(token, cts.Token);
-        // Returns -1 once CTS has been continuously not Active for 500 ms with no data. A failed
-        // CTS query counts as not Active. Unlike Read, a token already cancelled still allows one
+        // Returns -1 once CTS has been continuously not Asserted for 500 ms with no data. A failed
+        // CTS query counts as not Asserted. Unlike Read, a token already cancelled still allows one
         // read.
         while (IsOpen) {
           var err = ftdi.Read(buffer, ref buflen);
@@ -190,7 +190,7 @@ namespace DRAVANOR.SerialIf.FTDI
             break;
           }
           Result<CTSState, int> cTSGet = CTSGet();
-          if (cTSGet.IsOk && cTSGet.Value == CTSState.Active) {
+          if (cTSGet.IsOk && cTSGet.Value == CTSState.Asserted) {
             ctsQuery = false;
           }
           else {
@@ -291,10 +291,10 @@ namespace DRAVANOR.SerialIf.FTDI
       if (res.IsError) {
         return (int)res.Error;
       }
-      // Bit 0x10 of the modem status is the CTS line. A set bit is reported as Inactive and a
-      // clear bit as Active.
+      // Bit 0x10 of the modem status is the CTS line. A set bit is reported as Deasserted and a
+      // clear bit as Asserted.
       var status = (modemStatus & 16) == 16;
-      return status ? CTSState.Inactive : CTSState.Active;
+      return status ? CTSState.Deasserted : CTSState.Asserted;
     }
 
     public Task<Result<CTSState, int>> CTSGetAsync()

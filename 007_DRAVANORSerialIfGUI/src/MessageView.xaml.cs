@@ -1,4 +1,3 @@
-using DRAVANOR.SerialIf.SerialIfMessages;
 using System.Windows;
 using System.Windows.Controls;
 

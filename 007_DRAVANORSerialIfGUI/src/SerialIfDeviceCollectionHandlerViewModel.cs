@@ -42,6 +42,12 @@ namespace DRAVANOR.SerialIf.GUI
             System.Collections.Generic.IEnumerable<SerialIfDeviceViewModel> added,
             System.Collections.Generic.IEnumerable<SerialIfDeviceViewModel> removed)
         {
+            // A removed selected device is deselected first, so the next device can take its place.
+            if (HasDevice && removed != null && removed.Contains(DeviceVM))
+            {
+                DeviceVM = null;
+            }
+
             // Selection happens only when nothing is selected, so a later device arriving never
             // replaces the current one; the first entry of Devices becomes the default.
             if (IsValid
@@ -102,8 +108,8 @@ namespace DRAVANOR.SerialIf.GUI
             {
                 // The old device is told it is deselected and unsubscribed before the field
                 // changes, because afterwards Device already refers to the new selection and the
-                // old handler could not be removed.
-                if (IsConnected && Device.IsValid)
+                // old handler could not be removed; this holds for a disconnected device too.
+                if (HasDevice)
                 {
                     OnSelectedDevice_Event(new SerialIfCollectionHandlerEvent(false));
                     Device.DeviceEvent -= SelectedDevice_Event;
@@ -208,7 +214,7 @@ namespace DRAVANOR.SerialIf.GUI
         {
             return HasDevice && Device.IsConnected
                 ? await Device.CloseAsync()
-                : Result<SerialIfError>.FromError(SerialIfError.NOT_OPEN);
+                : Result<SerialIfError>.FromError(SerialIfError.NotOpen);
         }
 
         /// <summary>
@@ -227,21 +233,21 @@ namespace DRAVANOR.SerialIf.GUI
         /// </returns>
         protected async virtual Task<Result<SerialIfError>> OpenDeviceAsync()
         {
-            // NOT_OPEN is reused here for "no connected device", so callers cannot tell it apart
-            // from a device-side NOT_OPEN.
+            // NotOpen is reused here for "no connected device", so callers cannot tell it apart
+            // from a device-side NotOpen.
             if (!HasDevice || !Device.IsConnected)
             {
-                return Result<SerialIfError>.FromError(SerialIfError.NOT_OPEN);
+                return Result<SerialIfError>.FromError(SerialIfError.NotOpen);
             }
 
             Result<SerialIfError> result =
                 await Device.OpenAsync(TargetMode, Authenticator);
 
-            // NOT_OPEN from OpenAsync is logged as a failed mode switch and every other error as a
+            // NotOpen from OpenAsync is logged as a failed mode switch and every other error as a
             // failed open; the result is returned unchanged in both cases.
             if (result.IsError)
             {
-                if (result.Error != SerialIfError.NOT_OPEN)
+                if (result.Error != SerialIfError.NotOpen)
                 {
                     Logger.WriteLine(
                         MessageType.Error,
@@ -304,20 +310,23 @@ namespace DRAVANOR.SerialIf.GUI
             {
                 switch (deviceStateChangedEv.Event)
                 {
-                    // ESTABLISHED and OPENED refresh IsConnected and then IsOpen. ERROR and CLOSED
-                    // refresh only IsOpen. Any other state returns without raising either.
-                    case DeviceStateEvent.ESTABLISHED:
-                    case DeviceStateEvent.OPENED:
+                    // Connected, Opened and Disconnected refresh IsConnected and then IsOpen. Closed
+                    // refreshes only IsOpen. Any other state returns without raising either.
+                    case DeviceStateEvent.Connected:
+                    case DeviceStateEvent.Opened:
+                    case DeviceStateEvent.Disconnected:
                         OnPropertyChanged(nameof(IsConnected));
                         break;
-                    case DeviceStateEvent.ERROR:
-                    case DeviceStateEvent.CLOSED:
+                    case DeviceStateEvent.Closed:
                         break;
                     default:
                         return;
                 }
 
                 OnPropertyChanged(nameof(IsOpen));
+                // Selectability follows the open state.
+                OnPropertyChanged(nameof(IsSelectable));
+                OnPropertyChanged(nameof(HasMoreThanOneDeviceSelectable));
             }
         }
 

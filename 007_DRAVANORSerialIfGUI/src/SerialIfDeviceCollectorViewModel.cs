@@ -80,42 +80,42 @@ namespace DRAVANOR.SerialIf.GUI
             IEnumerable<SerialIfDevice> added,
             IEnumerable<SerialIfDevice> removed)
         {
-            List<SerialIfDeviceViewModel> addedVM = new();
-            List<SerialIfDeviceViewModel> removedVM = new();
-
-            // Devices already shown are skipped, so a repeated add report does not create a second
-            // view model for the same device.
-            foreach (SerialIfDevice device in added)
-            {
-                var existingVM = Devices.FirstOrDefault(vm => vm.Model?.Equals(device) ?? false);
-
-                if (existingVM != null)
-                {
-                    continue;
-                }
-
-                SerialIfDeviceViewModel deviceVM = new(device);
-                addedVM.Add(deviceVM);
-            }
-
-            // Only view models already in Devices are queued for removal; an unknown removed
-            // device is ignored.
-            foreach (SerialIfDevice device in removed)
-            {
-                var existingVM = Devices.FirstOrDefault(vm => vm.Model?.Equals(device) ?? false);
-
-                if (existingVM == null)
-                {
-                    continue;
-                }
-
-                removedVM.Add(existingVM);
-            }
-
-            // Devices is bound to the UI, so it is changed only on the UI thread; the lists are
-            // built beforehand so that thread does only the collection edits and notifications.
+            // Devices is bound to the UI, so it is read and changed only on the UI thread; the
+            // look-ups run there too, so they never race with an edit of the collection.
             DispatcherHelper.CheckInvokeOnUI(() =>
             {
+                List<SerialIfDeviceViewModel> addedVM = new();
+                List<SerialIfDeviceViewModel> removedVM = new();
+
+                // Devices already shown are skipped, so a repeated add report does not create a
+                // second view model for the same device.
+                foreach (SerialIfDevice device in added)
+                {
+                    var existingVM = Devices.FirstOrDefault(vm => vm.Model?.Equals(device) ?? false);
+
+                    if (existingVM != null)
+                    {
+                        continue;
+                    }
+
+                    SerialIfDeviceViewModel deviceVM = new(device);
+                    addedVM.Add(deviceVM);
+                }
+
+                // Only view models already in Devices are queued for removal; an unknown removed
+                // device is ignored.
+                foreach (SerialIfDevice device in removed)
+                {
+                    var existingVM = Devices.FirstOrDefault(vm => vm.Model?.Equals(device) ?? false);
+
+                    if (existingVM == null)
+                    {
+                        continue;
+                    }
+
+                    removedVM.Add(existingVM);
+                }
+
                 if (addedVM.Count > 0)
                 {
                     foreach (SerialIfDeviceViewModel device in addedVM)
@@ -137,6 +137,13 @@ namespace DRAVANOR.SerialIf.GUI
                 OnCollectionChanged(addedVM, removedVM);
                 OnPropertyChanged(nameof(IsActive));
                 OnPropertyChanged(nameof(HasDevice));
+
+                // Removed view models are disposed once the subscribers have let go of them, so
+                // they no longer listen to their device.
+                foreach (SerialIfDeviceViewModel device in removedVM)
+                {
+                    device.Dispose();
+                }
             });
         }
 

@@ -40,7 +40,7 @@ namespace DRAVANOR.SerialIf.GUI
             {
                 // With no device nothing is opened or closed, and the caller gets this error
                 // result rather than an exception.
-                return new Result<SerialIfError>(SerialIfError.DeviceInvalidReference);
+                return new Result<SerialIfError>(SerialIfError.NoDevice);
             }
 
             // The current open state picks the action, so one command serves both connect and

@@ -73,15 +73,16 @@ namespace DRAVANOR.SerialIf.GUI
                 switch (devEv.Event)
                 {
                     // A connect or disconnect alters IsConnected, and IsOpen is derived from it,
-                    // though only IsConnected is raised here.
-                    case DeviceStateEvent.ConnectSuccess:
-                    case DeviceStateEvent.DisconnectSuccess:
+                    // so both are raised.
+                    case DeviceStateEvent.Connected:
+                    case DeviceStateEvent.Disconnected:
                         OnPropertyChanged(nameof(IsConnected));
+                        OnPropertyChanged(nameof(IsOpen));
                         break;
 
-                    // Making ready or unmaking ready alters only the open state of the model.
-                    case DeviceStateEvent.MakeReadySuccess:
-                    case DeviceStateEvent.UnmakeReadySuccess:
+                    // Opening or closing alters only the open state of the model.
+                    case DeviceStateEvent.Opened:
+                    case DeviceStateEvent.Closed:
                         OnPropertyChanged(nameof(IsOpen));
                         break;
                 }

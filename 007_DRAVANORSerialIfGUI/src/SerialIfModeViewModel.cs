@@ -1,5 +1,4 @@
 using DRAVANOR.GUI;
-using System;
 
 namespace DRAVANOR.SerialIf.GUI
 {

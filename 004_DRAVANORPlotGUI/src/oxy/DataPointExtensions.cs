@@ -1,5 +1,6 @@
 using OxyPlot;
 using OxyPlot.Axes;
+using System.Collections.Generic;
 using System.IO;
 
 namespace DRAVANOR.Plot.GUI.oxy
@@ -41,6 +42,17 @@ namespace DRAVANOR.Plot.GUI.oxy
     {
       // Three decimals keep the output short but hide differences smaller than 0.001.
       wr.Write($"({dp.X:F3}:{dp.Y:F3})");
+    }
+    /// <summary>
+    /// Writes each of the <paramref name="points"/> to <paramref name="wr"/>, one per line.
+    /// </summary>
+    public static void ToReport(this IEnumerable<DataPoint> points, StreamWriter wr)
+    {
+      foreach (DataPoint dp in points)
+      {
+        dp.ToReport(wr);
+        wr.WriteLine();
+      }
     }
   }
 }

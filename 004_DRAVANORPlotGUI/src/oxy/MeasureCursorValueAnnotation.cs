@@ -44,11 +44,12 @@ namespace DRAVANOR.Plot.GUI.oxy
                 sb.AppendLine();
             }
 
-            // Trims the trailing ", " and part of the last line break; hidden series add nothing,
-            // so empty text stays empty.
-            if (sb.Length >= 3)
+            // Trims the trailing ", " and the last line break; hidden series add nothing, so empty
+            // text stays empty.
+            int trailing = 2 + System.Environment.NewLine.Length;
+            if (sb.Length >= trailing)
             {
-                sb.Length -= 3;
+                sb.Length -= trailing;
             }
 
             return sb.ToString();

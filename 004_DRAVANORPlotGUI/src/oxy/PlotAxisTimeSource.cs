@@ -131,7 +131,7 @@ namespace DRAVANOR.Plot.GUI.oxy
         public uint GetTickValue(double X) => plotTimeSource.GetTickValue(X);
 
         /// <inheritdoc />
-        public (double Min, double Max) GetTimeRange() => (GetMinTime(), GetMaxTime());
+        public (double, double) GetTimeRange() => (GetMinTime(), GetMaxTime());
 
         /// <inheritdoc />
         public double GetXTimeValue(uint Tick) => plotTimeSource.GetXTimeValue(Tick);

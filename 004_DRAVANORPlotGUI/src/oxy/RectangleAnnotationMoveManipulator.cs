@@ -50,11 +50,10 @@ namespace DRAVANOR.Plot.GUI.oxy
         /// <param name="e">The event arguments.</param>
         public override void Delta(OxyMouseEventArgs e)
         {
-            if (IsStarted)
+            if (dpLast.HasValue)
             {
                 DataPoint dpCur = Rect.InverseTransform(e.Position);
-                // dpLast is set in Started; Delta runs only after IsStarted, so Value is present
-                // here.
+                // dpLast is set in Started, so a Delta before Started does nothing.
                 double dx = dpCur.X - dpLast.Value.X;
                 double dy = dpCur.Y - dpLast.Value.Y;
                 dpLast = dpCur;

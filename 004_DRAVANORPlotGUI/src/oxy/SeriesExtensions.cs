@@ -161,11 +161,12 @@ namespace DRAVANOR.Plot.GUI.oxy
         /// <summary>
         /// Returns the point whose X is nearest to X, assuming points are sorted by X. A tie goes
         /// to the earlier point. An X before the first point or after the last point clamps to that
-        /// end point. For X values 0, 10, 20: X=14 gives 10, X=16 gives 20, and X=15 gives 10. The
-        /// list must not be empty, or points[-1] throws.
+        /// end point. For X values 0, 10, 20: X=14 gives 10, X=16 gives 20, and X=15 gives 10. An
+        /// empty list gives DataPoint.Undefined.
         /// </summary>
         public static DataPoint GetNextXAlignedPoint(this List<DataPoint> points, double X)
         {
+            if (points.Count == 0) { return DataPoint.Undefined; }
             var inst = 0;
             // The loop stops at the first point lying strictly right of X. Afterwards points[inst
             // - 1] is the last point at or left of X.
@@ -189,8 +190,9 @@ namespace DRAVANOR.Plot.GUI.oxy
         public static DataPoint GetNextXAlignedPoint(this ITimeDataSource points, double X)
         {
             // Same nearest-point rule as the list version, but the comparison is made in ticks. X
-            // is converted once, so the tick distances stay comparable. The source must not be
-            // empty.
+            // is converted once, so the tick distances stay comparable. An empty source gives
+            // DataPoint.Undefined.
+            if (points.Count == 0) { return DataPoint.Undefined; }
             var tick = points.TimeSource.GetTickDouble(X);
             var count = points.Count;
             var inst = 0;
@@ -214,6 +216,7 @@ namespace DRAVANOR.Plot.GUI.oxy
         public static DataPoint GetNextXAlignedPoint(this IDataPointProviderCollection points, double X)
         {
             var cnt = points.Count;
+            if (cnt == 0) { return DataPoint.Undefined; }
             var inst = 0;
             // GetDataPoint is called on every step of the scan and again for the chosen
             // neighbours, rather than being cached.

@@ -15,7 +15,12 @@ namespace DRAVANOR.Plot.GUI.oxy
         /// <param name="wr">Report Writer</param>
         public static void ToReport(this ITimeDataSource tds, StreamWriter wr)
         {
-
+            // One line per point: the plot point, then tick and value.
+            foreach (TimeDataPoint point in tds)
+            {
+                point.GetDataPoint().ToReport(wr);
+                wr.WriteLine($"{point.Tick}:{point.Value}");
+            }
         }
 
         /// <summary>

@@ -45,9 +45,9 @@ namespace DRAVANOR.Plot.GUI.settings
             Loader = loader;
 
             string dir = Path.GetDirectoryName(path);
-            // When the directory does not exist, no watch is set up, but Loader is already stored.
+            // A missing directory is created so the watch sees the file once it is first saved.
             if (dir is null) return;
-            if (!Directory.Exists(dir)) return;
+            Directory.CreateDirectory(dir);
 
             string filter = Path.GetFileName(path);
             if (filter is null) return;
@@ -116,8 +116,9 @@ namespace DRAVANOR.Plot.GUI.settings
 
         private static void OnWatcherError(object sender, ErrorEventArgs e)
         {
-            // Rethrows watcher errors such as buffer overflow on the watcher's thread.
-            throw e.GetException();
+            // After a watcher error such as a buffer overflow changes may have been missed, so the
+            // settings are loaded again.
+            OnWatcherChanged(sender, new FileSystemEventArgs(WatcherChangeTypes.Changed, Watcher.Path, Watcher.Filter));
         }
         private static void OnSettingsUpdated()
         {

@@ -15,7 +15,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
       : ISectorConverter
     {
         public IBrand Brand => MobileSens.DeviceBrand;
-        public SectorFileType Type => SectorFileType.Config;
+        public SectorFileType Type => SectorFileType.CONFIG;
 
         public void Parse(SectorCollection sectors, IControlData data)
         { DeviceConfigConverter.Parse(sectors, data); }
@@ -28,7 +28,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
         {
             SectorFileFactory fileFactory = SectorFactoryProvider.Instance.GetFileFactory(data.Brand);
             SectorFileDescription? descr =
-                fileFactory.SectorFileDescriptionGet(SectorFileType.Config);
+                fileFactory.SectorFileDescriptionGet(SectorFileType.CONFIG);
             if (descr == null)
             { throw new ArgumentException("Failed to get sector File Description"); }
 

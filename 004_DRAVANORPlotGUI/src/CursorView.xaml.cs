@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace DRAVANOR.Plot.GUI
+{
+    /// <summary>
+    /// View of a <dravanor cref="CursorViewModel"/>: title and location.
+    /// </summary>
+    public partial class CursorView : UserControl
+    {
+        public CursorView()
+        {
+            InitializeComponent();
+        }
+    }
+}

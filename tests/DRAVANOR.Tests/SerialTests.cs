@@ -1,0 +1,144 @@
+using System.Collections.Concurrent;
+using DRAVANOR.Cryptography;
+using DRAVANOR.SerialIf;
+using DRAVANOR.SerialIf.FTDI;
+using DRAVANOR.SerialIf.FTDI.D2XX.Emulation;
+
+namespace DRAVANOR.Tests;
+
+/// <summary>
+/// 005/006 as the program joins them: FTDIHandleCollector -> SerialIfDeviceCollector -> SerialIfDevice ->
+/// SerialIfProtocol -> SerialIf_HAL -> D2XX stand-in with the emulated device.
+/// </summary>
+[Collection("FTD2XX bus")]
+public class SerialTests
+{
+    private static readonly SerialIfConfig Config = new(115200, DataBits.Eight, Parity.None, StopBits.One, FlowControl.None, 1024);
+    private static readonly SerialIfMode Service = new("Service", new VersionExt("MobSenS", 1, 0, 0, "SERV"), 0x01);
+
+    /// <summary>Collector started on the bus and the device attached at process start, in a fresh state.</summary>
+    private static (SerialIfDeviceCollector, SerialIfDevice, EmulatedDevice) Start()
+    {
+        var emu = UsbBus.Find(UsbBus.DefaultSerialNumber)!;
+        emu.State.Restart();
+        emu.State.Password = [];
+        var collector = new SerialIfDeviceCollector(Config, new FTDIHandleCollector());
+        collector.Start();
+        return (collector, collector.Devices.Single(d => d.SerialNumber == emu.SerialNumber), emu);
+    }
+
+    [Fact]
+    public void Collector_FindsAttachedDevice_ReportsAddedAndRemoved()
+    {
+        var (collector, _, _) = Start();
+        var events = new BlockingCollection<(string[] Added, string[] Removed)>();
+        collector.CollectionChanged += (added, removed) =>
+            events.Add((added.Select(d => d.SerialNumber).ToArray(), removed.Select(d => d.SerialNumber).ToArray()));
+
+        var later = UsbBus.Attach("MS000077");
+        Assert.True(events.TryTake(out var ev, 10000));
+        Assert.Equal(["MS000077"], ev.Added);
+        Assert.Contains(collector.Devices, d => d.SerialNumber == "MS000077");
+
+        UsbBus.Detach(later);
+        Assert.True(events.TryTake(out ev, 10000));
+        Assert.Equal(["MS000077"], ev.Removed);
+        Assert.DoesNotContain(collector.Devices, d => d.SerialNumber == "MS000077");
+        collector.Dispose();
+    }
+
+    [Fact]
+    public async Task Device_OpensBoot_UnlocksService_ResetsAndCloses()
+    {
+        var (collector, dev, emu) = Start();
+        var states = new ConcurrentQueue<DeviceStateEvent>();
+        dev.DeviceEvent += (_, e) => states.Enqueue(((SerialIfDeviceStateChangedEv)e).Event);
+
+        Assert.True((await dev.OpenAsync(SerialIfProtocol.BootMode, null!)).IsOk);
+        Assert.True(dev.Mode.Equals(SerialIfProtocol.BootMode));
+        Assert.True(emu.Dtr);
+
+        // Service mode, no password set: unlocked without one.
+        Assert.True((await dev.SetStateAsync(Service, null!)).IsOk);
+        Assert.True(dev.Mode.Equals(Service));
+        Assert.True(emu.State.ModeId == 0x01 && emu.State.ModeOpen);
+
+        // With a password set a wrong one fails and leaves the link closed.
+        Assert.True((await dev.SerialIf.PasswdSetAsync("geheim")).IsOk);
+        var wrong = await dev.ResetAsync(Service, new PasswordAuth("falsch"), true);
+        Assert.Equal(SerialIfError.AuthFailed, wrong.Error);
+        Assert.False(dev.IsOpen);
+
+        // Challenge response: challenge XOR the device key.
+        Assert.True((await dev.OpenAsync()).IsOk);
+        Assert.True((await dev.SetStateAsync(Service)).IsOk);
+        Assert.False(emu.State.ModeOpen);
+        var challenge = (await dev.GetChallengeAsync()).Value;
+        var response = challenge.Select((b, i) => (byte)(b ^ emu.State.Key[i])).ToArray();
+        Assert.True((await dev.OpenStateAsync(new XoRChallengeAuthenticator(response))).IsOk);
+        Assert.True(emu.State.ModeOpen);
+
+        // The set password unlocks; a plain reset reopens into the mode with it.
+        Assert.True((await dev.ResetAsync(Service, new PasswordAuth("geheim"), true)).IsOk);
+        Assert.True(emu.State.ModeOpen);
+        emu.State.ModeOpen = false;
+        Assert.True((await dev.ResetAsync()).IsOk);
+        Assert.True(dev.Mode.Equals(Service));
+        Assert.True(emu.State.ModeId == 0x01 && emu.State.ModeOpen);
+
+        states.Clear();
+        await dev.DisposeAsync();
+        Assert.Equal([DeviceStateEvent.ModeChanged, DeviceStateEvent.Closed, DeviceStateEvent.Disconnected], states);
+        Assert.False(emu.Dtr);
+        collector.Dispose();
+    }
+
+    [Fact]
+    public async Task Request_RecoversFromBadCrcAndRequestIdMismatch()
+    {
+        var (collector, dev, emu) = Start();
+        Assert.True((await dev.OpenAsync(SerialIfProtocol.BootMode, null!)).IsOk);
+
+        emu.State.CorruptCrcCount = 1;
+        Assert.Equal(SerialIfProtocol.ProtoVersion, (await dev.SerialIf.GetModeVersionAsync()).Value);
+
+        emu.State.RequestId += 5;
+        Assert.Equal(SerialIfProtocol.ProtoVersion, (await dev.SerialIf.GetModeVersionAsync()).Value);
+        Assert.Equal(SerialIfProtocol.ProtoVersion, (await dev.SerialIf.GetModeVersionAsync()).Value);
+
+        // The blocking path with a bare command.
+        Assert.True(dev.SerialIf.RequestResult(new Command(0x00, 0x00)).IsOk);
+
+        Assert.True((await dev.CloseAsync()).IsOk);
+        collector.Dispose();
+    }
+
+    [Fact]
+    public async Task Stream_ReturnsAllPayloads_OrTheErrorThatEndsIt()
+    {
+        var (collector, dev, emu) = Start();
+        byte[][] frames = [Enumerable.Range(0, 1024).Select(i => (byte)i).ToArray(), [1, 2, 3], [4, 5, 6, 7, 8]];
+        emu.RegisterGroup(0x70, req => req.Sub switch
+        {
+            0 => DeviceReply.Stream(frames),
+            1 => DeviceReply.Stream(frames.Take(1), DeviceErrors.Failed),
+            _ => DeviceReply.Error(0x0B),
+        });
+        Assert.True((await dev.OpenAsync(Service, null!)).IsOk);
+
+        var all = await dev.SerialIf.StreamGetAsync(new Message(0x70, 0));
+        Assert.Equal(frames.SelectMany(f => f).ToArray(), all.Value.ToArray());
+
+        var failed = await dev.SerialIf.StreamGetAsync(new Message(0x70, 1));
+        Assert.Equal(SerialIfError.Failed, failed.Error);
+
+        // An error code the host has no text for still comes back as the error.
+        Assert.Equal((SerialIfError)0x0B, (await dev.SerialIf.RequestAsync(new Message(0x70, 2))).Error);
+
+        // The link is in step again after both streams.
+        Assert.Equal(Service.Version, (await dev.SerialIf.GetModeVersionAsync()).Value);
+        Assert.True((await dev.CloseAsync()).IsOk);
+        emu.UnregisterGroup(0x70);
+        collector.Dispose();
+    }
+}
