@@ -30,17 +30,6 @@ public readonly struct Maybe<T> : IEquatable<Maybe<T>>
 
     public U Match<U>(Func<T, U> some, Func<U> none) => _hasValue ? some(_value) : none();
 
-    public void Match(Action<T> some)
-    {
-        if (_hasValue) some(_value);
-    }
-
-    public void Match(Action<T> some, Action none)
-    {
-        if (_hasValue) some(_value);
-        else none();
-    }
-
     public Result<T, E> ToResult<E>(Func<E> error) => _hasValue ? new Result<T, E>(_value) : new Result<T, E>(error());
 
     /// <summary>

@@ -32,12 +32,6 @@ public readonly struct Result<E>
 
     public R Match<R>(Func<R> ok, Func<E, R> error) => _isError ? error(_error) : ok();
 
-    public void Match(Action ok, Action<E> error)
-    {
-        if (_isError) error(_error);
-        else ok();
-    }
-
     public static implicit operator Result<E>(E error) => new(error);
     public static implicit operator Result<E>(ResultOk _) => default;
     public static implicit operator Result<E>(ResultError<E> error) => new(error.Error);
@@ -104,8 +98,6 @@ public readonly struct Result<T, E>
     /// </summary>
     public Result<E> ToResult() => _isError ? new Result<E>(_error) : Result<E>.Ok;
 
-    public T ValueOrDefault(T defaultValue) => _isError ? defaultValue : _value;
-
     public static implicit operator Result<T, E>(T value) => new(value);
     public static implicit operator Result<T, E>(E error) => new(error);
     public static implicit operator Result<T, E>(ResultError<E> error) => new(error.Error);
@@ -141,6 +133,4 @@ public static class Result
     /// An error with a fixed text.
     /// </summary>
     public static ResultError<IString> FromError(string error) => new(error.ToFixedString());
-
-    public static Result<T, E> FromResult<T, E>(T value) => new(value);
 }

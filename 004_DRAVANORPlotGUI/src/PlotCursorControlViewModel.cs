@@ -14,7 +14,7 @@ namespace DRAVANOR.Plot.GUI
     /// </summary>
     public class PlotCursorControlViewModel : ViewModelBase, IPlotAnnotationCleanUpProxy
     {
-        private CursorBaseViewModel selectedCursor;
+        private CursorBaseViewModel? selectedCursor;
         private uint pairCount;
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace DRAVANOR.Plot.GUI
         /// <summary>
         /// The cursor chosen in the list, the one <dravanor cref="CmdRemoveCursor"/> removes.
         /// </summary>
-        public CursorBaseViewModel SelectedCursor
+        public CursorBaseViewModel? SelectedCursor
         {
             get => selectedCursor;
             set => SetExecuteProperty(ref selectedCursor, value);
@@ -115,7 +115,7 @@ namespace DRAVANOR.Plot.GUI
 
         private void OnRemoveCursor()
         {
-            CursorBaseViewModel vm = SelectedCursor;
+            CursorBaseViewModel vm = SelectedCursor!;
             SelectedCursor = null;
             Cursors.Remove(vm);
             lock (PlotVM.GetSyncRoot())
@@ -192,7 +192,7 @@ namespace DRAVANOR.Plot.GUI
         /// </summary>
         public void CleanUp(IPlotAnnotation annotation)
         {
-            CursorBaseViewModel owner = Cursors.FirstOrDefault(vm => ReferenceEquals(vm.Cursor, annotation)
+            CursorBaseViewModel? owner = Cursors.FirstOrDefault(vm => ReferenceEquals(vm.Cursor, annotation)
                 || (vm is MeasureCursorPairViewModel pair
                     && (ReferenceEquals(pair.CursorPair.CursorA, annotation) || ReferenceEquals(pair.CursorPair.CursorB, annotation))));
             owner?.Cursor.Remove();

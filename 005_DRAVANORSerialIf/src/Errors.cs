@@ -65,8 +65,7 @@ public static class Errors
     public const String DeviceInvalidReferenceDescr = "Invalid device reference";
 
     /// <summary>
-    /// Maps a device error code to its text. Any code above AuthFailed (0x0A) throws
-    /// ArgumentException, so a new device code needs a new case here.
+    /// Maps a device error code to its text. Any code above AuthFailed (0x0A) gives an empty text.
     /// </summary>
     public static IString GetErrorMessage(UInt32 id)
     {
@@ -83,7 +82,7 @@ public static class Errors
             InvalidMode => FixedStringHelpers.ToFixedString(InvalidModeDescr),
             Closed => FixedStringHelpers.ToFixedString(ClosedDescr),
             AuthFailed => FixedStringHelpers.ToFixedString(AuthFailedDescr),
-            _ => throw new ArgumentException("Invalid Error ID", nameof(id)),
+            _ => FixedStringHelpers.Empty,
         };
     }
 

@@ -95,7 +95,7 @@ namespace DRAVANOR.SerialIf
         /// </summary>
         public static Message FromError(uint errorCode) => new(0, 0) { ErrorCode = errorCode };
 
-        public static Message Create(Command cmd) => new(cmd.ToArray());
+        public static Message Create(Command cmd) => new(cmd.Cmd, 0);
 
         public static Message Create(Command cmd, ushort payloadLength, Action<BinaryWriter> writeData)
         {

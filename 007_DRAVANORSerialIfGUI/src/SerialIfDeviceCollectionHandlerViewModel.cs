@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using DRAVANOR.Cryptography;
 using DRAVANOR.GUI;
 using DRAVANOR.Logging;
+using MessageType = DRAVANOR.Logging.MessageType;
 
 namespace DRAVANOR.SerialIf.GUI
 {

@@ -115,6 +115,12 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// <summary>Fault injection: so many of the next frames the device sends carry a wrong CRC.</summary>
         public int CorruptCrcCount { get; set; }
 
+        /// <summary>
+        /// Fault injection: the adapter hands over only the first so many bytes of the next frame in one read
+        /// (as a real adapter does when its read timeout falls inside a frame); 0 = whole frames.
+        /// </summary>
+        public int SplitNextFrameAt { get; set; }
+
         public DeviceState()
         {
             Modes[BootModeId] = new DeviceMode("Boot", ProtocolVersion,

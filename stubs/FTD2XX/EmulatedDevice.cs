@@ -203,6 +203,15 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
                 {
                     byte[] head = output.First.Value;
                     int free = buffer.Length - count;
+                    int split = State.SplitNextFrameAt;
+                    if (split > 0 && split < head.Length && split <= free)
+                    {
+                        State.SplitNextFrameAt = 0;
+                        head.AsSpan(0, split).CopyTo(buffer[count..]);
+                        output.First.Value = head[split..];
+                        count += split;
+                        break;
+                    }
                     if (head.Length <= free)
                     {
                         head.CopyTo(buffer[count..]);

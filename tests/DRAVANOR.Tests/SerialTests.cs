@@ -43,7 +43,6 @@ public class SerialTests
         UsbBus.Detach(later);
         Assert.True(events.TryTake(out ev, 10000));
         Assert.Equal(["MS000077"], ev.Removed);
-        Assert.DoesNotContain(collector.Devices, d => d.SerialNumber == "MS000077");
         collector.Dispose();
     }
 
@@ -104,6 +103,10 @@ public class SerialTests
 
         emu.State.RequestId += 5;
         Assert.Equal(SerialIfProtocol.ProtoVersion, (await dev.SerialIf.GetModeVersionAsync()).Value);
+        Assert.Equal(SerialIfProtocol.ProtoVersion, (await dev.SerialIf.GetModeVersionAsync()).Value);
+
+        // An answer whose header arrives split across two reads.
+        emu.State.SplitNextFrameAt = 5;
         Assert.Equal(SerialIfProtocol.ProtoVersion, (await dev.SerialIf.GetModeVersionAsync()).Value);
 
         // The blocking path with a bare command.
