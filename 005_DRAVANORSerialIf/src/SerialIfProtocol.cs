@@ -1802,7 +1802,7 @@ namespace DRAVANOR.SerialIf
                 }
                 else
                 {
-                    readData = data.AsMemory(0, span.Length);
+                    readData = data.AsMemory(span.Length);
                     return true;
                 }
             }
@@ -1820,6 +1820,7 @@ namespace DRAVANOR.SerialIf
             if (8 > (nxtMsgRxSize + result))
             {
                 nxtMsgRxSize += result;
+                nextMsgData = data;
                 return (Message?)null;
             }
             if (data.Length < (nxtMsgRxSize + result))

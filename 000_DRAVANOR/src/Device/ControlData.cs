@@ -59,7 +59,7 @@ namespace DRAVANOR.Device
 
         public T Get<T>() where T : IFeature
         {
-            if (TryGet(out T feature))
+            if (TryGet<T>(out var feature))
             { return feature; }
 
             throw new KeyNotFoundException($"Missing feature {typeof(T).Name}");
