@@ -1,3 +1,5 @@
+using DRAVANOR.MobileSens.SerialIf.install;
+
 namespace MobileSensControl;
 
 public static class Program
@@ -5,6 +7,12 @@ public static class Program
     [STAThread]
     public static int Main(string[] args)
     {
+        // Started with "/my_Install" (elevated) only to install the FTDI driver.
+        if (InstallerHelper.IsInstallMode(args))
+        {
+            return InstallerHelper.ExecuteInstallation(args);
+        }
+
         var app = new App();
         return app.Run(new MainWindow());
     }

@@ -4,6 +4,7 @@ using System.Buffers.Binary;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.Numerics;
+using DRAVANOR.SerialIf;
 
 namespace DRAVANOR.MobileSens.SerialIf;
 
@@ -70,7 +71,7 @@ public static class CFSHelpers {
     /// Moves to the sector that directly follows this one. When nothing is left after it, the
     /// position goes back to 0 so the search wraps around the circular storage.
     /// </summary>
-    public static SegmentedStream GetNextSector(SegmentedStream sec_stream) {
+    public static SegmentedStream GetNextSector(this SegmentedStream sec_stream) {
         sec_stream.Position = sec_stream.Length;
 
         var cur_stream = sec_stream.TakeStream() ??
@@ -83,8 +84,8 @@ public static class CFSHelpers {
         return new(cur_stream, 1024 * 32);
     }
 
-    public static SegmentedStream GetSectorStream(Stream stream) => new(stream, sectorSize);
-    public static uint GetSectorCount(Stream stream) => (uint)stream.Length / sectorSize;
+    public static SegmentedStream GetSectorStream(this Stream stream) => new(stream, sectorSize);
+    public static uint GetSectorCount(this Stream stream) => (uint)stream.Length / sectorSize;
 
     /// <summary>
     /// Reads two bytes but only the first holds the control bits.
@@ -109,7 +110,7 @@ public static class CFSHelpers {
         return ctrl;
     }
 
-    public static bool ReadIsValidNotFull(Stream stream) {
+    public static bool ReadIsValidNotFull(this Stream stream) {
         var lastPos = stream.Position;
 
         stream.Position += pageSize;
@@ -187,9 +188,9 @@ public static class CFSHelpers {
         return false;
     }
 
-    public static bool TryGetFirstValidNotFullSector(SegmentedStream secStream, Header dataHeader, out SegmentedStream curSec) => TryGetFirstSector(secStream, dataHeader, out curSec, ctrlByte => ctrlByte == 0b11111110);
+    public static bool TryGetFirstValidNotFullSector(this SegmentedStream secStream, Header dataHeader, out SegmentedStream curSec) => TryGetFirstSector(secStream, dataHeader, out curSec, ctrlByte => ctrlByte == 0b11111110);
 
-    public static SegmentedStream SeekOldestSector(SegmentedStream secStream, Header dataHeader) {
+    public static SegmentedStream SeekOldestSector(this SegmentedStream secStream, Header dataHeader) {
         // 0b11111100 means valid and full but not deleted. The result is ignored, so the starting
         // sector comes back when no sector matches.
         TryGetFirstSector(secStream, dataHeader, out secStream, ctrlByte => ctrlByte == 0b11111100);
@@ -207,7 +208,7 @@ public static class CFSHelpers {
         return new SegmentedStream(sectorStream, getIndexSize(chunkSize) - getIndexCtrlBytesLen(chunkSize));
     }
 
-    public static Result<Stream, IString> GetDataStream(Stream sectorStream) {
+    public static Result<Stream, IString> GetDataStream(this Stream sectorStream) {
         var index = GetChunkStream(sectorStream, chunkSize);
 
         uint chunkMultiplier = 0;
@@ -254,7 +255,7 @@ public static class CFSHelpers {
     public static void AlignChunk(this BinaryReader reader) => AlignChunk(reader.BaseStream);
 
     [Conditional("DEBUG")]
-    public static void AssertSectorSize(Stream stream) => Debug.Assert(stream.Length >= sectorSize);
+    public static void AssertSectorSize(this Stream stream) => Debug.Assert(stream.Length >= sectorSize);
 
     public static CFSHeader ReadCFSHeader(this BinaryReader reader, Header dataHeader) {
         var cfsHeader = reader.ReadHeader();

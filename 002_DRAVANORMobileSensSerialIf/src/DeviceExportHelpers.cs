@@ -56,7 +56,7 @@ namespace DRAVANOR.MobileSens.SerialIf
 
             var control = CreatePriControl(path, priInfo, exportDataRes.Value, options);
 
-            using (var ad = actionGroup.AddProgressAction("Write Sector File"))
+            using (var ad = actionGroup?.AddProgressAction("Write Sector File"))
             {
                 return ControlDataWriter.Write(control, ad) ? Result.Ok
                     : Result.FromError("Failed to write sector file");
@@ -80,7 +80,7 @@ namespace DRAVANOR.MobileSens.SerialIf
                 if (versions != null && !file.Data.Get<DeviceVersionFeature>().Equals(versions))
                     return FixedStringHelpers.ToFixedResult<ISectorFileControl>("Version Missmatch");
 
-                return file;
+                return Result<ISectorFileControl, IString>.FromResult(file);
             }
             catch (MissingFactoryException)
             {
@@ -140,7 +140,7 @@ namespace DRAVANOR.MobileSens.SerialIf
 
             var control = CreateConfigControl(path, exportDataRes.Value, options);
 
-            using (var ad = actionGroup.AddProgressAction("Write Sector File"))
+            using (var ad = actionGroup?.AddProgressAction("Write Sector File"))
             {
                 return ControlDataWriter.Write(control, ad) ? Result.Ok
                     : Result.FromError("Failed to write sector file");
@@ -155,12 +155,12 @@ namespace DRAVANOR.MobileSens.SerialIf
             {
                 var file = ControlDataReader.ReadConfigurationFile(path, MobileSens.DeviceBrand, null);
                 if (file == null)
-                    return FixedStringHelpers.ToFixedResult<ISectorFileControl>("Failed to read pri file");
+                    return FixedStringHelpers.ToFixedResult<ISectorFileControl>("Failed to read config file");
 
                 if (versions != null && !file.Data.Get<DeviceVersionFeature>().Equals(versions))
                     return FixedStringHelpers.ToFixedResult<ISectorFileControl>("Version Missmatch");
 
-                return file;
+                return Result<ISectorFileControl, IString>.FromResult(file);
             }
             catch (MissingFactoryException)
             {
@@ -230,9 +230,7 @@ namespace DRAVANOR.MobileSens.SerialIf
 
         private static Result<Configuration, IString> ParsePriFileForConfig(string path, DeviceVersionFeature versions = null)
         {
-            // The versions argument is not passed on, so a pri file is accepted here regardless of
-            // its device versions.
-            var controlRes = ParsePriFile(path);
+            var controlRes = ParsePriFile(path, versions);
             if (controlRes.IsError) return Result.FromError(controlRes.Error);
 
             var control = controlRes.Value;
@@ -250,7 +248,7 @@ namespace DRAVANOR.MobileSens.SerialIf
         {
             var version = await GetDeviceExportVersionAsync(mobileSens, action);
             if(version.IsError)
-                return Result.FromError<DeviceVersionFeature>(version.Error);
+                return version.Error;
 
             return version.Value.ToFeature();
         }

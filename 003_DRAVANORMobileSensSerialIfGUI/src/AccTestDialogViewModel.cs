@@ -117,7 +117,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                 }
                 // This sum only counts sensors before the first AccSensor, because the loop breaks
                 // on a match.
-                dataStart += 1 + sensors[i].DataSize;
+                dataStart += 1 + (int)sensors[i].DataSize;
             }
             if (accSens == null)
                 return "Failed to find acc sensor".ToFixedResult();

@@ -2,7 +2,7 @@ using DRAVANOR;
 using DRAVANOR.GUI;
 
 using DRAVANOR.MobileSens.SerialIf.V1_0_0.LTL;
-using DRAVANOR.MobileSens.SerialIf.V1_0_0.MTI;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {

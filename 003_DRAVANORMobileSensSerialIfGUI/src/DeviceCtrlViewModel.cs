@@ -63,11 +63,11 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public bool HasDevice => IsValid && DeviceVMProvider.HasDevice;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when this ViewModel has a device and the ViewModel is valid.
+        /// Is <dravanor langword="true"/> when this ViewModel has a device and the device is connected.
         /// Otherwise it is <dravanor langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(DeviceVM), nameof(TaskHandler))]
-        public bool IsConnected => HasDevice && DeviceVM.IsValid;
+        public bool IsConnected => HasDevice && DeviceVM.IsConnected;
 
         /// <summary>
         /// Is <dravanor langword="true"/> when the device is connected and the device is opened. Otherwise it is <dravanor langword="false"/>.

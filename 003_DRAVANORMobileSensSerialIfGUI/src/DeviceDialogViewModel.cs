@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using DRAVANOR.GUI;
 using DRAVANOR.Filter;
 using DRAVANOR.SerialIf;
-using DRAVANOR.StringGUI;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 using DRAVANOR.MobileSens.SerialIf.Application;
 using DRAVANOR.MobileSens.SerialIf.GUI.Tasks;
@@ -176,7 +175,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                             return;
                         }
 
-                        DeviceDateTime = resDT.Value;
+                        DeviceDateTime = resDT.Value.ToDateTime().ToLocalTime();
                         _UBattAvg.Add(res.Value.UBattRawToV());
                         OnPropertyChanged(nameof(UBatt));
                     }

@@ -2,12 +2,9 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using DRAVANOR.MobileSens.SerialIf;
-using DRAVANOR.MobileSens.SerialIf.Misc.PriFileIf;
 using DRAVANOR.MobileSens.SerialIf.Tasks;
 using DRAVANOR.MobileSens.SerialIf.GUI.Tasks;
 using DRAVANOR.GUI;
-using DRAVANOR.Job;
-using DRAVANOR.StringGUI;
 
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows;
 using DRAVANOR.GUI;
-using DRAVANOR.StringGUI;
+using DRAVANOR.Device;
 using DRAVANOR.SerialIf;
 using DRAVANOR.MobileSens.SerialIf.GUI.Tasks;
 using DRAVANOR.MobileSens.SerialIf.Tasks;

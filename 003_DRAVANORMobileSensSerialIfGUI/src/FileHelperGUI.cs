@@ -56,7 +56,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             if (device.IsOpen == false || !device.IsService)
                 return Result<IString>.FromError("invalid device state".ToFixedString());
             string? path = FileRequests.OpenFile(title: "Choose Config File".ToFixedString(),
-                openFileExtensionFilter: "Config File/Pri File(*.ms_cfg;*.ms_pri)|*.ms_cfg;*.ms_pri");
+                filter: "Config File/Pri File(*.ms_cfg;*.ms_pri)|*.ms_cfg;*.ms_pri");
             if (path == null)
             {
                 return Result<IString>.Ok;
@@ -86,7 +86,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                 return "invalid device state".ToFixedResult();
 
             string? path = FileRequests.OpenFile(title: "Choose Config File".ToFixedString(),
-                openFileExtensionFilter: "Mobile Sens Export File(*.ms_cfg)|*.ms_cfg");
+                filter: "Mobile Sens Export File(*.ms_cfg)|*.ms_cfg");
 
             if (path == null)
             {
@@ -114,7 +114,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                 return "invalid device state".ToFixedResult();
 
             string? path = FileRequests.OpenFile(title: "Choose Config File".ToFixedString(),
-                openFileExtensionFilter: "Mobile Sens Export File(*.ms_cfg)|*.ms_cfg");
+                filter: "Mobile Sens Export File(*.ms_cfg)|*.ms_cfg");
 
             if (path == null)
             {
@@ -172,7 +172,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public static Maybe<string> GetImageFile()
         {
             string? path = FileRequests.OpenFile(
-            openFileExtensionFilter: "Image File(*.hex;*.seex)|*.hex;*.seex", title: "Choose Image File".ToFixedString());
+            filter: "Image File(*.hex;*.seex)|*.hex;*.seex", title: "Choose Image File".ToFixedString());
             if (path == null)
             {
                 return Maybe<string>.Nothing;
@@ -182,7 +182,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public static Maybe<string> GetDravanorHexFile()
         {
             string? path = FileRequests.OpenFile(
-            openFileExtensionFilter: "DravanorHex Image(*.seex)|*.seex", title: "Choose Image File".ToFixedString());
+            filter: "DravanorHex Image(*.seex)|*.seex", title: "Choose Image File".ToFixedString());
             if (path == null)
             {
                 return Maybe<string>.Nothing;
@@ -192,7 +192,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public static Maybe<string> GetRawBinaryFile()
         {
             string? path = FileRequests.OpenFile(
-            openFileExtensionFilter: "MobileSensRawData (*.msrd)|*.msrd", title: "Choose Raw Record Export".ToFixedString());
+            filter: "MobileSensRawData (*.msrd)|*.msrd", title: "Choose Raw Record Export".ToFixedString());
             if (path == null)
             {
                 return Maybe<string>.Nothing;
@@ -219,7 +219,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public static Maybe<string> GetSetupFilePath()
         {
             string? path = FileRequests.OpenFile(
-                openFileExtensionFilter: "Mobile Sens Setup File(*.ms_setup)|*.ms_setup",
+                filter: "Mobile Sens Setup File(*.ms_setup)|*.ms_setup",
                 title: "Choose Setup File".ToFixedString());
             if (path == null)
             {
@@ -241,7 +241,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
         public static Maybe<string> GetSetupPluginFile()
         {
-            string? path = FileRequests.OpenFile(openFileExtensionFilter: "SetupPlugin(*.ms_setup_ext)|*.ms_setup_ext",
+            string? path = FileRequests.OpenFile(filter: "SetupPlugin(*.ms_setup_ext)|*.ms_setup_ext",
                 title: "Choose Plugin File".ToFixedString());
             if(path == null)
             {

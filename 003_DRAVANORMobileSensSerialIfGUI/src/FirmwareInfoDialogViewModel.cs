@@ -14,7 +14,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             set => SetProperty(ref firmwareInfos, value);
         }
 
-        private MobileSens.MobileSens mobile => mobileVM.Model;
+        private MobileSens mobile => mobileVM.Model;
         private readonly MobileSensViewModel mobileVM;
 
         public FirmwareInfoDialogViewModel(MobileSensViewModel mobileSensVM)

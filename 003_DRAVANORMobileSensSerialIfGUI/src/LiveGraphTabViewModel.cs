@@ -228,8 +228,13 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             using (MemoryStream configStream = configRes.Value)
             {
                 // The handler is created from the config stream before it is disposed at the end
-                // of the using block.
-                CurStreamCreate(configRes.Value);
+                // of the using block; a config that cannot be set up leaves no handler.
+                Result<IString> createRes = CurStreamCreate(configRes.Value);
+                if (createRes.IsError)
+                {
+                    Logger.WriteLine($"SensStream config error {createRes.Error?.Value}");
+                    CurStreamReset();
+                }
             }
 
             // Without a handler there is no data to show, so the live view and timer are never

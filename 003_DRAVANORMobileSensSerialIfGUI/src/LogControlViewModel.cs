@@ -34,7 +34,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public void LoadStatistics(Stream stream)
         {
             var res = ParseLog(stream);
-            if (res.IsSuccess)
+            if (res.IsOk)
             {
                 // On success the log list is replaced, which rewires change notification and calls
                 // Update.

@@ -8,8 +8,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public LogListViewModel(LogViewModel[] logs)
         {
             Logs = logs;
-            // logs must hold at least one entry, or indexing throws.
-            SelectedLog = logs[0];
+            SelectedLog = logs.Length > 0 ? logs[0] : null;
         }
         public LogViewModel[] Logs { get; }
 
@@ -18,10 +17,9 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             get => selectedLog;
             set
             {
-                // Selecting a log also selects its first record, so any non-null log must have at
-                // least one record.
+                // Selecting a log also selects its first record, if it has one.
                 SetExecuteProperty(ref selectedLog, value);
-                if (value == null)
+                if (value == null || value.Records.Length == 0)
                 {
                     SelectedRecord = null;
                 }

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks;
 
@@ -59,16 +60,16 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             get => deviceVM;
             set
             {
-                // The unsubscribe runs only while the old device is connected, matching the
-                // condition under which it was subscribed.
-                if (IsConnected)
+                // Any selected device is subscribed, connected or not, so its state events (also
+                // the connect and disconnect) reach this view model.
+                if (HasDevice)
                 {
                     DeviceVM.DeviceEvent -= SelectedDevice_Event!;
                 }
                 // SetProperty must run between unsubscribe and subscribe so each check sees the
                 // right device.
                 SetProperty(ref deviceVM, value);
-                if (IsConnected)
+                if (HasDevice)
                 {
                     DeviceVM.DeviceEvent += SelectedDevice_Event!;
                 }
@@ -160,8 +161,12 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// </summary>
         private void Collector_CollectionChanged(IEnumerable<MobileSensViewModel> added, IEnumerable<MobileSensViewModel> removed)
         {
-            // A selection is never moved when its device is removed while others remain, only
-            // cleared when the list becomes empty.
+            // A selection whose device was removed is dropped first (its view model is disposed),
+            // so the next remaining device is selected.
+            if (HasDevice && removed.Contains(DeviceVM))
+            {
+                DeviceVM = null;
+            }
             if (IsValid && Devices.Count > 0 && !HasDevice)
             {
                 DeviceVM = Devices[0];
@@ -212,16 +217,18 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             {
                 return;
             }
-            // Added and Removed refresh IsConnected and IsOpen; ConnectionLost and Opened only
-            // IsOpen; other state events refresh nothing.
+            // Connected and Disconnected refresh IsConnected and IsOpen; the open and mode events
+            // only IsOpen.
             switch ((@event as SerialIfDeviceStateChangedEv)!.Event)
             {
-                case DeviceStateEvent.Added:
-                case DeviceStateEvent.Removed:
+                case DeviceStateEvent.Connected:
+                case DeviceStateEvent.Disconnected:
                     OnPropertyChanged(nameof(IsConnected));
                     break;
-                case DeviceStateEvent.ConnectionLost:
+                case DeviceStateEvent.Closed:
                 case DeviceStateEvent.Opened:
+                case DeviceStateEvent.ModeChanged:
+                case DeviceStateEvent.ModeOpened:
                     break;
                 default:
                     return;

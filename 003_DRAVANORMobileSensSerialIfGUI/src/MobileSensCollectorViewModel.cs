@@ -112,6 +112,12 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                 OnCollectionChanged(addDeviceVefore, removeDeviceVefore);
                 OnPropertyChanged(nameof(IsActive));
                 OnPropertyChanged(nameof(HasDevice));
+                // Removed view models are disposed after the subscribers let go of them, which
+                // ends their task loop and releases the device.
+                foreach (MobileSensViewModel device in removeDeviceVefore)
+                {
+                    device.Dispose();
+                }
             });
         }
 
@@ -152,6 +158,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                     OnPropertyChanged(nameof(IsActive));
                     OnPropertyChanged(nameof(HasDevice));
                     OnCollectionChanged(Enumerable.Empty<MobileSensViewModel>(), deviceVMs);
+                    foreach (MobileSensViewModel device in deviceVMs)
+                    {
+                        device.Dispose();
+                    }
                 }
             }
         }

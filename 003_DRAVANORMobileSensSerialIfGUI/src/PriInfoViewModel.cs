@@ -68,9 +68,9 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             PCTime = pcTime;
         }
 
-        public V0_2_2.PriInfo GetPriInfo()
+        public PriInfo GetPriInfo()
         {
-            return new V0_2_2.PriInfo(PCTime, DeviceTime, Reviser, Comment);
+            return new PriInfo(PCTime, DeviceTime, Reviser, Comment);
         }
     }
 

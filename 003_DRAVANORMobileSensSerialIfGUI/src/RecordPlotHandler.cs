@@ -79,8 +79,9 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
         public Result<IString> Create(RecordData recordData)
         {
-            // Config, TimeSource and PlotSensors are replaced before validation, so an error
-            // return leaves Records unset and IsCreated may stay false.
+            // Config, TimeSource and PlotSensors are replaced before validation and the old
+            // Records are dropped, so an error return leaves IsCreated false.
+            Records = null;
             Config = recordData.Config;
             ISensor[] sensors = SensorFactory.CreateSensors(recordData.Sensors);
             //create time source and unpack records
@@ -104,7 +105,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
             // Passes a clone so later changes to AccPlotSensorConfig do not reach the loaded
             // sensor.
-            accSensor?.SetConfig(AccPlotSensorConfig.Clone());
+            accSensor?.SetConfig(AccPlotSensorConfig.Clone(), plotVM);
 
             //requires save-trigger and Acc Sensor
             if (SwTriggerConfig is not null && accSensor is not null)
@@ -259,7 +260,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             if (recordHandler.PlotSensors is null) { throw new IOException("Missings Sensor Data"); }
             if (recordHandler.Records is null) { throw new IOException("Missings Record Data"); }
 
-            MobileSens.SerialIf.GUI.V1_0_0.RecordCSVExporter.ExportCSV(recordHandler.Records, recordHandler.PlotSensors, path);
+            global::DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0.RecordCSVExporter.ExportCSV(recordHandler.Records, recordHandler.PlotSensors, path);
         }
     }
 }

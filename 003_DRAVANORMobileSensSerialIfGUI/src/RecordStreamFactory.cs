@@ -17,7 +17,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
         public static void SetData(RampStaticSensor sensor, IEnumerable<byte[]> data)
         {
-            sensor.SetData(data.Select(static b => MobileSens.SerialIf.V1_0_0.RampSensor.GetValue(b)).ToArray());
+            sensor.SetData(data.Select(static b => (double)global::DRAVANOR.MobileSens.SerialIf.V1_0_0.RampSensor.GetValue(b)).ToArray());
         }
         public static void SetData(TrgStaticSensor sensor, IEnumerable<byte[]> data)
         {
@@ -59,7 +59,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// Every signal must be configured and must match a sensor by ID, or the whole call fails
         /// with an IOException part way through.
         /// </summary>
-        public static void SetConfig(IStaticPlotSensor[] sensors, MobileSens.SerialIf.V1_0_0.Signal[] signals)
+        public static void SetConfig(IStaticPlotSensor[] sensors, global::DRAVANOR.MobileSens.SerialIf.V1_0_0.Signal[] signals)
         {
             // ToDictionary throws if two sensors share an ID.
             var sensDic = sensors.ToDictionary(sens => sens.Sensor.ID);
@@ -79,7 +79,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             }
         }
 
-        public static void SetConfig(ISensor[] sensors, MobileSens.SerialIf.V1_0_0.Signal[] signals)
+        public static void SetConfig(ISensor[] sensors, global::DRAVANOR.MobileSens.SerialIf.V1_0_0.Signal[] signals)
         {
             var sensDic = sensors.ToDictionary(sens => sens.ID);
             for (uint u = 0; u != signals.Length; u++)
@@ -114,16 +114,16 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             timeSource.SetCount((uint)data.Length);
         }
 
-        public static RecordTimeSource CreateTimeSource(MobileSens.SerialIf.V1_0_0.RecordConfig recCfg, TimePlotViewModel plotVM)
+        public static RecordTimeSource CreateTimeSource(global::DRAVANOR.MobileSens.SerialIf.V1_0_0.RecordConfig recCfg, TimePlotViewModel plotVM)
 
         {
-            return new RecordTimeSource(plotVM, MobileSens.SerialIf.V1_0_0.ConfigExtensions.GetTickFactor(recCfg));
+            return new RecordTimeSource(plotVM, global::DRAVANOR.MobileSens.SerialIf.V1_0_0.ConfigExtensions.GetTickFactor(recCfg));
         }
 
         /// <summary>
         /// recCfg is not read here; one plot sensor is created per sensor, in input order.
         /// </summary>
-        public static IStaticPlotSensor[] CreateRecSensors(MobileSens.SerialIf.V1_0_0.RecordConfig recCfg, RecordTimeSource timeSource, ISensor[] sensors)
+        public static IStaticPlotSensor[] CreateRecSensors(global::DRAVANOR.MobileSens.SerialIf.V1_0_0.RecordConfig recCfg, RecordTimeSource timeSource, ISensor[] sensors)
         {
             return sensors
                 .ExecEach(s => CreateStaticPlotSensor(s, timeSource))
@@ -137,24 +137,24 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         {
             return sensor switch
             {
-                MobileSens.SerialIf.V1_0_0.AccSensor s => new AccStaticSensor(timeSource, s),
-                MobileSens.SerialIf.V1_0_0.RampSensor s => new RampStaticSensor(timeSource, s),
-                MobileSens.SerialIf.V1_0_0.TrgSensor s => new TrgStaticSensor(timeSource, s),
+                global::DRAVANOR.MobileSens.SerialIf.V1_0_0.AccSensor s => new AccStaticSensor(timeSource, s),
+                global::DRAVANOR.MobileSens.SerialIf.V1_0_0.RampSensor s => new RampStaticSensor(timeSource, s),
+                global::DRAVANOR.MobileSens.SerialIf.V1_0_0.TrgSensor s => new TrgStaticSensor(timeSource, s),
                 UnknownSensor s => new UnknownStaticSensor(timeSource, s),
                 _ => throw new ArgumentException("Unsupported sensor")
             };
         }
 
-        public static EventColorDataPoint[] ToEventData(IEnumerable<MobileSens.SerialIf.GUI.V1_0_0.RecordDescrViewModel> records)
+        public static EventColorDataPoint[] ToEventData(IEnumerable<global::DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0.RecordDescrViewModel> records)
         {
             return ToEventData(records.Select(static record => record.Model));
         }
 
-        public static EventColorDataPoint[] ToEventData(IEnumerable<MobileSens.SerialIf.GUI.V1_0_0.RecordViewModel> records)
+        public static EventColorDataPoint[] ToEventData(IEnumerable<global::DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0.RecordViewModel> records)
         {
             return ToEventData(records.Select(static record => record.Model));
         }
-        public static EventColorDataPoint[] ToEventData(IEnumerable<MobileSens.SerialIf.V1_0_0.Record> records)
+        public static EventColorDataPoint[] ToEventData(IEnumerable<global::DRAVANOR.MobileSens.SerialIf.V1_0_0.Record> records)
         {
             return ToEventData(records.Select(static record => record.Header));
         }
@@ -162,7 +162,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// Each record becomes one event point at its converted record time, with the maximum
         /// trigger value as both the Y coordinate and the colour value.
         /// </summary>
-        public static EventColorDataPoint[] ToEventData(IEnumerable<MobileSens.SerialIf.V1_0_0.RecordDescr> records)
+        public static EventColorDataPoint[] ToEventData(IEnumerable<global::DRAVANOR.MobileSens.SerialIf.V1_0_0.RecordDescr> records)
         {
             List<EventColorDataPoint> eventData = [];
             foreach (var record in records)

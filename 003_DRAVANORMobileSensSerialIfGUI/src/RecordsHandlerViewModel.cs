@@ -172,9 +172,18 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             // been rebuilt.
             RawData = null;
 
-            // Create runs before the check below, so an empty recordData still rebuilds the
-            // handler, while the old record lists stay in place and the selection does not change.
-            PlotHandler.Create(recordData);
+            // Records that cannot be plotted replace the old ones with nothing, so lists, plot
+            // and RawData never come from different loads.
+            Result<IString> createRes = PlotHandler.Create(recordData);
+            if (createRes.IsError)
+            {
+                RecordsRemove();
+                OnPropertyChanged(nameof(HasData));
+                RecordDescrsUpdated();
+                OnCanExecuteChanged();
+                MessageService.Current?.Send(MessageType.Error, createRes.Error!);
+                return;
+            }
 
             if (PlotHandler?.Records?.Length > 0)
             {
@@ -252,10 +261,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
             if (value != null)
             {
-                // Deleted is raised before SetRecord and Created after it, so listeners drop the
+                // Cleared is raised before SetRecord and Created after it, so listeners drop the
                 // old series before the new ones exist. OnSeriesChanged refreshes the cursor only
                 // on Created.
-                OnSeriesChanged(PlotSeriesEvent.Deleted);
+                OnSeriesChanged(PlotSeriesEvent.Cleared);
 
                 PlotHandler?.SetRecord(value.Model);
 
@@ -269,7 +278,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             else
             {
                 PlotHandler?.Clear();
-                OnSeriesChanged(PlotSeriesEvent.Deleted);
+                OnSeriesChanged(PlotSeriesEvent.Cleared);
             }
         }
 
@@ -314,7 +323,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             // This clears the plot without touching the record lists or the selection, so
             // SelectedRecordDescr can still point at a record that is no longer plotted.
             PlotHandler?.Clear();
-            OnSeriesChanged(PlotSeriesEvent.Deleted);
+            OnSeriesChanged(PlotSeriesEvent.Cleared);
         }
 
         /// <summary>
@@ -356,7 +365,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
         public double GetMaxTime()
             => ActualTimeRangeProvider.GetMaxTime();
-        public (double lower, double upper) GetTimeRange()
+        public (double, double) GetTimeRange()
             => ActualTimeRangeProvider.GetTimeRange();
         public double GetMinTime()
             => ActualTimeRangeProvider.GetMinTime();

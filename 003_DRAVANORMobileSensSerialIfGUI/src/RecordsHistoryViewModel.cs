@@ -32,7 +32,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             // These are the starting software-trigger settings. The same config object is shared
             // by the plot handler and the settings view model, and edits are passed on through
             // SwTriggerUpdated.
-            this.SwTriggerConfig = new SwTriggerConfig(enabled: true, window: 40, triggerAbsolute: true, triggerG: 200.0, lockTime: 50, triggerSqSum: true, triggerSqG: 180.0);
+            this.SwTriggerConfig = new SwTriggerConfig(enable: true, windowMS: 40, filterLvl1: true, lvl1: 200.0, lvl2WindowMS: 50, filterLvl2: true, lvl2: 180.0);
             PlotHandler.SwTriggerConfig = SwTriggerConfig;
             SwTriggerConfigVM = new SwTriggerConfigViewModel(SwTriggerConfig, PlotHandler.SwTriggerUpdated);
         }

@@ -44,8 +44,13 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public StreamCtrlTabViewModel(IMobileSensViewModelProvider deviceVMProvider, SemaphoreSlim streamSem)
             : base(deviceVMProvider)
         {
-            
+            StreamSem = streamSem;
         }
+
+        /// <summary>
+        /// Shared by all stream tabs, so only one of them streams at a time.
+        /// </summary>
+        private readonly SemaphoreSlim StreamSem;
 
         /// <summary>
         /// Asynchronously reads the sensor stream until canceled.
@@ -62,19 +67,27 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// </remarks>
         protected virtual async Task StreamAsync(MobileSens device, CancellationToken token)
         {
+            // Another tab is streaming already: this one does not start.
+            if (!StreamSem.Wait(0))
+                return;
+
             // A linked source lets StopStream cancel this session without cancelling the caller's
             // token.
             StreamCancelTokenSource = CancellationTokenSource.CreateLinkedTokenSource(token);
             OnPropertyChanged(nameof(IsStreaming));
             OnPropertyChanged(nameof(IsNotStreaming));
 
-            // No try/finally is used, so an exception here leaves StreamCancelTokenSource set and
-            // IsStreaming true.
-            await StreamTaskExecAsync(device, StreamCancelTokenSource.Token);
-
-            StreamCancelTokenSource = null;
-            OnPropertyChanged(nameof(IsStreaming));
-            OnPropertyChanged(nameof(IsNotStreaming));
+            try
+            {
+                await StreamTaskExecAsync(device, StreamCancelTokenSource.Token);
+            }
+            finally
+            {
+                StreamCancelTokenSource = null;
+                StreamSem.Release();
+                OnPropertyChanged(nameof(IsStreaming));
+                OnPropertyChanged(nameof(IsNotStreaming));
+            }
         }
 
         /// <summary>

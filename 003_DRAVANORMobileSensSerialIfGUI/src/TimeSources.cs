@@ -3,7 +3,6 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI;
 using System;
 using DRAVANOR.Plot.GUI;
 using DRAVANOR.Plot.GUI.oxy;
-using SkiaSharp;
 
 /// <summary>
 /// oxyplot time definitions and helper classes
@@ -97,7 +96,7 @@ public class RecordTimeSource : ITimeRangeProvider, ITimeSource
         return AxisTs.ToSeconds(X);
     }
 
-    public (double min, double max) GetTimeRange()
+    public (double, double) GetTimeRange()
     {
         return GetTimeRange(Count);
     }

@@ -1,5 +1,3 @@
-using System.Diagnostics.CodeAnalysis;
-
 namespace DRAVANOR.SerialIf
 {
     /// <summary>
@@ -17,13 +15,10 @@ namespace DRAVANOR.SerialIf
 
         public uint MaxPayloadSize => SerialIf.MaxPayloadSize;
 
-        [MemberNotNullWhen(true, nameof(SerialIf))]
         public bool IsOpen => SerialIf.IsOpen;
 
-        [MemberNotNullWhen(true, nameof(SerialIf))]
         public bool IsValid => SerialIf.IsValid;
 
-        [MemberNotNullWhen(true, nameof(SerialIf))]
         public bool IsValidClosed => SerialIf.IsValid && !SerialIf.IsOpen;
 
         public bool Equals(SerialIfDeviceBaseProto? other) => other != null && SerialIf.Equals(other.SerialIf);

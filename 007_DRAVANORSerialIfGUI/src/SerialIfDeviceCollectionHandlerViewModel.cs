@@ -133,6 +133,7 @@ namespace DRAVANOR.SerialIf.GUI
                 OnPropertyChanged(nameof(Device));
                 OnPropertyChanged(nameof(IsConnected));
                 OnPropertyChanged(nameof(IsOpen));
+                OnCanExecuteChanged();
             }
         }
 

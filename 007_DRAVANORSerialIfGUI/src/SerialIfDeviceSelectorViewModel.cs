@@ -24,8 +24,8 @@ namespace DRAVANOR.SerialIf.GUI
         public SerialIfDeviceSelectorViewModel([NotNull] SerialIfDeviceCollectorViewModel collector) : base(collector)
         {
             // The command is only enabled while a device is selected; with no device the toggle
-            // cannot run from the view.
-            CmdToggleConnection = new AsyncRelayCommand(ToggleConnectionAsync, () => HasDevice, null);
+            // cannot run from the view. This view model tells it to requery when the selection changes.
+            CmdToggleConnection = new AsyncRelayCommand(ToggleConnectionAsync, () => HasDevice, this);
         }
 
         /// <summary>

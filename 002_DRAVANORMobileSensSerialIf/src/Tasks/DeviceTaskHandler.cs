@@ -3,6 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Diagnostics.CodeAnalysis;
 using System.Threading.Tasks.Dataflow;
+using DRAVANOR.Device;
 
 namespace DRAVANOR.MobileSens.SerialIf.Tasks
 {
@@ -21,10 +22,10 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
         }
 
         /// <summary>
-        /// async void, so callers cannot await completion, and exceptions here are not observed by
-        /// them.
+        /// Cancels the running job and every queued one; the loop then ends and marks the queued jobs
+        /// cancelled.
         /// </summary>
-        public async void Abort()
+        public void Abort()
         {
             if (!this.IsRunning)
             {
@@ -32,8 +33,12 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
             }
 
             this.cts.Cancel();
-            await this.Task;
         }
+
+        /// <summary>
+        /// Makes the action group a titled job reports to; by default one that only keeps the steps.
+        /// </summary>
+        public Func<IString, IActionGroup> ActionGroupFactory { get; set; } = title => new DeviceTaskAction(title);
 
         private MobileSens Device { get; }
         private Task Task { get; }
@@ -51,7 +56,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
             return CancellationTokenSource.CreateLinkedTokenSource(this.cts.Token, token.Value);
         }
 
-        public Task Execute(Func<MobileSens, CancellationToken, Task> task, CancellationToken? token)
+        public Task Execute(Func<MobileSens, CancellationToken, Task> task, CancellationToken? token = null)
         {
             if (!this.IsRunning)
             {
@@ -61,7 +66,10 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
             }
             var t = new DeviceTask(task, CreateTaskCancelToken(token));
 
-            DataflowBlock.Post(this.Queue, t);
+            if (!DataflowBlock.Post(this.Queue, t))
+            {
+                t.SetCanceled();
+            }
             return t.Task;
         }
         public Task<T> Execute<T>(Func<MobileSens, CancellationToken, Task<T>> task, CancellationToken? token = null)
@@ -72,8 +80,37 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
             }
             var t = new DeviceTask<T>(task, CreateTaskCancelToken(token));
 
-            DataflowBlock.Post(this.Queue, t);
+            if (!DataflowBlock.Post(this.Queue, t))
+            {
+                t.SetCanceled();
+            }
             return t.Task;
+        }
+        public Task Execute(IString title, Func<MobileSens, CancellationToken, IActionGroup, Task> task, CancellationToken? token = null)
+        {
+            return Execute<bool>(title, async (device, tok, group) =>
+            {
+                await task(device, tok, group);
+                return true;
+            }, token);
+        }
+        public Task<T> Execute<T>(IString title, Func<MobileSens, CancellationToken, IActionGroup, Task<T>> task, CancellationToken? token = null)
+        {
+            return Execute(async (device, tok) =>
+            {
+                using IActionGroup group = this.ActionGroupFactory(title);
+                try
+                {
+                    T result = await task(device, tok, group);
+                    group.Complete();
+                    return result;
+                }
+                catch (Exception)
+                {
+                    group.SetError();
+                    throw;
+                }
+            }, token);
         }
         [MemberNotNullWhen(true, "Task", "cts")]
         public bool IsRunning => !this.IsCancellationRequested;
@@ -84,7 +121,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
         public bool IsService => this.Device.IsService;
         public bool IsUpdater => this.Device.IsUpdater;
         public uint MaxPayloadSize => ((DRAVANOR.SerialIf.SerialIfDeviceBaseProto)this.Device).MaxPayloadSize;
-        public Ressources.IString Title => this.Device.Title;
+        public IString Title => this.Device.Title;
         public Device.IBrand Brand => this.Device.Brand;
         private async Task RunTask()
         {
@@ -93,11 +130,11 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
                 IDeviceTask item;
                 try
                 {
-                    // Cancelling the handler token ends the wait with TaskCanceledException, which
-                    // leaves the loop; jobs still in the queue are not run or completed here.
+                    // Cancelling the handler token ends the wait, which leaves the loop; jobs still in
+                    // the queue are cancelled after it.
                     item = await DataflowBlock.ReceiveAsync(this.Queue, this.Token);
                 }
-                catch (TaskCanceledException)
+                catch (OperationCanceledException)
                 {
                     break;
                 }
@@ -119,6 +156,14 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
                 {
                     //Ignored Exception
                 }
+            }
+
+            // Jobs still queued after Abort end as cancelled, so nobody waits on them for ever;
+            // jobs posted later are refused.
+            this.Queue.Complete();
+            while (this.Queue.TryReceive(out IDeviceTask? rest))
+            {
+                rest.SetCanceled();
             }
         }
     }

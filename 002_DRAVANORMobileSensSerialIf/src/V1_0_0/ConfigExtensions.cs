@@ -33,7 +33,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
 
         #region AccLowDataRange
 
-        public static AccLowConfig.eRange ToAccLowDataRange(byte data)
+        public static AccLowConfig.eRange ToAccLowDataRange(this byte data)
         {
             return data switch
             {
@@ -57,7 +57,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static string AccLowDataRangeToString(AccLowConfig.eRange data)
+        public static string AccLowDataRangeToString(this AccLowConfig.eRange data)
         {
             return data switch
             {
@@ -85,7 +85,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
 
         #region AccLowDataRate
 
-        public static AccLowConfig.eDataRate ToAccLowDataRate(byte data)
+        public static AccLowConfig.eDataRate ToAccLowDataRate(this byte data)
         {
             return data switch
             {
@@ -100,7 +100,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static string AccLowDataRateToString(AccLowConfig.eDataRate data)
+        public static string AccLowDataRateToString(this AccLowConfig.eDataRate data)
         {
             return data switch
             {
@@ -270,7 +270,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static AccLowConfig.eFilt1BW ToAccLowFilt1BW(byte data)
+        public static AccLowConfig.eFilt1BW ToAccLowFilt1BW(this byte data)
         {
             return data switch
             {
@@ -314,7 +314,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static string AccLowOversamplingRateToString(AccLowConfig.eOversamplingRate data)
+        public static string AccLowOversamplingRateToString(this AccLowConfig.eOversamplingRate data)
         {
             return data switch
             {
@@ -350,7 +350,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static AccLowConfig.eOversamplingRate ToAccLowOversamplingRate(byte data)
+        public static AccLowConfig.eOversamplingRate ToAccLowOversamplingRate(this byte data)
         {
             return data switch
             {
@@ -414,7 +414,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static string AccLowNumOfPointsToString(AccLowConfig.eNumOfPoints data)
+        public static string AccLowNumOfPointsToString(this AccLowConfig.eNumOfPoints data)
         {
             return data switch
             {
@@ -510,7 +510,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
 
         #region AccHighExtensionMethods
 
-        public static AccHighConfig.eDataRate ToAccHighDataRate(byte data)
+        public static AccHighConfig.eDataRate ToAccHighDataRate(this byte data)
         {
             return data switch
             {
@@ -536,7 +536,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static string AccHighDataRateToString(AccHighConfig.eDataRate data)
+        public static string AccHighDataRateToString(this AccHighConfig.eDataRate data)
         {
             return data switch
             {
@@ -549,7 +549,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static AccHighConfig.eLowPassBandwidth ToAccHighFreqLowPass(byte data)
+        public static AccHighConfig.eLowPassBandwidth ToAccHighFreqLowPass(this byte data)
         {
             return data switch
             {
@@ -595,7 +595,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static string AccHighFreqLowPassToString(AccHighConfig.eLowPassBandwidth data)
+        public static string AccHighFreqLowPassToString(this AccHighConfig.eLowPassBandwidth data)
         {
             return data switch
             {
@@ -649,7 +649,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             };
         }
 
-        public static string AccHighFreqHighPassToString(AccHighConfig.eHighPassFilterCorner data)
+        public static string AccHighFreqHighPassToString(this AccHighConfig.eHighPassFilterCorner data)
         {
             return data switch
             {
@@ -840,7 +840,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
         /// <summary>
         /// Each raw step is 1/1024 V. Raw 2048 gives 2.0 V.
         /// </summary>
-        public static float UBattRawToV(ushort rawValue)
+        public static float UBattRawToV(this ushort rawValue)
         {
             return rawValue * UBattFactor;
         }
@@ -1187,7 +1187,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
         /// The stream wraps the given array, and the whole array is parsed as one configuration.
         /// Trailing bytes after the last block are ignored.
         /// </summary>
-        public static Configuration ParseConfig(byte[] config)
+        public static Configuration ParseConfig(this byte[] config)
         {
             using (BinaryReader reader = new BinaryReader(new MemoryStream(config)))
             {

@@ -76,12 +76,12 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
         }
 
         /// <summary>
-        /// Takes the default header and name, whatever incLtl says; pass a header through the other
-        /// constructor when long-term logging is excluded.
+        /// Takes the default name and the default header with or without the long-term-logging
+        /// part, as incLtl says.
         /// </summary>
         public ConfigHigh(RampConfig ramp, AccHighConfig acc, RecordConfig rec, TriggerConfig trg, DeviceConfig device, LTLConfig ltl, bool incLtl)
         {
-            Header = DefHeader;
+            Header = incLtl ? DefHeader : DefHeaderWithoutLtl;
             Name = "DEFAULT";
             Ramp = ramp;
             Acc = acc;

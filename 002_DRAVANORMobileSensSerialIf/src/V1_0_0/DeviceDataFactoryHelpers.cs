@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using DRAVANOR.SerialIf;
 
 namespace DRAVANOR.MobileSens.SerialIf.V1_0_0;
 
@@ -125,14 +126,14 @@ public static class DeviceDataFactoryHelpers
 
     private static DeviceDataFactory ReadDeviceDataFactory_V2_0_0(this BinaryReader reader)
     {
-        return new DeviceDataFactory(deviceFlags:           reader.ReadUInt32(),
-                                     serialNumber:          reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
-                                     trackingNumber:        reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
-                                     productionDate:        reader.ReadDateFromY2KTimestamp(),
-                                     productionVersion:     reader.ReadVersionExt()?? throw new IOException("Missing Version Ext"),
-                                     artNoProd:             reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
-                                     artNoAss:              reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
-                                     chargeNo:              reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8));
+        return new DeviceDataFactory(DeviceFlags:           reader.ReadUInt32(),
+                                     SerialNumber:          reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
+                                     TrackingNumber:        reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
+                                     ProductionDate:        reader.ReadDateFromY2KTimestamp(),
+                                     ProductionVersion:     reader.ReadVersionExt()?? throw new IOException("Missing Version Ext"),
+                                     ArtNoProd:             reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
+                                     ArtNoAss:              reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
+                                     ChargeNo:              reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8));
     }
 
     /// <summary>
@@ -161,14 +162,14 @@ public static class DeviceDataFactoryHelpers
     {
         // Version 1.1.0 has no flags field, so all bits are set, which also covers the reserved
         // bits. The article and batch numbers were not part of this version and become empty.
-        return new DeviceDataFactory(   deviceFlags: uint.MaxValue,
-                                        serialNumber: reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
-                                        trackingNumber: reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
-                                        productionDate: reader.ReadDateFromY2KTimestamp(),
-                                        productionVersion: reader.ReadVersionExt() ?? throw new IOException("Missing Version Ext"),
-                                        artNoProd: "", 
-                                        artNoAss: "", 
-                                        chargeNo: "");
+        return new DeviceDataFactory(   DeviceFlags: uint.MaxValue,
+                                        SerialNumber: reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
+                                        TrackingNumber: reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
+                                        ProductionDate: reader.ReadDateFromY2KTimestamp(),
+                                        ProductionVersion: reader.ReadVersionExt() ?? throw new IOException("Missing Version Ext"),
+                                        ArtNoProd: "", 
+                                        ArtNoAss: "", 
+                                        ChargeNo: "");
     }
 
     private static DeviceDataFactory GetDeviceDataFactory_V1_1_0(this ReadOnlySpan<byte> data)
@@ -186,9 +187,9 @@ public static class DeviceDataFactoryHelpers
                                      trackingNumber,
                                      productionDate,
                                      productionVersion,
-                                     artNoProd: "",
-                                     artNoAss: "",
-                                     chargeNo: "");
+                                     ArtNoProd: "",
+                                     ArtNoAss: "",
+                                     ChargeNo: "");
     }
 
     /// <summary>
@@ -197,14 +198,14 @@ public static class DeviceDataFactoryHelpers
     /// </summary>
     private static DeviceDataFactory ReadDeviceDataFactory_V1_0_1(this BinaryReader reader)
     {
-        return new DeviceDataFactory(deviceFlags: uint.MaxValue,
-                                        serialNumber: reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
-                                        trackingNumber: "",
-                                        productionDate: reader.ReadDateFromY2KTimestamp(),
-                                        productionVersion: reader.ReadVersionExt() ?? throw new IOException("Missing Version Ext"),
-                                        artNoProd: "", 
-                                        artNoAss: "", 
-                                        chargeNo: "");
+        return new DeviceDataFactory(DeviceFlags: uint.MaxValue,
+                                        SerialNumber: reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8),
+                                        TrackingNumber: "",
+                                        ProductionDate: reader.ReadDateFromY2KTimestamp(),
+                                        ProductionVersion: reader.ReadVersionExt() ?? throw new IOException("Missing Version Ext"),
+                                        ArtNoProd: "", 
+                                        ArtNoAss: "", 
+                                        ChargeNo: "");
     }
 
     private static DeviceDataFactory GetDeviceDataFactory_V1_0_1(this ReadOnlySpan<byte> data)
@@ -220,9 +221,9 @@ public static class DeviceDataFactoryHelpers
                                      trackingNumber,
                                      productionDate,
                                      productionVersion,
-                                     artNoProd: "",
-                                     artNoAss: "",
-                                     chargeNo: "");
+                                     ArtNoProd: "",
+                                     ArtNoAss: "",
+                                     ChargeNo: "");
     }
 
     /// <summary>
@@ -252,6 +253,10 @@ public static class DeviceDataFactoryHelpers
         var read = await proto.DeviceDataReadAsync(ApplicationProtocol.DeviceDataPart.Factory, 10); // 10 Byte Header
         if (read.IsError)
             return read.Error;
+
+        // Nothing stored (erased or empty block) is "no data" for the callers, not an error.
+        if (read.Value.IsEmptyDeviceData())
+            return SerialIfError.FileNotFound;
 
         DeviceDataHeader header = read.Value.GetDeviceDataHeader();
 

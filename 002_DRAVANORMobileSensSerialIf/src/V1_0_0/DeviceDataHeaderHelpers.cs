@@ -44,6 +44,12 @@ public static class DeviceDataHeaderHelpers
   }
 
   /// <summary>
+  /// True when the 10 header bytes hold no block: erased flash (all 0xFF) or a header with Size 0.
+  /// </summary>
+  public static bool IsEmptyDeviceData(this Memory<byte> data) =>
+    !((ReadOnlySpan<byte>)data.Span)[..10].ContainsAnyExcept((byte)0xFF) || data.GetDeviceDataHeader().Size == 0;
+
+  /// <summary>
   /// A device data header is 10 bytes: the 8-byte Header followed by a UInt16 body size.
   /// </summary>
   public static DeviceDataHeader GetDeviceDataHeader(this Memory<byte> data) => ((ReadOnlySpan<byte>)data.Span)[..10].GetDeviceDataHeader();

@@ -106,6 +106,10 @@ public static class DeviceDataUserHelpers
     if (res.IsError)
       return res.Error;
 
+    // Nothing stored (erased or empty block) is "no data" for the callers, not an error.
+    if (res.Value.IsEmptyDeviceData())
+      return SerialIfError.FileNotFound;
+
     var header = res.Value.GetDeviceDataHeader();
     if (!header.IsValid(DeviceDataUser.DefaultVHeader))
       return SerialIfError.WrongSByteOrder;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using DRAVANOR.MobileSens.SerialIf.V1_0_0.Log;
 
 namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
 {

@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
-using DRAVANOR.Utils;
 
 namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
 {

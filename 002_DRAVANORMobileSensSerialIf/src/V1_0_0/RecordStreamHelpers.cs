@@ -69,7 +69,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
         /// </summary>
         /// <param name="reader"></param>
         /// <returns></returns>
-        public static Result<RecordData, IString> ParseRecordData(BinaryReader reader)
+        public static Result<RecordData, IString> ParseRecordData(this BinaryReader reader)
         {
             Header header = reader.ReadHeader();
 

@@ -1,5 +1,4 @@
 namespace DRAVANOR.MobileSens.SerialIf.V1_0_0 {
-    using System;
     using System.Diagnostics.CodeAnalysis;
     using System.IO;
     using DRAVANOR.MobileSens.SerialIf.V1_0_0.Statistic;

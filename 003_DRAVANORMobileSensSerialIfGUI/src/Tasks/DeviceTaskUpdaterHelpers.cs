@@ -15,6 +15,7 @@ using DRAVANOR.MobileSens.SerialIf.GUI.Tasks;
 using DRAVANOR.MobileSens.SerialIf.Tasks;
 using DRAVANOR.Plot.GUI;
 using DRAVANOR.SerialIf;
+using DRAVANOR.Device;
 using DRAVANOR.SerialIf.GUI;
 
 namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks

@@ -63,19 +63,24 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         /// <summary>
         /// Each flag is one bit of Flags; null means no model, not a cleared bit.
         /// </summary>
-        public bool? LowNoiseVal => _Model?.Flags.IsBit(AccHighStaticConfig.FlagsBitPositions.LowNoise);
+        public bool? LowNoiseVal => IsFlag(AccHighConfig.eFlags.LowNoise);
 
         public string EnHighPassS => EnHighPassVal.HasValue ? EnHighPassVal.ToString() : null;
 
-        public bool? EnHighPassVal => _Model?.Flags.IsBit(AccHighStaticConfig.FlagsBitPositions.EnHighPass);
+        public bool? EnHighPassVal => IsFlag(AccHighConfig.eFlags.EnHighPass);
 
         public string EnLowPassS => EnLowPassVal.HasValue ? EnLowPassVal.ToString() : null;
 
-        public bool? EnLowPassVal => _Model?.Flags.IsBit(AccHighStaticConfig.FlagsBitPositions.EnLowPass);
+        public bool? EnLowPassVal => IsFlag(AccHighConfig.eFlags.EnLowPass);
 
         public string EnFilterSettleS => EnFilterSettleVal.HasValue ? EnFilterSettleVal.ToString() : null;
 
-        public bool? EnFilterSettleVal => _Model?.Flags.IsBit(AccHighStaticConfig.FlagsBitPositions.EnFilterSettle);
+        public bool? EnFilterSettleVal => IsFlag(AccHighConfig.eFlags.EnFilterSettle);
+
+        /// <summary>
+        /// The flag values are bit positions within Flags.
+        /// </summary>
+        private bool? IsFlag(AccHighConfig.eFlags bit) => _Model is null ? null : ((_Model.Flags >> (int)bit) & 1) != 0;
 
         #endregion
     }

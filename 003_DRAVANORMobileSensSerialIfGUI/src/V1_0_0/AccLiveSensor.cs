@@ -6,9 +6,6 @@ using OxyPlot.Axes;
 using OxyPlot.Series;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 using DRAVANOR.Plot.GUI;
-using DRAVANOR.MobileSens.Telemetry;
-using DRAVANOR.MobileSens.Telemetry.V1_0_0;
-using static DRAVANOR.Plot.GUI.Configurations;
 using static DRAVANOR.IEnumerableExt;
 using static DRAVANOR.Plot.GUI.settings.LineSeriesSettingsExtensions;
 using DRAVANOR.Plot.GUI.oxy;
@@ -54,7 +51,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         ///
         /// Start value: <dravanor cref="AccPlotSensorConfig.Default"/>
         /// </summary>
-        public AccPlotSensorConfig SensConfig { get; set; } = AccPlotSensorConfig.Default;
+        public AccPlotSensorConfig SensConfig { get; set; } = AccPlotSensorConfig.Default.Clone();
 
         /// <summary>
         /// Creates a new instance of <dravanor cref="AccLiveSensor"/> for the given <paramref name="sensor"/>.
@@ -130,7 +127,6 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
             // added to the plot.
             ThrowIfNotConfigured();
             base.Add(plotVM);
-            SensConfig.AddFVM = true; // For developing, later specified in GUI
 
             if (SensConfig.AddFVM)
             {

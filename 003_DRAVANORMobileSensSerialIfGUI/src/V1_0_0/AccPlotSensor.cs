@@ -4,8 +4,6 @@ using OxyPlot;
 using OxyPlot.Annotations;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using DRAVANOR.GUI.Notifications;
-using DRAVANOR.GUI.ViewModels.WindowElements;
 using DRAVANOR.MobileSens.SerialIf.GUI.settings;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 using DRAVANOR.Plot.GUI;

@@ -1,7 +1,6 @@
 using OxyPlot;
 using OxyPlot.Annotations;
 using DRAVANOR.GUI;
-using DRAVANOR.GUI.Notifications;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 using DRAVANOR.Plot.GUI;
 

@@ -4,9 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using OxyPlot.Axes;
 using OxyPlot.Series;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
-using DRAVANOR.MobileSens.Telemetry;
-using DRAVANOR.MobileSens.Telemetry.V1_0_0;
-using static DRAVANOR.Plot.GUI.Configurations;
 using static DRAVANOR.IEnumerableExt;
 using static DRAVANOR.Plot.GUI.settings.LineSeriesSettingsExtensions;
 using static DRAVANOR.MobileSens.SerialIf.V1_0_0.ConfigExtensions;
@@ -82,7 +79,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         /// <summary>
         /// Config of <dravanor cref="AccStaticSensor"/>
         /// </summary>
-        public AccPlotSensorConfig SensConfig { get; private set; } = AccPlotSensorConfig.Default;
+        public AccPlotSensorConfig SensConfig { get; private set; } = AccPlotSensorConfig.Default.Clone();
 
         /// <summary>
         /// Whether to scale <dravanor cref="AccLinearSensor.Axis"/> if <dravanor
@@ -185,8 +182,6 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         public override void Add(TimePlotViewModel plotVM)
         {
             base.Add(plotVM);
-            // This overrides any configured value, so the FVM series is always added here.
-            SensConfig.AddFVM = true; // For developing, later specified in GUI
 
             // The high-pass is applied before the FVM series, so the FVM series sees the filtered
             // data.

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 using DravanorGUI=DRAVANOR.GUI;
 using DravanorMSIf1_0_0=DRAVANOR.MobileSens.SerialIf.V1_0_0;
 

@@ -1,4 +1,3 @@
-using DRAVANOR.MobileSens.SerialIf.GUI.VC.Controls.Data.Config.V1_0_0.RampConfig.ViewModel;
 using System.Windows.Controls;
 
 namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0 

@@ -105,8 +105,7 @@ public static partial class StatisticEventsHelper
 
     private static EventDataPoint[] ToEventDataPoints(StatisticLog statistic)
     {
-        // A count of zero passes this check and then fails when Records[0] is read.
-        if (statistic.RecordCount > 1)
+        if (statistic.RecordCount != 1)
         {
             throw new IOException("Only Statistics with 1 record are supported");
         }
@@ -139,7 +138,7 @@ public static partial class StatisticEventsHelper
 
     /// <summary>
     /// The raw value in column idx is turned into the state enum and then into a fixed index (0 to
-    /// 20) used to pick a colour. An unknown code throws IOException.
+    /// 22) used to pick a colour. An unknown code throws IOException.
     /// </summary>
     private static EventColorDataPoint DeviceStateDataPoint(LogEntry entry, Func<LogEntry, string> messageGen, int idx)
     {
@@ -163,27 +162,29 @@ public static partial class StatisticEventsHelper
     {
         switch (@event)
         {
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Power_Up: return 0;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Power_Up_External_Reset: return 1;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Leads_Connected: return 2;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Leads_Connected: return 3;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployed: return 4;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployment_Mode_Wakeup: return 5;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployment_Start: return 6;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployment_End: return 7;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Store_Mode: return 8;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Low_Battery_Sleep: return 9;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Low_Battery_Service: return 10;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Low_Battery_Sleep: return 11;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Low_Battery_Service: return 12;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_LowHigh_Service_TempHumPress: return 13;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_LowHigh_Service_Accelarometer: return 14;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Boot_LoopProtect_Inc: return 15;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Deployment_Start: return 16;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Deployment_Wakeup: return 17;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Deployment_End: return 18;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Store_Mode: return 19;
-            case DeviceStateEvent.eDeviceStateEvent.ESPowerOff: return 20;
+            case DeviceStateEvent.eDeviceStateEvent.PowerOnReset: return 0;
+            case DeviceStateEvent.eDeviceStateEvent.WDTReset: return 1;
+            case DeviceStateEvent.eDeviceStateEvent.ResetToAppl: return 2;
+            case DeviceStateEvent.eDeviceStateEvent.WakeUpAcc: return 3;
+            case DeviceStateEvent.eDeviceStateEvent.Sleep: return 4;
+            case DeviceStateEvent.eDeviceStateEvent.ResetToService: return 5;
+            case DeviceStateEvent.eDeviceStateEvent.TimeSet: return 6;
+            case DeviceStateEvent.eDeviceStateEvent.ConfigChanged: return 7;
+            case DeviceStateEvent.eDeviceStateEvent.FwUpdated: return 8;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_SUPC: return 9;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_SPI: return 10;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Flash: return 11;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Acc: return 12;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Ramp: return 13;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_I2C: return 14;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_RTC: return 15;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Power: return 16;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Record: return 17;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Statistic: return 18;
+            case DeviceStateEvent.eDeviceStateEvent.BusReset_I2C: return 19;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Temperature: return 20;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_LTL: return 21;
+            case DeviceStateEvent.eDeviceStateEvent.Unspecified: return 22;
             default:
                 throw new IOException("Invalid DeviceStateEvent");
         }
@@ -196,27 +197,29 @@ public static partial class StatisticEventsHelper
     private static Color ToColor(DeviceStateEvent.eDeviceStateEvent @event) {
         switch (@event)
         {
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Power_Up: return Colors.IndianRed;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Power_Up_External_Reset: return Colors.Red;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Leads_Connected: return Colors.YellowGreen;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Leads_Connected: return Colors.Orange;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployed: return Colors.Blue;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployment_Mode_Wakeup: return Colors.Green;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployment_Start: return Colors.BurlyWood;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Deployment_End: return Colors.Aqua;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Store_Mode: return Colors.Beige;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Low_Battery_Sleep: return Colors.Gray;
-            case DeviceStateEvent.eDeviceStateEvent.ESController_Low_Battery_Service: return Colors.HotPink;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Low_Battery_Sleep: return Colors.Chocolate;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Low_Battery_Service: return Colors.Firebrick;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_LowHigh_Service_TempHumPress: return Colors.Olive;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_LowHigh_Service_Accelarometer: return Colors.Indigo;
-            case DeviceStateEvent.eDeviceStateEvent.ESBL_Boot_LoopProtect_Inc: return Colors.Aquamarine;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Deployment_Start: return Colors.DarkCyan;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Deployment_Wakeup: return Colors.Fuchsia;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Deployment_End: return Colors.LightSteelBlue;
-            case DeviceStateEvent.eDeviceStateEvent.ESRC_Store_Mode: return Colors.Indigo;
-            case DeviceStateEvent.eDeviceStateEvent.ESPowerOff: return Colors.Purple;
+            case DeviceStateEvent.eDeviceStateEvent.PowerOnReset: return Colors.IndianRed;
+            case DeviceStateEvent.eDeviceStateEvent.WDTReset: return Colors.Red;
+            case DeviceStateEvent.eDeviceStateEvent.ResetToAppl: return Colors.YellowGreen;
+            case DeviceStateEvent.eDeviceStateEvent.WakeUpAcc: return Colors.Orange;
+            case DeviceStateEvent.eDeviceStateEvent.Sleep: return Colors.Blue;
+            case DeviceStateEvent.eDeviceStateEvent.ResetToService: return Colors.Green;
+            case DeviceStateEvent.eDeviceStateEvent.TimeSet: return Colors.BurlyWood;
+            case DeviceStateEvent.eDeviceStateEvent.ConfigChanged: return Colors.Aqua;
+            case DeviceStateEvent.eDeviceStateEvent.FwUpdated: return Colors.Beige;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_SUPC: return Colors.Gray;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_SPI: return Colors.HotPink;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Flash: return Colors.Chocolate;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Acc: return Colors.Firebrick;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Ramp: return Colors.Olive;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_I2C: return Colors.Indigo;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_RTC: return Colors.Aquamarine;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Power: return Colors.DarkCyan;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Record: return Colors.Fuchsia;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Statistic: return Colors.LightSteelBlue;
+            case DeviceStateEvent.eDeviceStateEvent.BusReset_I2C: return Colors.SlateBlue;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_Temperature: return Colors.Purple;
+            case DeviceStateEvent.eDeviceStateEvent.InitFailed_LTL: return Colors.Teal;
+            case DeviceStateEvent.eDeviceStateEvent.Unspecified: return Colors.Black;
             default:
                 throw new IOException("Invalid DeviceStateEvent");
         }

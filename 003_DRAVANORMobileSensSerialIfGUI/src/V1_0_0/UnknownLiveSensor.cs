@@ -1,10 +1,3 @@
-using DRAVANOR.MobileSens.SerialIf.Data.Compositions;
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors;
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors.V0_0_0;
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors.V1_0_0;
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors.V1_0_1;
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors.V1_0_2;
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors.V1_1_0;
 using DRAVANOR.Plot.GUI.oxy;
 using System;
 using System.IO;

@@ -65,10 +65,10 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
 
             DeviceExportData priData = new DeviceExportData(
                 DeviceVersionConverter.ToExportVersion(priSector.DeviceVersion),
-                priSector.Record.Data, priSector.Statistic.Data, priSector.Counters.Data, priSector.LTL.Data,
+                priSector.Record.Data, priSector.Statistic.Data, priSector.Counters.Data, priSector.LTL?.Data ?? [],
                 priSector.Configuration.Data, priSector.FirmwareInfo.Data,
                 factoryData, userData,
-                priSector.CountMemInfo.Data, priSector.AlarmStateMemInfo.Data, priSector.StatMemInfo.Data, priSector.LTLMemInfo.Data);
+                priSector.CountMemInfo.Data, priSector.AlarmStateMemInfo.Data, priSector.StatMemInfo.Data, priSector.LTLMemInfo?.Data ?? []);
 
             DeviceExportHelpers.FillPriControl(priInfo, priData, data);
 

@@ -13,14 +13,13 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
         }
 
         /// <summary>
-        /// One entry per record: the record count comes from the first log, and each entry holds
-        /// record i taken from every log, so all logs need at least that many records and the array
-        /// must not be empty.
+        /// One entry per record: each entry holds record i taken from every log, so the count is
+        /// the smallest record count of the logs (none without logs).
         /// </summary>
         internal static LTLEntrySector[] ToSectors(this LogFeature feat, SectorCollectionOptions options)
         {
             DRAVANOR.Device.StatisticLog[] LTLs = feat.LTLs;
-            var result = new LTLEntrySector[LTLs[0].RecordCount];
+            var result = new LTLEntrySector[LTLs.Length == 0 ? 0 : LTLs.Min(l => l.Records.Length)];
             for (uint i = 0; i < result.Length; i++)
             {
                 result[i] = new LTLEntrySector(DRAVANOR.Device.Sectors.StatisticConverter.ToSectors(LTLs, i));

@@ -285,9 +285,9 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
             }
 
             var trgCfg = record.GetTrgConfig();
-            uint samples = V1_0_0.TrgSensor.CalcNumSamples(trgCfg.TrgThresholdTime_Ms, sampleRate);
+            double samples = V1_0_0.TrgSensor.CalcNumSamples(trgCfg.TrgThresholdTime_Ms, sampleRate);
 
-            // samples is converted to double for the division, so zero samples give infinity or
+            // samples is a double, so zero samples give infinity or
             // NaN rather than an exception.
             return accScale / samples;
         }

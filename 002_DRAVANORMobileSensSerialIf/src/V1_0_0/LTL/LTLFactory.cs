@@ -25,7 +25,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0.LTL {
             return LogIOHelper.ParseLog(stream, LTLIOHelper.LTLHeader, Converter().converter);
         }
 
-        public static Result<StatisticLog[], IString> ParseLTLLogs(Stream stream) {
+        public static Result<StatisticLog[], IString> ParseLTLLogs(this Stream stream) {
             // An empty stream counts as no logs rather than as a header error. Length requires a
             // seekable stream.
             if(stream.Length == 0) return Result<StatisticLog[], IString>.FromResult([]);

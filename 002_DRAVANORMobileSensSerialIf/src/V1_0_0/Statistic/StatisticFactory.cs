@@ -36,7 +36,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0.Statistic {
             StatisticIDHandler.ValueHandle,
             CreateLogHeader);
 
-        public static Result<StatisticLog[], IString> ParseStatisticLogs(Stream stream) {
+        public static Result<StatisticLog[], IString> ParseStatisticLogs(this Stream stream) {
             LogDataConverter conv = Converter();
 
             return LogIOHelper.ParseLog(stream, StatsiticIOHelper.StatHeader, conv.converter)

@@ -14,7 +14,7 @@ namespace MobileSensIf.gui
         /// </summary>
         public static double ToDouble(this ILogValue value, LogHeaderInt intHeader)
         {
-            int valInt;
+            long valInt;
             if (intHeader.Signed)
             {
                 switch (intHeader.Size)
@@ -29,9 +29,7 @@ namespace MobileSensIf.gui
                         valInt = (int)value.Value;
                         break;
                     case 8:
-                        // 8-byte values are narrowed to int, so anything outside the int range
-                        // wraps.
-                        valInt = (int)(long)value.Value;
+                        valInt = (long)value.Value;
                         break;
                     default:
                         throw new ArgumentException("Invalid Int Header");
@@ -42,17 +40,17 @@ namespace MobileSensIf.gui
                 switch (intHeader.Size)
                 {
                     case 1:
-                        // Unlike sizes 2, 4 and 8, unsigned 1-byte values go through sbyte here.
-                        valInt = (sbyte)value.Value;
+                        valInt = (byte)value.Value;
                         break;
                     case 2:
                         valInt = (ushort)value.Value;
                         break;
                     case 4:
-                        valInt = (int)(uint)value.Value;
+                        valInt = (uint)value.Value;
                         break;
                     case 8:
-                        valInt = (int)(ulong)value.Value;
+                        // Only values above long.MaxValue wrap.
+                        valInt = (long)(ulong)value.Value;
                         break;
                     default:
                         throw new ArgumentException("Invalid Int Header");
