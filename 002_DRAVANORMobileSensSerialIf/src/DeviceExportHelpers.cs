@@ -32,6 +32,8 @@ namespace DRAVANOR.MobileSens.SerialIf
         /// </summary>
         public static Result<IString> CreateSetupFile(string path, IControlData controlData, SectorCollectionOptions options, IProgressAction action)
         {
+            MSSectorFileFactory.Setup();
+
             using var p = action;
             var file = SectorFileControlFactory.CreateFromData(path, controlData, SectorFileType.SETUP, options);
             return ControlDataWriter.Write(file, action) ? Result.Ok : Result.FromError("Failed to write sector file");

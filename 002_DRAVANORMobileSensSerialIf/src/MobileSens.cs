@@ -107,5 +107,11 @@ namespace DRAVANOR.MobileSens.SerialIf
             }
             base.Dispose(disposing);
         }
+
+        protected override ValueTask DisposeAsyncCore()
+        {
+            SerialIfDevice.DeviceEvent -= SerialIfDevice_DeviceEvent;
+            return SerialIfDevice.DisposeAsync();
+        }
     }
 }

@@ -369,11 +369,11 @@ public class MemoryAccessDialogViewModel : DeviceCtrlDialogViewModel
             return;
         }
 
-        // Data is set before Size, so the view is built while Size may still hold the old value.
         byte[] data = System.IO.File.ReadAllBytes(path);
+        // Size follows the loaded file length, so a write then sends the whole file; it is set
+        // before Data, so HasData and the save command are evaluated with the new size.
+        this.Size = (uint)data.Length;
         this.Data = data;
-        // Size follows the loaded file length, so a write then sends the whole file.
-        this.Size = (uint)this.Data.Length;
         this.DataPath = path;
     }
 

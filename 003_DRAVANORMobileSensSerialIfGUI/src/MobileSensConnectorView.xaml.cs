@@ -57,14 +57,11 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             {
                 return;
             }
-            // Open but not yet connected is read as an open in progress; starting a second open
-            // here would overlap it.
-            if (!IsConnected && IsOpen)
+            // An open device is not opened a second time.
+            if (IsOpen)
             {
-                // The device is in the state of being opened, so we will do nothing.
                 return;
             }
-            // Reached when nothing is open and also when the device is already connected.
             OpenDeviceAsync();
         }
     }

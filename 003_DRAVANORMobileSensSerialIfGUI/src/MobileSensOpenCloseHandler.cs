@@ -46,7 +46,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                         Logger.WriteLine(MessageType.Error, $"Failed to open Device({Errors.GetErrorMessage(res)})");
                         return res.Error;
                     case SerialIfError.NoDevice:
-                        Logger.WriteLine(MessageType.Error, $"Failed to set Application Mode({Errors.GetErrorMessage(res)})");
+                        Logger.WriteLine(MessageType.Error, $"Failed to open Device in Service Mode({Errors.GetErrorMessage(res)})");
                         Logger.WriteLine(MessageType.Warning, "Retry open in updater mode");
                         // A successful updater open falls through and is returned as the overall
                         // result.

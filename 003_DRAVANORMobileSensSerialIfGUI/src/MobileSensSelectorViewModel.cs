@@ -40,7 +40,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public MobileSensSelectorViewModel(MobileSensCollectorViewModel collector) : base(collector)
         {
             // CanExecute depends only on whether a device is selected, not on its open state.
-            CmdToggleConnection = new AsyncRelayCommand(ToggleConnectionAsync, () => HasDevice);
+            CmdToggleConnection = new AsyncRelayCommand(ToggleConnectionAsync, () => HasDevice, this);
         }
 
         /// <inheritdoc cref="MobileSensSelectorViewModel(MobileSensCollectorViewModel)"/>
@@ -92,10 +92,11 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// <remarks>Automatically opens the <dravanor cref="MobileSensViewModel.DeviceVM">SelectedDevice</dravanor>, if <dravanor cref="AutoConnect"/> is <dravanor langword="true"/>.</remarks>
         protected override void SelectedDeviceChanged()
         {
-            // Without auto connect or a selection, only command states are refreshed.
-            if (!AutoConnect || !HasDevice || (!IsConnected && IsOpen))
+            // The command states follow every new selection; without auto connect, a selection or
+            // with the device already open nothing more is done.
+            OnCanExecuteChanged();
+            if (!AutoConnect || !HasDevice || IsOpen)
             {
-                OnCanExecuteChanged();
                 return;
             }
             // The open result is discarded; failures are reported only through the handler's

@@ -79,24 +79,35 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                             using var statAction = group.AddAction(FixedStringHelpers.ToFixedString("Free Stat Mem"));
 
                             // Statistics are freed before counters. Each step is awaited, so the
-                            // two requests never overlap.
-                            await applProto.StatisticsFreeSectorsAsync(
+                            // two requests never overlap; a failure shows in its action.
+                            Complete(statAction, await applProto.StatisticsFreeSectorsAsync(
                                 ApplicationProtocol.StatisticFreeTarget.STATISTICS,
-                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS);
+                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
                         }
                         if (FreeCounters)
                         {
                             using var statAction = group.AddAction(FixedStringHelpers.ToFixedString("Free Counter Mem"));
 
-                            await applProto.StatisticsFreeSectorsAsync(
+                            Complete(statAction, await applProto.StatisticsFreeSectorsAsync(
                                 ApplicationProtocol.StatisticFreeTarget.COUNTERS,
-                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS);
+                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
                         }
                     });
             }
-            // The dialog closes after both steps have finished, whether or not a protocol was
-            // available.
-            Close();
+            // The base closes the dialog after both steps have finished, whether or not a
+            // protocol was available.
+        }
+
+        private static void Complete(IAction action, Result<DRAVANOR.SerialIf.SerialIfError> result)
+        {
+            if (result.IsError)
+            {
+                action.SetError(DRAVANOR.SerialIf.Errors.GetErrorMessage(result.Error));
+            }
+            else
+            {
+                action.Complete();
+            }
         }
 
         /// <summary>

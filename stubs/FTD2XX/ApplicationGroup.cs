@@ -318,8 +318,8 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             return data;
         }
 
-        /// <summary>The record memory: "SCfg" 1.0.0, record config, sensor descriptors, padded with 0xFF to
-        /// 4096 bytes, then each record from a 4096-byte boundary.</summary>
+        /// <summary>The record memory: "SCfg" 1.0.0, record config, sensor descriptors, then the record area:
+        /// each record from a 4096-byte boundary counted from the area's start, padded with 0xFF.</summary>
         public byte[] RecordImage()
         {
             using var ms = new MemoryStream();
@@ -327,10 +327,11 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             ms.Write(ActiveConfig, 88, 6);
             ms.WriteByte((byte)SensorCount(false));
             ms.Write(SensorDescriptors(false));
-            foreach (var record in Records.Prepend([]))
+            long area = ms.Length;
+            foreach (var record in Records)
             {
                 ms.Write(record);
-                while (ms.Length % RecordBlockSize != 0) ms.WriteByte(0xFF);
+                while ((ms.Length - area) % RecordBlockSize != 0) ms.WriteByte(0xFF);
             }
             return ms.ToArray();
         }

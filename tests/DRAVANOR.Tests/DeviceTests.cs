@@ -73,15 +73,22 @@ public class DeviceTests
     }
 
     [Fact]
-    public async Task Versions_AreTheLayoutsTheParsersAccept()
+    public async Task Versions_TheSixOfTheServiceMode()
     {
         await using var s = await OpenAsync();
-        var config = await s.Appl(p => p.GetConfigVersionAsync());
-        var record = await s.Appl(p => p.GetRecordVersionAsync());
-        var log = await s.Appl(p => p.GetLogVersionAsync());
-        Assert.Equal(ConfigLow.DefHeader, config.Value);
-        Assert.Equal(new Header(MagicNumber.FromString("RECO"), new Version(1, 1, 0)), record.Value);
-        Assert.Equal(new Header(MagicNumber.FromString("STAT"), new Version(1, 0, 1)), log.Value);
+        var (versions, count) = await s.Handler.Execute("Versions".ToFixedString(), async (device, token, group) =>
+        {
+            var action = group.AddCountAction("Get Device Versions".ToFixedString());
+            var res = await DeviceExportHelpers.GetDeviceExportVersionAsync(device, action);
+            return (res, ((DeviceTaskAction)action).Count);
+        });
+        Assert.Equal(6u, count);
+        Assert.Equal(SerialIfProtocol.ProtoVersion, versions.Value.ProtoVersion);
+        Assert.Equal(MobileSensModeHelpers.ServiceMode.Version, versions.Value.ServiceVersion);
+        Assert.Equal(new VersionExt("MobSenS", 1, 0, 0, "APPL"), versions.Value.ApplVersion);
+        Assert.Equal(ConfigLow.DefHeader, versions.Value.ConfigVersion);
+        Assert.Equal(new Header(MagicNumber.FromString("RECO"), new Version(1, 1, 0)), versions.Value.RecordVersion);
+        Assert.Equal(new Header(MagicNumber.FromString("STAT"), new Version(1, 0, 1)), versions.Value.LogVersion);
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.IO;
 using DRAVANOR.MobileSens.SerialIf.Application.Setup;
 using DRAVANOR.Plugin;
 using static DRAVANOR.FixedStringHelpers;
@@ -22,14 +23,14 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             // but holds no plugin class.
             if (File.Exists(path) is false)
             {
-                return Result<ISetupPlugin, IString>.FromError(ToFixedString("Invalid Plugin Path"));
+                return Result<ISetupPlugin, IString>.FromError("Invalid Plugin Path".ToFixedString());
             }
 
             // A null result means the file did not provide an ISetupPlugin implementation.
             ISetupPlugin? plugin = PluginLoader.LoadPluginClass<ISetupPlugin>(path);
             if (plugin is null)
             {
-                return Result<ISetupPlugin, IString>.FromError(ToFixedString("Invalid Plugin File"));
+                return Result<ISetupPlugin, IString>.FromError("Invalid Plugin File".ToFixedString());
             }
 
             return Result<ISetupPlugin, IString>.FromResult(plugin);

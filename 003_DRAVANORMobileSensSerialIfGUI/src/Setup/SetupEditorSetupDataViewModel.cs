@@ -202,7 +202,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             // Length counts UTF-16 characters; "Test" (4) is rejected, "Test1" (5) passes.
             if (Name.Length < 5)
             {
-                return Result<IString>.FromError(ToFixedString("Setup Name has to be at least 5 characters"));
+                return Result<IString>.FromError("Setup Name has to be at least 5 characters".ToFixedString());
             }
 
             return Result<IString>.Ok;
@@ -277,7 +277,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             // rejected.
             if (result.Value.Version.Equals(DeviceVersion?.ApplVersion) is false)
             {
-                return Result<IString>.FromError(ToFixedString("The Version of the selected image does not match the Device Version"));
+                return Result<IString>.FromError("The Version of the selected image does not match the Device Version".ToFixedString());
             }
 
             return Result<IString>.Ok;

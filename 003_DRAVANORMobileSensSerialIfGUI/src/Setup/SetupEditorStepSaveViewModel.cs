@@ -13,7 +13,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         private readonly SetupEditorSetupDataViewModel SetupData;
 
         public SetupEditorStepSaveViewModel(SetupEditorSetupDataViewModel setupData)
-            : base(ToFixedString("Save Setup"))
+            : base("Save Setup".ToFixedString())
         {
             SetupData = setupData;
         }
@@ -32,10 +32,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 
             // Actions are registered up front so the group shows every planned step before any of
             // them runs.
-            IAction? configAction = SetupData.HasConfig ? actionGroup.AddAction(ToFixedString("Add Configurtion")) : null;
-            ICountAction? imageAction = SetupData.UpdateFirmware ? actionGroup.AddCountAction(ToFixedString("Add Firmware Image")) : null;
-            ICountAction? pluginAction = SetupData.UsePlugin ? actionGroup.AddCountAction(ToFixedString("Add Plugin")) : null;
-            IProgressAction writeAction = actionGroup.AddProgressAction(ToFixedString("Write Sector File"));
+            IAction? configAction = SetupData.HasConfig ? actionGroup.AddAction("Add Configurtion".ToFixedString()) : null;
+            ICountAction? imageAction = SetupData.UpdateFirmware ? actionGroup.AddCountAction("Add Firmware Image".ToFixedString()) : null;
+            ICountAction? pluginAction = SetupData.UsePlugin ? actionGroup.AddCountAction("Add Plugin".ToFixedString()) : null;
+            IProgressAction writeAction = actionGroup.AddProgressAction("Write Sector File".ToFixedString());
 
             // The device version is always written, the configuration only when the source device
             // had one.

@@ -11,7 +11,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
     {
         private readonly SetupViewModel Setup;
         public SetupExecuteConfigureStepViewModel(SetupViewModel setup)
-            : base(ToFixedString("Configure"))
+            : base("Configure".ToFixedString())
         {
             Setup = setup;
         }
@@ -34,7 +34,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
                     return StepNavigationStepResult.Error;
                 }
 
-                IAction configAction = actionGroup.AddAction(ToFixedString("Write Configuration"));
+                IAction configAction = actionGroup.AddAction("Write Configuration".ToFixedString());
                 using (configAction)
                 {
                     Result<IString> res = await ConfigureAsync(device);
@@ -74,7 +74,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             // header as the one stored with the setup, since the layout must match.
             if (versionResult.Value.Equals(configVersion) is false)
             {
-                return ToFixedResult("Invalid ConfigVersion");
+                return "Invalid ConfigVersion".ToFixedResult();
             }
 
             // Set and save are separate: the configuration is written first, then persisted; a

@@ -10,7 +10,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
     internal sealed class SetupExecutePrepareStepViewModel : StepNavigationActionGroupStepViewModel
     {
         private readonly SetupViewModel Setup;
-        public SetupExecutePrepareStepViewModel(SetupViewModel setup) : base(ToFixedString("Gather Device Data"))
+        public SetupExecutePrepareStepViewModel(SetupViewModel setup) : base("Gather Device Data".ToFixedString())
         {
             Setup = setup;
         }
@@ -21,7 +21,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         {
             return await Setup.Control.TaskHandler.Execute<StepNavigationStepResult>(async (device, token) =>
             {
-                ICountAction deviceVersionsAction = actionGroup.AddCountAction(ToFixedString("Get Device Versions"));
+                ICountAction deviceVersionsAction = actionGroup.AddCountAction("Get Device Versions".ToFixedString());
                 using (deviceVersionsAction)
                 {
                     // The versions are stored on the setup before any checks so later steps can
@@ -35,14 +35,14 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 
                     if (Setup.Setup.HasVersionMin)
                     {
-                        using (IAction setVersionMinComp = actionGroup.AddAction(ToFixedString("Check MinVersion")))
+                        using (IAction setVersionMinComp = actionGroup.AddAction("Check MinVersion".ToFixedString()))
                         {
                             // Fails when VersionMin compares greater than the device version; an
                             // equal version passes, e.g. min 1.2.0 accepts 1.2.0 and rejects
                             // 1.1.9.
                             if (0 < Setup.Setup.VersionMin.CompareTo(Setup.DeviceVersions.ApplVersion.Version))
                             {
-                                setVersionMinComp.SetError($"ApplVersion {Setup.DeviceVersions.ApplVersion.Version} is older than MinVersion {Setup.Setup.VersionMin}");
+                                setVersionMinComp.SetError($"ApplVersion {Setup.DeviceVersions.ApplVersion.Version} is older than MinVersion {Setup.Setup.VersionMin}".ToFixedString());
                                 return StepNavigationStepResult.Error;
                             }
                         }
@@ -50,14 +50,14 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 
                     if (Setup.Setup.HasVersionMax)
                     {
-                        using (IAction setVersionMaxComp = actionGroup.AddAction(ToFixedString("Check MaxVersion")))
+                        using (IAction setVersionMaxComp = actionGroup.AddAction("Check MaxVersion".ToFixedString()))
                         {
                             // Fails when VersionMax compares less than the device version; an
                             // equal version passes, e.g. max 2.0.0 accepts 2.0.0 and rejects
                             // 2.0.1.
                             if (0 > Setup.Setup.VersionMax.CompareTo(Setup.DeviceVersions.ApplVersion.Version))
                             {
-                                setVersionMaxComp.SetError($"ApplVersion {Setup.DeviceVersions.ApplVersion.Version} is newer than MaxVersion {Setup.Setup.VersionMax}");
+                                setVersionMaxComp.SetError($"ApplVersion {Setup.DeviceVersions.ApplVersion.Version} is newer than MaxVersion {Setup.Setup.VersionMax}".ToFixedString());
                                 return StepNavigationStepResult.Error;
                             }
                         }
@@ -65,13 +65,13 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 
                     if (Setup.Setup.HasSerialNumber)
                     {
-                        using (IAction serialComp = actionGroup.AddAction(ToFixedString("Check Serial")))
+                        using (IAction serialComp = actionGroup.AddAction("Check Serial".ToFixedString()))
                         {
                             // Serial numbers must match exactly; comparison is ordinal and case
                             // sensitive.
                             if (device.SerialNumber != Setup.Setup.SerialNumber)
                             {
-                                serialComp.SetError("Setup is not for this Serial Number \"" + device.SerialNumber + "\"");
+                                serialComp.SetError(("Setup is not for this Serial Number \"" + device.SerialNumber + "\"").ToFixedString());
                                 return StepNavigationStepResult.Error;
                             }
                         }

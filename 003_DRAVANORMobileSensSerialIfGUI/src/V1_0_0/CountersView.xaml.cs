@@ -1,5 +1,3 @@
-using DRAVANOR.MobileSens.SerialIf.Data;
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors.V3_0_0;
 using System.Windows.Controls;
 using System.Windows.Threading;
 

@@ -322,7 +322,7 @@ public class AccLowConfigViewModel : DravanorGUI.ViewModelBase
     private readonly DravanorMSIf1_0_0.AccLowConfig.eFilt1BW[] filt1BwValues = Enum.GetValues<DravanorMSIf1_0_0.AccLowConfig.eFilt1BW>();
 
     private readonly string[] filt1BwNames = Enum.GetValues<DravanorMSIf1_0_0.AccLowConfig.eFilt1BW>()
-        .Select((val) => val.AccLowFilt1BWToString()).ToArray();
+        .Select((val) => ConfigExtensions.AccLowFilt1BWToString(val)).ToArray();
 
     private readonly DravanorMSIf1_0_0.AccLowConfig.eOversamplingRate[] oversamplingRateValues = Enum.GetValues<DravanorMSIf1_0_0.AccLowConfig.eOversamplingRate>();
 

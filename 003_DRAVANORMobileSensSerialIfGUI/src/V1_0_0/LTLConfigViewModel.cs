@@ -130,9 +130,9 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         }
         public string StartTime
         {
-            // The stored stamp is treated as UTC: the setter converts to UTC first. The getter
-            // formats the converted value without turning it back to local time.
-            get => Y2KTimeTools.FromY2KTimestamp(Model.StartTimeStamp).ToString("yyyy.MM.dd HH:mm");
+            // The stored stamp is UTC: the getter shows it as local time and the setter takes the
+            // entered local time back to UTC, so re-entering the shown text keeps the stamp.
+            get => Y2KTimeTools.FromY2KTimestamp(Model.StartTimeStamp).ToLocalTime().ToString("yyyy.MM.dd HH:mm");
             set
             {
                 // A failed parse keeps the old stamp. Text that round-trips through the getter's
@@ -154,7 +154,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         }
         public string StopTime
         {
-            get => Y2KTimeTools.FromY2KTimestamp(Model.StopTimeStamp).ToString("yyyy.MM.dd HH:mm");
+            get => Y2KTimeTools.FromY2KTimestamp(Model.StopTimeStamp).ToLocalTime().ToString("yyyy.MM.dd HH:mm");
             set
             {
                 if (DateTime.TryParse(value, out DateTime val))

@@ -1,4 +1,3 @@
-using DRAVANOR.MobileSens.SerialIf.Data.Sensors.V1_0_0;
 using System.Windows.Controls;
 using System.Windows.Threading;
 

@@ -47,9 +47,9 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         public TimeSpan SampleTime => sampleTime;
 
         /// <summary>
-        /// This is the period in seconds, not milliseconds: 50 Hz gives 0.02.
+        /// The sample period in milliseconds: 50 Hz gives 20.
         /// </summary>
-        public double SampleTimeMS => 1.0/SampleTimeHZ;
+        public double SampleTimeMS => 1000.0/SampleTimeHZ;
 
         public double SampleTimeHZ => Model.RecordFreq_10thHz / 10.0;
 

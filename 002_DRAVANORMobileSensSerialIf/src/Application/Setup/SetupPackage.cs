@@ -52,7 +52,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Setup
         /// The image and plugin are derived from the raw bytes here. ignoreErrors is passed only to
         /// the image parsing.
         /// </summary>
-        public static SetupPackage Create(string name, bool hasConfiguration, string? description, string? serialNumber, Version? versionMin, Version? versionMax, byte[]? applicationImageData, byte[]? pluginData, bool ignoreErrors)
+        public static SetupPackage Create(string name, bool hasConfiguration, string? description, string? serialNumber, Version? versionMin, Version? versionMax, byte[]? applicationImageData, byte[]? pluginData, bool ignoreErrors = false)
         {
             return new SetupPackage(name: name, 
                 hasConfiguration: hasConfiguration,
