@@ -13,7 +13,7 @@ public static class Program
             return InstallerHelper.ExecuteInstallation(args);
         }
 
-        var app = new App();
-        return app.Run(new MainWindow());
+        // Everything else is created in App.OnStartup, inside the running dispatcher.
+        return new App().Run();
     }
 }

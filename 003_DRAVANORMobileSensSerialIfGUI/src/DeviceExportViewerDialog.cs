@@ -11,9 +11,7 @@ using DRAVANOR.MobileSens.SerialIf.Application.Features;
 using System.Linq;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0.Statistic;
 using DRAVANOR.GUI.Device;
-using DRAVANOR.GUI.Log;
 using MobileSensIf.gui;
-using SkiaSharp;
 
 
 
@@ -255,19 +253,19 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public static LogMemoryInfo ParseCountMemInfo(this IControlData data)
         {
             var feature = data.Get<LogFeature>();
-            return StatsiticIOHelper.ParseLogMemoryInfo(LogMemory.CountMemoryInfo, feature.CountMemInfoRaw);
+            return StatsiticIOHelper.ParseLogMemoryInfo(LogMemory.Counter, feature.CountMemInfoRaw);
         }
 
         public static LogMemoryInfo ParseAlarmStateMemInfo(this IControlData data)
         {
             var feature = data.Get<LogFeature>();
-            return StatsiticIOHelper.ParseLogMemoryInfo(LogMemory.AlarmStateMemInfo, feature.AlarmStateMemInfoRaw);
+            return StatsiticIOHelper.ParseLogMemoryInfo(LogMemory.AlarmState, feature.AlarmStateMemInfoRaw);
         }
 
         public static LogMemoryInfo ParseStatMemInfo(this IControlData data)
         {
             var feature = data.Get<LogFeature>();
-            return StatsiticIOHelper.ParseLogMemoryInfo(LogMemory.StatMemInfo, feature.StatMemInfoRaw);
+            return StatsiticIOHelper.ParseLogMemoryInfo(LogMemory.Statistic, feature.StatMemInfoRaw);
         }
 
         public static DRAVANOR.Result<StatisticCounters, DRAVANOR.IString> ReadStatisticCounters(this IControlData data)

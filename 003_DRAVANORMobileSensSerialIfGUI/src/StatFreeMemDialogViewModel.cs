@@ -79,7 +79,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                             using var statAction = group.AddAction(FixedStringHelpers.ToFixedString("Free Stat Mem"));
 
                             // Statistics are freed before counters. Each step is awaited, so the
-                            // two requests never overlap; a failure shows in its action.
+                            // requests never overlap; a failure shows in its action.
                             Complete(statAction, await applProto.StatisticsFreeSectorsAsync(
                                 ApplicationProtocol.StatisticFreeTarget.STATISTICS,
                                 ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
@@ -92,9 +92,17 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                                 ApplicationProtocol.StatisticFreeTarget.COUNTERS,
                                 ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
                         }
+                        if (FreeAlarmState)
+                        {
+                            using var statAction = group.AddAction(FixedStringHelpers.ToFixedString("Free Alarm-State Mem"));
+
+                            Complete(statAction, await applProto.StatisticsFreeSectorsAsync(
+                                ApplicationProtocol.StatisticFreeTarget.ALARMSTATE,
+                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
+                        }
                     });
             }
-            // The base closes the dialog after both steps have finished, whether or not a
+            // The base closes the dialog after the steps have finished, whether or not a
             // protocol was available.
         }
 

@@ -44,7 +44,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             // otherwise the step reports an error and goes back.
             if ( !Control.TaskHandler.IsService )
             {
-                actionGroup.SetError("Invalid Device State");
+                actionGroup.SetError("Invalid Device State".ToFixedString());
                 return Task.FromResult(StepNavigationStepResult.GoBack);
             }
 

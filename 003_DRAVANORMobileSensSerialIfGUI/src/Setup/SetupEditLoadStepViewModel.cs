@@ -8,6 +8,7 @@ using DRAVANOR.MobileSens.SerialIf.GUI.Setup.Editor;
 
 using DRAVANOR.Device;
 using DRAVANOR.Device.Sectors;
+using DRAVANOR.MobileSens.SerialIf.Applicaton.Sectors.Setup;
 
 using System;
 using System.Threading;
@@ -60,7 +61,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 
                 if (control is null)
                 {
-                    action.SetError("Invalid Setup File");
+                    action.SetError("Invalid Setup File".ToFixedString());
                     return StepNavigationStepResult.GoBack;
                 }
             }

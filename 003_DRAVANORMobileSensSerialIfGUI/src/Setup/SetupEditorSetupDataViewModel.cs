@@ -9,11 +9,9 @@ using DRAVANOR.MobileSens.SerialIf.Application.Setup;
 using DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 using OxyPlot;
-using DRAVANOR.SerialIf.Application.V1_0.Features;
 using DRAVANOR.Plugin;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
-using DRAVANOR.Device.Features;
 using static DRAVANOR.FixedStringHelpers;
 using DRAVANOR.SerialIf.GUI;
 

@@ -2,7 +2,6 @@ using DRAVANOR.Device;
 using DRAVANOR.GUI;
 using DRAVANOR.MobileSens.SerialIf.Application.Features;
 using DRAVANOR.MobileSens.SerialIf.Application.Setup;
-using DRAVANOR.SerialIf.Application.V1_0.Features;
 using System.IO;
 using static DRAVANOR.FixedStringHelpers;
 
