@@ -127,6 +127,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
             // added to the plot.
             ThrowIfNotConfigured();
             base.Add(plotVM);
+            SensConfig.AddFVM = true; // For developing, later specified in GUI
 
             if (SensConfig.AddFVM)
             {

@@ -182,6 +182,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         public override void Add(TimePlotViewModel plotVM)
         {
             base.Add(plotVM);
+            // This overrides any configured value, so the FVM series is always added here.
+            SensConfig.AddFVM = true; // For developing, later specified in GUI
 
             // The high-pass is applied before the FVM series, so the FVM series sees the filtered
             // data.
@@ -491,13 +493,13 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
             {
                 // The low-pass works on the intermediate arrays, so when both filters are on it
                 // follows the high-pass.
-                IntermediateDataX = ButterworthLowPass(IntermediateDataX,
+                IntermediateDataX = Butterworth.ButterworthLowPass(IntermediateDataX,
                         1.0 / this.SelectedRecordSampeFrequency,
                         LowPassFrequency);
-                IntermediateDataY = ButterworthLowPass(IntermediateDataY,
+                IntermediateDataY = Butterworth.ButterworthLowPass(IntermediateDataY,
                         1.0 / this.SelectedRecordSampeFrequency,
                         LowPassFrequency);
-                IntermediateDataZ = ButterworthLowPass(IntermediateDataZ,
+                IntermediateDataZ = Butterworth.ButterworthLowPass(IntermediateDataZ,
                         1.0 / this.SelectedRecordSampeFrequency,
                         LowPassFrequency);
 
@@ -509,110 +511,11 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
             if (orgdata == null) return null;
             // ButterworthLowPass changes indata in place, so the intermediate buffer is
             // overwritten and returned as the result.
-            double[] lo = ButterworthLowPass(indata, deltaTimeinsec, CutOff);
+            double[] lo = Butterworth.ButterworthLowPass(indata, deltaTimeinsec, CutOff);
             if (lo == null) return null;
             for (int i = 0; i < lo.Length; i++)
                 lo[i] = orgdata[i] - lo[i];
             return lo;
-        }
-
-        /// <summary>
-        /// Digital Butterworth2 Low Pass Filter For Signal and Image Processing
-        /// </summary>
-        /// <param name="indata">An array of doubles to be filtered in place (it originally contained the unfiltered signal)</param>
-        /// <param name="deltaTimeinsec">The time difference between data in '''indata'''</param>
-        /// <param name="CutOff">The cut-off frequency (Hz)</param>
-        public static double[] ButterworthLowPass(double[] indata, double deltaTimeinsec, double CutOff)
-        {
-            if (indata == null) return null;
-
-            // A cut-off of zero lets nothing through, so every sample is zeroed.
-            if (CutOff == 0)
-            {
-                for (int i = 0; i < indata.Length; i++)
-                {
-                    indata[i] = 0;
-                }
-                return indata;
-            }
-
-            // At the Nyquist frequency, tan(pi/2) is used for wc, so the input is returned
-            // unchanged.
-            if (CutOff * 2 == (1 / deltaTimeinsec)) return indata; //Prevent divide by zero
-
-            double Samplingrate = 1 / deltaTimeinsec;
-            long dF2 = indata.Length - 1;        // The data range is set with dF2
-            // Two edge points are padded on each side, taken from the first and last samples,
-            // which damps the start-up transient.
-            double[] Dat2 = new double[dF2 + 4]; // Array with 4 extra points front and back
-            double[] data = indata; // Ptr., changes passed array
-
-            // Copy indata to Dat2
-            for (long r = 0; r < dF2; r++)
-            {
-                Dat2[2 + r] = indata[r];
-            }
-            Dat2[1] = Dat2[0] = indata[0];
-            Dat2[dF2 + 3] = Dat2[dF2 + 2] = indata[dF2];
-
-            double pi = 3.14159265358979;
-            // This pre-warps the cut-off with tan(pi·fc/fs). For fc = 1 and fs = 100, wc ≈ 0.0314.
-            double wc = Math.Tan(CutOff * pi / Samplingrate);
-
-            if (wc > 10000)
-            {
-                wc = 10000;
-            }
-
-            if (wc < 0)
-            {
-                wc = 0;
-            }
-
-            // These are the second-order Butterworth coefficients, a = b/2 = c and d + e = 1 - 4a,
-            // so a constant input passes with gain 1.
-            double k1 = 1.414213562 * wc; // Sqrt(2) * wc
-            double k2 = wc * wc;
-            double a = k2 / (1 + k1 + k2);
-            double b = 2 * a;
-            double c = a;
-            double k3 = b / k2;
-            double d = -2 * a + k3;
-            double e = 1 - (2 * a) - k3;
-
-            // RECURSIVE TRIGGERS - ENABLE filter is performed (first, last points constant)
-            double[] DatYt = new double[dF2 + 4];
-            DatYt[1] = DatYt[0] = indata[0];
-            // The first pass runs forward over the padded signal.
-            for (long s = 2; s < dF2 + 2; s++)
-            {
-                DatYt[s] = a * Dat2[s] + b * Dat2[s - 1] + c * Dat2[s - 2] + d * DatYt[s - 1] + e * DatYt[s - 2];
-            }
-            DatYt[dF2 + 3] = DatYt[dF2 + 2] = DatYt[dF2 + 1];
-
-            // FORWARD filter
-            double[] DatZt = new double[dF2 + 2];
-            DatZt[dF2] = DatYt[dF2 + 2];
-            DatZt[dF2 + 1] = DatYt[dF2 + 3];
-            // The second pass runs backward over the first pass's output; filtering in both
-            // directions cancels the phase shift.
-            for (long t = -dF2 + 1; t <= 0; t++)
-            {
-                DatZt[-t] = a * DatYt[-t + 2] + b * DatYt[-t + 3] + c * DatYt[-t + 4] + d *
-                  DatZt[-t + 1] + e * DatZt[-t + 2];
-            }
-
-            // Calculated points copied for return
-            for (long p = 0; p < dF2; p++)
-            {
-                // NaN or infinite results are replaced by 0 so the plot gets finite values.
-                if (double.IsNaN(DatZt[p])) data[p] = 0; 
-                else if (double.IsInfinity(DatZt[p])) data[p] = 0;
-                else if (double.IsNegativeInfinity(DatZt[p])) data[p] = 0;
-                else if (double.IsPositiveInfinity(DatZt[p])) data[p] = 0;
-                else data[p] = DatZt[p];
-            }
-            return data;
         }
 
         public void MSVTSetSamplingFrequency(double NewSelectedRecordSampeFrequency)
