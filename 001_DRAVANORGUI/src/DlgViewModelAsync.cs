@@ -29,6 +29,27 @@ namespace DRAVANOR.GUI
             using ActionDialogViewModel actionDlgVM = new ActionDialogViewModel(title);
             return await actionDlgVM.WaitAsync(execute(actionDlgVM));
         }
+        /// <summary>
+        /// Non-blocking form: queues the dialog on the UI thread and returns at once the group the
+        /// caller reports to. The dialog finishes when the group completes: it closes 2 s after
+        /// success and stays open after a failure until the user closes it.
+        /// </summary>
+        public static ActionDialogViewModel Show(IString title)
+        {
+            ActionDialogViewModel actionDlgVM = new ActionDialogViewModel(title);
+            // Continuations run asynchronously, so the dialog never finishes inside the caller's
+            // Complete or SetError.
+            TaskCompletionSource completed = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+            actionDlgVM.ActionUpdated += done =>
+            {
+                if (done)
+                {
+                    completed.TrySetResult();
+                }
+            };
+            DispatcherHelper.CheckBeginInvokeOnUI(() => _ = actionDlgVM.WaitAsync(completed.Task));
+            return actionDlgVM;
+        }
         public ActionDialogViewModel(IString name)
         {
             _actionGroup = new ActionGroup(name);

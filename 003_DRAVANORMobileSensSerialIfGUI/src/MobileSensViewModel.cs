@@ -113,6 +113,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             // The task handler and serial view model are created only for a valid model, because
             // an invalid one throws first.
             TaskHandler = new DeviceTaskHandler(Model);
+            // A titled job reports to a progress dialog shown while it runs.
+            TaskHandler.ActionGroupFactory = ActionDialogViewModel.Show;
             SerialIf = new SerialIfDeviceViewModel(model.SerialIfDevice);
         }
 
