@@ -43,6 +43,14 @@ public class SerialTests
         UsbBus.Detach(later);
         Assert.True(events.TryTake(out ev, 10000));
         Assert.Equal(["MS000077"], ev.Removed);
+
+        // A USB event of another device leaves an open device open and listed.
+        var dev = collector.Devices.Single(d => d.SerialNumber == UsbBus.DefaultSerialNumber);
+        Assert.True(dev.OpenAsync(SerialIfProtocol.BootMode, null!).Result.IsOk);
+        UsbBus.Detach(UsbBus.Attach("MS000078"));
+        Assert.False(events.TryTake(out _, 2000));
+        Assert.True(dev.IsOpen);
+        Assert.True(dev.CloseAsync().Result.IsOk);
         collector.Dispose();
     }
 
