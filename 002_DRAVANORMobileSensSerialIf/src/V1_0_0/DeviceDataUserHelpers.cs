@@ -22,7 +22,7 @@ public static class DeviceDataUserHelpers
     using BinaryReader reader = new(ms);
     var value = reader.ReadDeviceDataUser();
     if (value is null)
-      throw new Exception("Invalud DeviceData Factory data");
+      throw new Exception("Invalid DeviceData User data");
     return value;
   }
 

@@ -95,9 +95,9 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
                                                                 pluginBinary));
             outputData.Replace(setupFeature);
 
-            DeviceExportHelpers.CreateSetupFile(path.Value, outputData, SetupData.Options, writeAction);
-
-            return StepNavigationStepResult.Ok;
+            return DeviceExportHelpers.CreateSetupFile(path.Value, outputData, SetupData.Options, writeAction).IsError
+                ? StepNavigationStepResult.Error
+                : StepNavigationStepResult.Ok;
         }
     }
 }
