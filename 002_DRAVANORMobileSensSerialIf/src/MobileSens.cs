@@ -62,9 +62,6 @@ namespace DRAVANOR.MobileSens.SerialIf
         public Task<Result<SerialIfError>> SetStateAsync(MobileSensMode targetMode)
             => SetStateAsync(targetMode.ToSerialIfMode());
 
-        public Task<Result<SerialIfError>> SetStateAsync(MobileSensMode targetMode, IAuthenticator? authenticator)
-            => SetStateAsync(targetMode.ToSerialIfMode(), authenticator!);
-
         /// <summary>
         /// Unlocks the current mode without credentials.
         /// </summary>

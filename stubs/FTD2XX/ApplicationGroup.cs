@@ -123,6 +123,13 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         public byte[] ConfigVersion { get; set; } = CfsLog.Header("CONF", 1, 1, 0);
         public byte[] RecordVersion { get; set; } = CfsLog.Header("RECO", 1, 1, 0);
         public byte[] LogVersion { get; set; } = CfsLog.Header("STAT", 1, 0, 1);
+        /// <summary>Header of the sensor configuration (live stream configuration and record memory).</summary>
+        public byte[] SensorConfigVersion { get; set; } = CfsLog.Header("SCfg", 1, 0, 0);
+
+        /// <summary>The sensors: u16 ID, sample size, and where its config lies in the active configuration
+        /// (offset, size; size 0 = none). The tick sensor (ID 0) is in the live stream only.</summary>
+        public List<(ushort Id, byte DataSize, int ConfigOffset, byte ConfigSize)> Sensors { get; } =
+            new() { (0x0000, 2, 0, 0), (0x0001, 6, 80, 7), (0x0003, 2, 0, 0) };
 
         public byte[] DefaultConfig { get; set; }
         public byte[] ActiveConfig { get; set; }
@@ -179,7 +186,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             Statistics.Add(StatEntry(0x00, 0x00)); // DeviceState: PowerOnReset
         }
 
-        public static byte[] Erased(int size)
+        private static byte[] Erased(int size)
         {
             var data = new byte[size];
             Array.Fill(data, (byte)0xFF);
@@ -204,7 +211,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             clockSetAt = clock.Elapsed;
         }
 
-        public ushort Tick => (ushort)clock.ElapsedMilliseconds;
+        private ushort Tick => (ushort)clock.ElapsedMilliseconds;
 
         /// <summary>A statistics entry: entry ID (0 DeviceState, 1 RecordSaved, 2 Deleted), u32 time, u8 value.</summary>
         public byte[] StatEntry(byte id, byte value)
@@ -268,30 +275,29 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             return c;
         }
 
-        /// <summary>Sensors of the records and the live stream: u16 ID, u8 DataSize, u8 ConfigSize, config
-        /// (Tick; AccLow with the acc block; Temperature).</summary>
-        public byte[] SensorDescriptors(bool withTick)
+        private IEnumerable<(ushort Id, byte DataSize, int ConfigOffset, byte ConfigSize)> SensorsOf(bool withTick)
+            => Sensors.Where(s => withTick || s.Id != 0x0000);
+
+        /// <summary>Sensor descriptors of the records and the live stream: u16 ID, u8 DataSize, u8 ConfigSize, config.</summary>
+        private byte[] SensorDescriptors(bool withTick)
         {
             using var ms = new MemoryStream();
             using var w = new BinaryWriter(ms);
-            if (withTick)
+            foreach (var sensor in SensorsOf(withTick))
             {
-                w.Write((ushort)0x0000); w.Write((byte)2); w.Write((byte)0);
+                w.Write(sensor.Id); w.Write(sensor.DataSize); w.Write(sensor.ConfigSize);
+                w.Write(ActiveConfig, sensor.ConfigOffset, sensor.ConfigSize);
             }
-            w.Write((ushort)0x0001); w.Write((byte)6); w.Write((byte)7); w.Write(ActiveConfig, 80, 7);
-            w.Write((ushort)0x0003); w.Write((byte)2); w.Write((byte)0);
             return ms.ToArray();
         }
-
-        public int SensorCount(bool withTick) => withTick ? 3 : 2;
 
         /// <summary>The stream configuration: "SCfg" 1.0.0, u8 count, descriptors.</summary>
         public byte[] StreamConfig()
         {
             var desc = SensorDescriptors(true);
             var data = new byte[9 + desc.Length];
-            CfsLog.Header("SCfg", 1, 0, 0).CopyTo(data, 0);
-            data[8] = (byte)SensorCount(true);
+            SensorConfigVersion.CopyTo(data, 0);
+            data[8] = (byte)SensorsOf(true).Count();
             desc.CopyTo(data, 9);
             return data;
         }
@@ -323,9 +329,9 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         public byte[] RecordImage()
         {
             using var ms = new MemoryStream();
-            ms.Write(CfsLog.Header("SCfg", 1, 0, 0));
+            ms.Write(SensorConfigVersion);
             ms.Write(ActiveConfig, 88, 6);
-            ms.WriteByte((byte)SensorCount(false));
+            ms.WriteByte((byte)SensorsOf(false).Count());
             ms.Write(SensorDescriptors(false));
             long area = ms.Length;
             foreach (var record in Records)
@@ -336,11 +342,11 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             return ms.ToArray();
         }
 
-        /// <summary>u32 DeployTime, BatteryTime, SleepTime, ServiceTime, RecCount after "STAT" 1.0.1 and "CFSY" 1.0.0.</summary>
+        /// <summary>u32 DeployTime, BatteryTime, SleepTime, ServiceTime, RecCount after the log version and "CFSY" 1.0.0.</summary>
         public byte[] Counters()
         {
             var data = new byte[36];
-            CfsLog.Header("STAT", 1, 0, 1).CopyTo(data, 0);
+            LogVersion.CopyTo(data, 0);
             CfsLog.CfsHeader.CopyTo(data, 8);
             uint[] values = [DeployTime, BatteryTime, SleepTime, ServiceTime, (uint)Records.Count];
             for (int i = 0; i < values.Length; i++) BinaryPrimitives.WriteUInt32LittleEndian(data.AsSpan(16 + 4 * i), values[i]);

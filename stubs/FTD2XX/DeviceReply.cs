@@ -8,7 +8,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         public const uint InvalidMsg = 0x00;
         public const uint CRCMismatch = 0x01;
         public const uint ReqIDMismatch = 0x02;
-        public const uint PlSizeMismatch = 0x03;
         public const uint InvalidReq = 0x04;
         public const uint NotImplemented = 0x05;
         public const uint Failed = 0x06;
@@ -19,7 +18,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
     }
 
     /// <summary>A received request frame that passed the CRC and request-ID checks.</summary>
-    public sealed record DeviceRequest(EmulatedDevice Device, byte Group, byte Sub, ushort Param, byte RequestId, byte Flags, byte[] Payload);
+    public sealed record DeviceRequest(byte Group, byte Sub, ushort Param, byte RequestId, byte[] Payload);
 
     /// <summary>A command handler of one command group; it may also throw <see cref="DeviceErrorException"/>.</summary>
     public delegate DeviceReply GroupHandler(DeviceRequest request);

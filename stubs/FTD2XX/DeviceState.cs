@@ -52,14 +52,12 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
     /// </summary>
     public sealed class DeviceMode
     {
-        public DeviceMode(string name, VersionExtData version, FirmwareInfoData firmware)
+        public DeviceMode(VersionExtData version, FirmwareInfoData firmware)
         {
-            Name = name;
             Version = version;
             Firmware = firmware;
         }
 
-        public string Name { get; set; }
         public VersionExtData Version { get; set; }
         public FirmwareInfoData Firmware { get; set; }
     }
@@ -123,11 +121,11 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
 
         public DeviceState()
         {
-            Modes[BootModeId] = new DeviceMode("Boot", ProtocolVersion,
+            Modes[BootModeId] = new DeviceMode(ProtocolVersion,
                 new FirmwareInfoData("MobileSens Boot", "MobileSens", "1.0.0", "2024-01-15", "12:00:00", "r100"));
-            Modes[ServiceModeId] = new DeviceMode("Service", new VersionExtData("MobSenS", 1, 0, 0, "SERV"),
+            Modes[ServiceModeId] = new DeviceMode(new VersionExtData("MobSenS", 1, 0, 0, "SERV"),
                 new FirmwareInfoData("MobileSens Service", "MobileSens", "1.0.0", "2024-01-15", "12:00:00", "r100"));
-            Modes[UpdaterModeId] = new DeviceMode("Updater", new VersionExtData("MobSenU", 1, 0, 0, "UPDT"),
+            Modes[UpdaterModeId] = new DeviceMode(new VersionExtData("MobSenU", 1, 0, 0, "UPDT"),
                 new FirmwareInfoData("MobileSens Updater", "MobileSens", "1.0.0", "2024-01-15", "12:00:00", "r100"));
         }
 

@@ -55,9 +55,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// <summary>The device's memory; a test sets what the device shall answer here.</summary>
         public DeviceState State { get; } = new();
 
-        /// <summary>Line RTS from the host (true = asserted/ready).</summary>
-        public bool Rts { get; private set; } = true;
-
         /// <summary>Line DTR from the host (true = asserted, link up).</summary>
         public bool Dtr { get; private set; }
 
@@ -66,9 +63,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// The adapter shows it as modem status bit 0x10 (0x00 = ready).
         /// </summary>
         public bool CtsBusy { get; private set; }
-
-        /// <summary>A stream is being sent.</summary>
-        public bool IsStreaming { get { lock (sync) { return streaming; } } }
 
         /// <summary>Adds (or replaces) the handler of a command group, for one mode or (mode null) for every mode.</summary>
         public void RegisterGroup(byte group, GroupHandler handler, byte? mode = null)
@@ -95,7 +89,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             {
                 powered = true;
                 State.Restart();
-                Rts = true;
                 Dtr = false;
                 CtsBusy = false;
             }
@@ -126,7 +119,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         {
             lock (sync)
             {
-                Rts = asserted;
                 if (!asserted)
                 {
                     // The host asks to stop: a running stream ends, the device is ready again.
@@ -303,8 +295,8 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
                 return;
             }
 
-            var request = new DeviceRequest(this, frame[0], frame[1], BinaryPrimitives.ReadUInt16LittleEndian(frame.AsSpan(2)),
-                                            id, frame[5], frame.AsSpan(8, size).ToArray());
+            var request = new DeviceRequest(frame[0], frame[1], BinaryPrimitives.ReadUInt16LittleEndian(frame.AsSpan(2)),
+                                            id, frame.AsSpan(8, size).ToArray());
             DeviceReply reply;
             try
             {

@@ -10,37 +10,18 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX
         public enum FT_STATUS
         {
             FT_OK = 0,
-            FT_INVALID_HANDLE,
-            FT_DEVICE_NOT_FOUND,
-            FT_DEVICE_NOT_OPENED,
-            FT_IO_ERROR,
-            FT_INSUFFICIENT_RESOURCES,
-            FT_INVALID_PARAMETER,
-            FT_INVALID_BAUD_RATE,
-            FT_DEVICE_NOT_OPENED_FOR_ERASE,
-            FT_DEVICE_NOT_OPENED_FOR_WRITE,
-            FT_FAILED_TO_WRITE_DEVICE,
-            FT_EEPROM_READ_FAILED,
-            FT_EEPROM_WRITE_FAILED,
-            FT_EEPROM_ERASE_FAILED,
-            FT_EEPROM_NOT_PRESENT,
-            FT_EEPROM_NOT_PROGRAMMED,
-            FT_INVALID_ARGS,
-            FT_OTHER_ERROR
+            FT_INVALID_HANDLE = 1,
+            FT_DEVICE_NOT_FOUND = 2,
+            FT_IO_ERROR = 4,
+            FT_INVALID_PARAMETER = 6,
+            FT_INVALID_BAUD_RATE = 7
         }
 
         public enum FT_DEVICE
         {
             FT_DEVICE_BM = 0,
-            FT_DEVICE_AM,
-            FT_DEVICE_100AX,
-            FT_DEVICE_UNKNOWN,
-            FT_DEVICE_2232,
-            FT_DEVICE_232R,
-            FT_DEVICE_2232H,
-            FT_DEVICE_4232H,
-            FT_DEVICE_232H,
-            FT_DEVICE_X_SERIES
+            FT_DEVICE_232R = 5,
+            FT_DEVICE_X_SERIES = 9
         }
 
         public class FT_STOP_BITS
@@ -67,7 +48,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX
         public class FT_FLAGS
         {
             public const uint FT_FLAGS_OPENED = 0x00000001;
-            public const uint FT_FLAGS_HISPEED = 0x00000002;
         }
 
         public class FT_DEVICE_INFO_NODE
@@ -78,7 +58,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX
             public uint LocId;
             public string? SerialNumber;
             public string? Description;
-            public IntPtr ftHandle;
         }
 
         public class FT_EEPROM_DATA
@@ -123,21 +102,9 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX
             FT_STATUS.FT_OK => "OK",
             FT_STATUS.FT_INVALID_HANDLE => "Invalid handle",
             FT_STATUS.FT_DEVICE_NOT_FOUND => "Device not found",
-            FT_STATUS.FT_DEVICE_NOT_OPENED => "Device not opened",
             FT_STATUS.FT_IO_ERROR => "I/O error",
-            FT_STATUS.FT_INSUFFICIENT_RESOURCES => "Insufficient resources",
             FT_STATUS.FT_INVALID_PARAMETER => "Invalid parameter",
             FT_STATUS.FT_INVALID_BAUD_RATE => "Invalid baud rate",
-            FT_STATUS.FT_DEVICE_NOT_OPENED_FOR_ERASE => "Device not opened for erase",
-            FT_STATUS.FT_DEVICE_NOT_OPENED_FOR_WRITE => "Device not opened for write",
-            FT_STATUS.FT_FAILED_TO_WRITE_DEVICE => "Failed to write device",
-            FT_STATUS.FT_EEPROM_READ_FAILED => "EEPROM read failed",
-            FT_STATUS.FT_EEPROM_WRITE_FAILED => "EEPROM write failed",
-            FT_STATUS.FT_EEPROM_ERASE_FAILED => "EEPROM erase failed",
-            FT_STATUS.FT_EEPROM_NOT_PRESENT => "EEPROM not present",
-            FT_STATUS.FT_EEPROM_NOT_PROGRAMMED => "EEPROM not programmed",
-            FT_STATUS.FT_INVALID_ARGS => "Invalid arguments",
-            FT_STATUS.FT_OTHER_ERROR => "Other error",
             _ => $"Unknown status {(int)status}"
         };
 
@@ -166,8 +133,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX
                     ID = ((uint)d.VendorId << 16) | d.ProductId,
                     LocId = d.LocId,
                     SerialNumber = d.SerialNumber,
-                    Description = d.Description,
-                    ftHandle = IntPtr.Zero
+                    Description = d.Description
                 };
             }
             return devicelist.Length > devices.Count ? FT_STATUS.FT_DEVICE_NOT_FOUND : FT_STATUS.FT_OK;

@@ -53,7 +53,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             => Attach(new EmulatedDevice(serialNumber, description));
 
         /// <summary>Plugs in a device (again); it powers up in boot mode.</summary>
-        public static EmulatedDevice Attach(EmulatedDevice device)
+        private static EmulatedDevice Attach(EmulatedDevice device)
         {
             lock (sync)
             {

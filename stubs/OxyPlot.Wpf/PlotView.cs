@@ -38,11 +38,9 @@ namespace OxyPlot.Wpf
 
         public PlotModel? ActualModel => currentModel;
 
-        public IPlotController ActualController => Controller ?? (defaultController ??= new PlotController());
-
         Model? IView.ActualModel => ActualModel;
 
-        IController IView.ActualController => ActualController;
+        IController IView.ActualController => Controller ?? (defaultController ??= new PlotController());
 
         public OxyRect ClientArea => new(0, 0, ActualWidth, ActualHeight);
 

@@ -16,10 +16,7 @@ namespace System.Management
     {
         public ManagementScope(string path)
         {
-            Path = path;
         }
-
-        public string Path { get; }
 
         public ConnectionOptions Options { get; set; } = new();
     }
@@ -32,7 +29,7 @@ namespace System.Management
 
         public string Condition { get; set; } = "";
 
-        public string QueryString
+        internal string QueryString
         {
             get
             {
@@ -106,11 +103,8 @@ namespace System.Management
 
         public ManagementEventWatcher(ManagementScope scope, WqlEventQuery query)
         {
-            Scope = scope;
             this.query = query;
         }
-
-        public ManagementScope Scope { get; }
 
         public event EventArrivedEventHandler? EventArrived;
 

@@ -6,7 +6,6 @@ namespace DRAVANOR.Device
     public class DeviceClosedException : Exception
     {
         public DeviceClosedException() : base("Device closed") { }
-        public DeviceClosedException(string message) : base(message) { }
     }
 
     /// <summary>
@@ -15,6 +14,5 @@ namespace DRAVANOR.Device
     public class InvalidModeException : Exception
     {
         public InvalidModeException() : base("Invalid device mode") { }
-        public InvalidModeException(string message) : base(message) { }
     }
 }

@@ -94,8 +94,6 @@ public class DataProgress : INotifyPropertyChanged, IProgress<ulong>
 
     public DataRate Rate { get; private set; }
 
-    public bool IsDone { get; private set; }
-
     public event PropertyChangedEventHandler? PropertyChanged;
 
     public event DataProgressDone? Done;
@@ -116,7 +114,6 @@ public class DataProgress : INotifyPropertyChanged, IProgress<ulong>
     public void Complete()
     {
         _clock.Stop();
-        IsDone = true;
         Done?.Invoke(this);
     }
 }

@@ -2,8 +2,6 @@ namespace DRAVANOR.Progress;
 
 public enum MessageSeverity
 {
-    Info,
-    Warning,
     Error,
 }
 

@@ -22,8 +22,6 @@ public interface IValue
 public interface IValueFactory
 {
     string Descr { get; }
-
-    IValue Create();
 }
 
 /// <summary>
@@ -58,8 +56,6 @@ public class ValueDescrFactory
         Factory = factory;
         Const = @const;
     }
-
-    public ValueDescr Create() => new(Name, Factory.Create(), Const);
 }
 
 public static class ValueDescrHelpers

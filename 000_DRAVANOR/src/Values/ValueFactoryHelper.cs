@@ -1,7 +1,3 @@
-using System.Globalization;
-using System.Runtime.InteropServices;
-using System.Text;
-
 namespace DRAVANOR;
 
 /// <summary>
@@ -25,57 +21,10 @@ public static class ValueFactoryHelper
         where T : unmanaged, IParsable<T>
     {
         public string Descr { get; } = descr;
-        public IValue Create() => new NumberValue<T>();
     }
 
     private sealed class StringValueFactory(string descr) : IValueFactory
     {
         public string Descr { get; } = descr;
-        public IValue Create() => new StringValue();
-    }
-
-    private sealed class NumberValue<T> : IValue where T : unmanaged, IParsable<T>
-    {
-        private T _value;
-
-        public bool TrySetFromString(string text)
-        {
-            if (!T.TryParse(text, CultureInfo.InvariantCulture, out T v))
-            {
-                return false;
-            }
-            _value = v;
-            return true;
-        }
-
-        public byte[] ToBytes()
-        {
-            byte[] bytes = MemoryMarshal.AsBytes(MemoryMarshal.CreateReadOnlySpan(ref _value, 1)).ToArray();
-            if (!BitConverter.IsLittleEndian)
-            {
-                Array.Reverse(bytes);
-            }
-            return bytes;
-        }
-
-        public override string ToString() => Convert.ToString(_value, CultureInfo.InvariantCulture) ?? string.Empty;
-    }
-
-    /// <summary>
-    /// Text written as UTF-8 followed by a terminating zero.
-    /// </summary>
-    private sealed class StringValue : IValue
-    {
-        private string _value = string.Empty;
-
-        public bool TrySetFromString(string text)
-        {
-            _value = text;
-            return true;
-        }
-
-        public byte[] ToBytes() => Encoding.UTF8.GetBytes(_value + "\0");
-
-        public override string ToString() => _value;
     }
 }

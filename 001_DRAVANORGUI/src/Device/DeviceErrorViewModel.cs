@@ -15,11 +15,7 @@ namespace DRAVANOR.GUI.Device
         /// </summary>
         public DateTime Time => Model.Time.ToLocalTime();
 
-        public ushort Code => Model.Code;
-
         public string CodeHex => $"0x{Model.Code:X4}";
-
-        public ushort Param => Model.Param;
 
         public string ParamHex => $"0x{Model.Param:X4}";
     }

@@ -14,8 +14,6 @@ namespace DRAVANOR.GUI.Device
 
         public FirmwareInfo? Model { get; }
 
-        public bool HasInfo => Model is not null;
-
         public string Name => Model?.Name ?? string.Empty;
 
         public string Device => Model?.Device ?? string.Empty;

@@ -20,7 +20,6 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
         public IReadOnlyList<DeviceTaskAction> Actions => _Actions;
         public bool IsComplete { get; private set; }
         public bool HasError { get; private set; }
-        public IString? Message { get; private set; }
         public uint Count { get; private set; }
         public uint Total { get; set; }
         public Func<uint, IString>? Convert { get; set; }
@@ -32,26 +31,17 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
             IsComplete = true;
             HasError |= !success;
         }
-        public void Complete(bool success, IString message)
-        {
-            Message = message;
-            Complete(success);
-        }
+        public void Complete(bool success, IString message) => Complete(success);
         public void Complete(IString message) => Complete(true, message);
         public void SetError() => Complete(false);
         public void SetError(IString message) => Complete(false, message);
         public void Restart()
         {
             IsComplete = HasError = false;
-            Message = null;
             Count = 0;
         }
         public void Report(uint value) => Count += value;
-        public void SetMessage(MessageSeverity severity, IString message)
-        {
-            Message = message;
-            HasError |= severity == MessageSeverity.Error;
-        }
+        public void SetMessage(MessageSeverity severity, IString message) => HasError |= severity == MessageSeverity.Error;
 
         private DeviceTaskAction Add(IString name, uint total = 0)
         {

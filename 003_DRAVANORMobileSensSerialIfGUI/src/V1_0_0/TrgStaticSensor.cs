@@ -42,8 +42,6 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
             Data = (new TimeDataArray(TimeSource), new TimeDataArray(TimeSource));
         }
 
-        public LinearAxis? GetAxes() => axis;
-
         public void SetData((double Trg, double Hold)[] data)
         {
             Data.Trg.Set(data.Select(d => d.Trg).ToArray());

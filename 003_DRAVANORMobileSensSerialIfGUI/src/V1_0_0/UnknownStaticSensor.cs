@@ -15,11 +15,6 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         {
         }
 
-        /// <summary>
-        /// The raw bytes of each sample, in sample order.
-        /// </summary>
-        public byte[][] Data => data;
-
         public bool HasData => Sensor.IsConfigured && data.Length > 0;
 
         public void SetData(byte[][] data)

@@ -56,8 +56,5 @@ namespace DRAVANOR.Device.Sectors
     /// <summary>
     /// The stored head of a sector: type, version and payload length.
     /// </summary>
-    public readonly record struct SectorHeader(byte Type, ushort Version, uint Length)
-    {
-        public const int Size = 7;
-    }
+    public readonly record struct SectorHeader(byte Type, ushort Version, uint Length);
 }
