@@ -87,6 +87,19 @@ public static class ZeroTermStringFactory
     }
 
     /// <summary>
+    /// Reads a UTF-8 text up to its terminating zero; null when the stream ends before it.
+    /// </summary>
+    public static string? ReadZeroTermString(this Stream stream)
+    {
+        List<byte> bytes = new();
+        int b;
+        while ((b = stream.ReadByte()) > 0)
+        { bytes.Add((byte)b); }
+
+        return b == 0 ? Encoding.UTF8.GetString(bytes.ToArray()) : null;
+    }
+
+    /// <summary>
     /// Writes value in a field of size bytes; whole characters that do not fit are cut off.
     /// </summary>
     public static void WriteAsZeroTermString(this BinaryWriter writer, string value, int size)

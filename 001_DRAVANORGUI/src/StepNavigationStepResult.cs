@@ -12,9 +12,5 @@ namespace DRAVANOR.GUI
         Abort,
         Error,
         GoBack,
-        /// <summary>Older name of <dravanor cref="Ok"/>.</summary>
-        Finish = Ok,
-        /// <summary>Older name of <dravanor cref="Abort"/>.</summary>
-        Canceled = Abort,
     }
 }

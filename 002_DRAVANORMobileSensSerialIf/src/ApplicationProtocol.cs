@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using DRAVANOR.Device;
 using DRAVANOR.MobileSens.SerialIf.Application;
 using DRAVANOR.SerialIf;
@@ -142,17 +141,21 @@ namespace DRAVANOR.MobileSens.SerialIf
             return payload;
         }
 
-        /// <summary>Writes <paramref name="data"/> in requests of u32 address + at most MaxPayloadSize - 4 bytes.</summary>
-        private async Task<Result<SerialIfError>> WriteChunkedAsync(byte sub, uint address, byte[] data, IProgressAction? action)
+        /// <summary>
+        /// Writes <paramref name="data"/> in requests of u32 address + at most MaxPayloadSize - 4 bytes, each
+        /// reported to <paramref name="action"/>.
+        /// </summary>
+        internal static async Task<Result<SerialIfError>> WriteChunkedAsync(SerialIfProtocol serialIf, byte group, byte sub,
+            uint address, byte[] data, uint timeoutMS, IProgressAction? action)
         {
-            int chunk = (int)SerialIf.MaxPayloadSize - sizeof(uint);
+            int chunk = (int)serialIf.MaxPayloadSize - sizeof(uint);
             for (int offset = 0; offset < data.Length; offset += chunk)
             {
                 int size = Math.Min(chunk, data.Length - offset);
                 byte[] payload = new byte[sizeof(uint) + size];
                 BitConverter.TryWriteBytes(payload.AsSpan(0), address + (uint)offset);
                 data.AsSpan(offset, size).CopyTo(payload.AsSpan(sizeof(uint)));
-                var res = await Command(GrpMemory, sub, 0, payload, LongTimeoutMS);
+                var res = await serialIf.RequestResultAsync(Msg(group, sub, 0, payload), timeoutMS);
                 if (res.IsError)
                 {
                     return res;
@@ -300,7 +303,7 @@ namespace DRAVANOR.MobileSens.SerialIf
             => Command(GrpMemory, SubMemoryDataFlashErase, 0, AddressPayload(address, size), LongTimeoutMS);
 
         public Task<Result<SerialIfError>> MemoryDataFlashWriteAsync(uint address, byte[] data, IProgressAction? action)
-            => WriteChunkedAsync(SubMemoryDataFlashWrite, address, data, action);
+            => WriteChunkedAsync(SerialIf, GrpMemory, SubMemoryDataFlashWrite, address, data, LongTimeoutMS, action);
 
         public Task<Result<MemoryStream, SerialIfError>> MemoryDataFlashReadAsync(uint address, uint size, IProgressAction? action)
             => SerialIf.StreamGetAsync(Msg(GrpMemory, SubMemoryDataFlashRead, 0, AddressPayload(address, size)), action);
@@ -309,7 +312,7 @@ namespace DRAVANOR.MobileSens.SerialIf
             => Command(GrpMemory, SubMemoryFlashErase, 0, AddressPayload(address, size), LongTimeoutMS);
 
         public Task<Result<SerialIfError>> MemoryFlashWriteAsync(uint address, byte[] data, IProgressAction? action)
-            => WriteChunkedAsync(SubMemoryFlashWrite, address, data, action);
+            => WriteChunkedAsync(SerialIf, GrpMemory, SubMemoryFlashWrite, address, data, LongTimeoutMS, action);
 
         public Task<Result<MemoryStream, SerialIfError>> MemoryFlashReadAsync(uint address, uint size, IProgressAction? action)
             => SerialIf.StreamGetAsync(Msg(GrpMemory, SubMemoryFlashRead, 0, AddressPayload(address, size)), action);
@@ -323,13 +326,8 @@ namespace DRAVANOR.MobileSens.SerialIf
             => Request(GrpSensor, SubSensorStreamGetConfig, m => m.GetPayloadStream());
 
         /// <summary>The live sample frames, until <paramref name="token"/> is cancelled.</summary>
-        public async IAsyncEnumerable<Result<MemoryStream, SerialIfError>> SensorStreamDataAsync([EnumeratorCancellation] CancellationToken token)
-        {
-            await foreach (var frame in SerialIf.StreamPayloadBuffersAsync(Msg(GrpSensor, SubSensorStreamData), token))
-            {
-                yield return frame;
-            }
-        }
+        public IAsyncEnumerable<Result<MemoryStream, SerialIfError>> SensorStreamDataAsync(CancellationToken token)
+            => SerialIf.StreamPayloadBuffersAsync(Msg(GrpSensor, SubSensorStreamData), token);
 
         /// <summary>One sample set: per sensor in descriptor order its index byte and its sample.</summary>
         public Task<Result<Memory<byte>, SerialIfError>> SensorReadDataAsync()

@@ -183,23 +183,12 @@ namespace DRAVANOR.MobileSens.SerialIf
             byte[] data = ReadMemory(records, address, size);
             using MemoryStream stream = new(data, ImageHeaderFixedSize, data.Length - ImageHeaderFixedSize, false);
             FirmwareInfo? info = FirmwareInfoFactory.ReadFirmwareDataZeroTermStrings(stream);
-            string? brand = ReadZeroTermString(stream);
+            string? brand = stream.ReadZeroTermString();
             if (info is null || brand is null)
             {
                 return $"Incomplete header of the image at 0x{address:X8}".ToFixedResult<UpdaterImage>();
             }
             return new UpdaterImage(new Brand(brand), type, version, new UpdaterImageInfo(info), data);
-        }
-
-        private static string? ReadZeroTermString(Stream stream)
-        {
-            List<byte> bytes = new();
-            int b;
-            while ((b = stream.ReadByte()) > 0)
-            {
-                bytes.Add((byte)b);
-            }
-            return b == 0 ? Encoding.UTF8.GetString(bytes.ToArray()) : null;
         }
 
         /// <summary>The lowest address at or above <paramref name="from"/> that holds data; null for none.</summary>

@@ -38,15 +38,6 @@ namespace DRAVANOR.MobileSens.SerialIf
         public Task<Result<SerialIfError>> StartAsync(FirmwareType type, uint size)
             => SerialIf.RequestResultAsync(new Message(GrpUpdater, SubUpdaterStart, (ushort)type, BitConverter.GetBytes(size).AsSpan()), LongTimeoutMS);
 
-        /// <summary>Writes <paramref name="data"/> at <paramref name="offset"/> of the image.</summary>
-        public Task<Result<SerialIfError>> WriteAsync(uint offset, ReadOnlySpan<byte> data)
-        {
-            byte[] payload = new byte[sizeof(uint) + data.Length];
-            BitConverter.TryWriteBytes(payload.AsSpan(0), offset);
-            data.CopyTo(payload.AsSpan(sizeof(uint)));
-            return SerialIf.RequestResultAsync(new Message(GrpUpdater, SubUpdaterWrite, 0, payload.AsSpan()), LongTimeoutMS);
-        }
-
         /// <summary>Ends the transfer; the device checks the image against <paramref name="crc"/> and installs it.</summary>
         public Task<Result<SerialIfError>> FinishAsync(uint crc)
             => SerialIf.RequestResultAsync(new Message(GrpUpdater, SubUpdaterFinish, 0, BitConverter.GetBytes(crc).AsSpan()), LongTimeoutMS);
@@ -63,16 +54,10 @@ namespace DRAVANOR.MobileSens.SerialIf
             {
                 return res;
             }
-            int chunk = (int)SerialIf.MaxPayloadSize - sizeof(uint);
-            for (int offset = 0; offset < data.Length; offset += chunk)
+            res = await ApplicationProtocol.WriteChunkedAsync(SerialIf, GrpUpdater, SubUpdaterWrite, 0, data, LongTimeoutMS, action);
+            if (res.IsError)
             {
-                int size = Math.Min(chunk, data.Length - offset);
-                res = await WriteAsync((uint)offset, data.AsSpan(offset, size));
-                if (res.IsError)
-                {
-                    return res;
-                }
-                action?.Report((uint)size);
+                return res;
             }
             return await FinishAsync(new CRC32(CRCPolynomial).CalculateCRC(data));
         }

@@ -62,7 +62,6 @@ public static class Errors
     public const String InvalidValueDescr = "Invalid value";
     public const String InvalidArgumentDescr = "Invalid argument";
     public const String ErrorExDescr = "Exception";
-    public const String DeviceInvalidReferenceDescr = "Invalid device reference";
 
     /// <summary>
     /// Maps a device error code to its text. Any code above AuthFailed (0x0A) gives an empty text.
@@ -134,7 +133,6 @@ public static class Errors
             SerialIfError.InvalidValue => FixedStringHelpers.ToFixedString(InvalidValueDescr),
             SerialIfError.InvalidArgument => FixedStringHelpers.ToFixedString(InvalidArgumentDescr),
             SerialIfError.ErrorEx => FixedStringHelpers.ToFixedString(ErrorExDescr),
-            SerialIfError.DeviceInvalidReference => FixedStringHelpers.ToFixedString(DeviceInvalidReferenceDescr),
             _ => throw new ArgumentException("Invalid SerialIfError", nameof(error)),
         };
     }

@@ -211,11 +211,6 @@ namespace DRAVANOR.SerialIf
         /// An exception occurred.
         ///</summary>
         ErrorEx,
-
-        ///<summary>
-        /// The device reference is invalid.
-        ///</summary>
-        DeviceInvalidReference,
     }
 
     /// <summary>

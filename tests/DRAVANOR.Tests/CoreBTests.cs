@@ -8,15 +8,10 @@ namespace DRAVANOR.Tests;
 public class CoreBTests
 {
     [Fact]
-    public void Crc32_StandardCheckValue()
+    public void FrameCrc_StandardCrc32OverHeaderAndPaddedPayload()
     {
-        var crc = new CRC32(0xEDB88320);
-        Assert.Equal(0xCBF43926u, crc.CalculateCRC(Encoding.ASCII.GetBytes("123456789")));
-    }
+        Assert.Equal(0xCBF43926u, new CRC32(0xEDB88320).CalculateCRC(Encoding.ASCII.GetBytes("123456789")));
 
-    [Fact]
-    public void FrameCrc_CoversHeaderAndPaddedPayload()
-    {
         // ModeOpen (0x00/0x21) with password "pw", request ID 5: 8-byte header, payload padded
         // to 4 bytes, then the CRC-32 of those 12 bytes (little-endian).
         byte[] frame = Convert.FromHexString("002101000500020070770000" + "608CACEC");

@@ -5,11 +5,9 @@ using DRAVANOR.MobileSens.SerialIf;
 using DRAVANOR.MobileSens.SerialIf.Application.Features;
 using DRAVANOR.MobileSens.SerialIf.Application.Setup;
 using DRAVANOR.MobileSens.SerialIf.Applicaton.Sectors.Setup;
-using DRAVANOR.MobileSens.SerialIf.Tasks;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0.LTL;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0.Statistic;
-using DRAVANOR.SerialIf.FTDI;
 using DRAVANOR.SerialIf.FTDI.D2XX.Emulation;
 
 namespace DRAVANOR.Tests;
@@ -23,7 +21,6 @@ using MobileSens = DRAVANOR.MobileSens.SerialIf.MobileSens;
 [Collection("FTD2XX bus")]
 public class DataFileTests
 {
-    private static int next;
     private static readonly string Dir = Directory.CreateTempSubdirectory("data002").FullName;
 
     private static ConfigLow SampleLow(bool incLtl = true) => new(
@@ -208,99 +205,73 @@ public class DataFileTests
         Assert.Equal(Versions(), file.Data.Get<DeviceVersionFeature>());
     }
 
-    private static async Task<(EmulatedDevice Emu, MobileSensDeviceCollector Collector, MobileSens Device, DeviceTaskHandler Handler)> OpenAsync()
-    {
-        var emu = UsbBus.Attach($"MS3{Interlocked.Increment(ref next):D5}");
-        var collector = new MobileSensDeviceCollector(new FTDIHandleCollector());
-        collector.Start();
-        var device = collector.Devices.Single(d => d.SerialNumber == emu.SerialNumber);
-        Assert.True((await device.OpenAsync(MobileSensMode.Service, null)).IsOk);
-        return (emu, collector, device, new DeviceTaskHandler(device));
-    }
-
-    private static async Task CloseAsync((EmulatedDevice Emu, MobileSensDeviceCollector Collector, MobileSens Device, DeviceTaskHandler Handler) s)
-    {
-        s.Handler.Abort();
-        await s.Device.CloseAsync();
-        s.Collector.Dispose();
-        UsbBus.Detach(s.Emu);
-    }
-
     [Fact]
     public async Task ConfigFile_WrittenFromTheDevice_LoadedAndRefusedForOtherVersions()
     {
-        var s = await OpenAsync();
-        try
-        {
-            var config = SampleLow();
-            s.Emu.Application.ActiveConfig = Block(config);
-            string path = Path.Combine(Dir, config.GenFileName(".ms_cfg"));
-            Assert.True((await s.Handler.Execute((d, t) => DeviceExportHelpers.CreateConfigFile(d, path, null!))).IsOk);
-            DeviceVersionFeature versions = (await s.Handler.Execute((d, t) => DeviceExportHelpers.GetDeviceVersionFeatureAsync(d, null!))).Value;
+        await using var s = await DeviceTests.OpenAsync();
+        var config = SampleLow();
+        s.App.ActiveConfig = Block(config);
+        string path = Path.Combine(Dir, config.GenFileName(".ms_cfg"));
+        Assert.True((await s.Handler.Execute((d, t) => DeviceExportHelpers.CreateConfigFile(d, path, null!))).IsOk);
+        DeviceVersionFeature versions = (await s.Handler.Execute((d, t) => DeviceExportHelpers.GetDeviceVersionFeatureAsync(d, null!))).Value;
 
-            Assert.Equal(Block(config), Block(DeviceExportHelpers.ParseConfiguration(path, versions).Value));
-            Assert.Equal("Bridge", DeviceExportHelpers.ParseConfigurationFile(path, versions).Value.Name);
-            var other = versions with { ConfigVersion = ConfigLow.DefHeaderWithoutLtl };
-            Assert.True(DeviceExportHelpers.ParseConfiguration(path, other).IsError);
-        }
-        finally { await CloseAsync(s); }
+        Assert.Equal(Block(config), Block(DeviceExportHelpers.ParseConfiguration(path, versions).Value));
+        Assert.Equal("Bridge", DeviceExportHelpers.ParseConfigurationFile(path, versions).Value.Name);
+        var other = versions with { ConfigVersion = ConfigLow.DefHeaderWithoutLtl };
+        Assert.True(DeviceExportHelpers.ParseConfiguration(path, other).IsError);
     }
 
     [Fact]
     public async Task PriFile_ExportOfTheDevice_ParsesToTheSameData()
     {
-        var s = await OpenAsync();
-        try
-        {
-            var app = s.Emu.Application;
-            var config = SampleLow();
-            app.ActiveConfig = Block(config);
-            app.SetClock(757382400);
-            app.Records.Add(RecordBytes(config, 1, [(-1, 0, 2047, 100, 400), (5, -2048, 1, -3, 8)]));
-            app.Statistics.Add(app.StatEntry(0x01, 0x2A));
-            app.LongTermLog.Add([0x80, 1, 2, 3, 4, 0x2E, 0x09]);
-            app.DeployTime = 123;
-            var factory = new DeviceDataFactory(DeviceDataFactoryHelpers.DeviceFlags_Generate(false), "MS300001", "T-17",
-                new DateOnly(2024, 5, 6), new VersionExt("MobSenP", 1, 0, 0), "A-1", "A-2", "C-3");
-            var user = new DeviceDataUser("Customer", "Bridge sensor", "No. 4", new DateOnly(2025, 1, 2), "text");
-            Assert.True((await s.Handler.Execute((d, t) => d.ApplProto!.DeviceDataFactoryWriteAsync(factory))).IsOk);
-            Assert.True((await s.Handler.Execute((d, t) => d.ApplProto!.DeviceDataUserWriteAsync(user))).IsOk);
-            var pri = new PriInfo(new DateTime(2025, 2, 3, 4, 5, 6, DateTimeKind.Utc), new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc), "Tester", "export");
-            string path = Path.Combine(Dir, $"{s.Emu.SerialNumber}.ms_pri");
+        await using var s = await DeviceTests.OpenAsync();
+        var app = s.App;
+        var config = SampleLow();
+        app.ActiveConfig = Block(config);
+        app.SetClock(757382400);
+        app.Records.Add(RecordBytes(config, 1, [(-1, 0, 2047, 100, 400), (5, -2048, 1, -3, 8)]));
+        app.Statistics.Add(app.StatEntry(0x01, 0x2A));
+        app.LongTermLog.Add([0x80, 1, 2, 3, 4, 0x2E, 0x09]);
+        app.DeployTime = 123;
+        var factory = new DeviceDataFactory(DeviceDataFactoryHelpers.DeviceFlags_Generate(false), "MS300001", "T-17",
+            new DateOnly(2024, 5, 6), new VersionExt("MobSenP", 1, 0, 0), "A-1", "A-2", "C-3");
+        var user = new DeviceDataUser("Customer", "Bridge sensor", "No. 4", new DateOnly(2025, 1, 2), "text");
+        Assert.True((await s.Handler.Execute((d, t) => d.ApplProto!.DeviceDataFactoryWriteAsync(factory))).IsOk);
+        Assert.True((await s.Handler.Execute((d, t) => d.ApplProto!.DeviceDataUserWriteAsync(user))).IsOk);
+        var pri = new PriInfo(new DateTime(2025, 2, 3, 4, 5, 6, DateTimeKind.Utc), new DateTime(2024, 1, 1, 0, 0, 0, DateTimeKind.Utc), "Tester", "export");
+        string path = Path.Combine(Dir, $"{s.Emu.SerialNumber}.ms_pri");
 
-            Assert.True((await s.Handler.Execute((d, t) => DeviceExportHelpers.CreatePriFile(d, path, pri, null!))).IsOk);
-            DeviceVersionFeature versions = (await s.Handler.Execute((d, t) => DeviceExportHelpers.GetDeviceVersionFeatureAsync(d, null!))).Value;
-            IControlData data = DeviceExportHelpers.ParsePriFile(path, versions).Value.Data;
+        Assert.True((await s.Handler.Execute((d, t) => DeviceExportHelpers.CreatePriFile(d, path, pri, null!))).IsOk);
+        DeviceVersionFeature versions = (await s.Handler.Execute((d, t) => DeviceExportHelpers.GetDeviceVersionFeatureAsync(d, null!))).Value;
+        IControlData data = DeviceExportHelpers.ParsePriFile(path, versions).Value.Data;
 
-            Assert.Equal(pri, data.Get<PriInfoFeature>().PriInfo);
-            var records = data.Get<RecordFeature>();
-            Assert.Equal(app.RecordImage(), records.RawData);
-            Assert.Equal((ushort)2, records.RecordData.Records.Single().Header.NumberOfEntries);
-            var logs = data.Get<LogFeature>();
-            Assert.Equal((object)(byte)0x2A, logs.Statistics[1].Records.Single().Entries.Single().Values[1].Value);
-            Assert.Equal((object)(short)0x092E, logs.LTLs.Single().Records.Single().Entries.Single().Values[1].Value);
-            Assert.Equal(new StatisticCounters(123, app.BatteryTime, app.SleepTime, app.ServiceTime, 1), logs.Counters);
-            Assert.Equal(app.LongTermLog.MemoryInfo(), logs.LTLMemInfoRaw);
-            Assert.Equal(app.Statistics.MemoryInfo(), logs.StatMemInfoRaw);
-            Assert.Equal(12, logs.CountMemInfoRaw.Length);
-            Assert.Equal(12, logs.AlarmStateMemInfoRaw.Length);
-            Assert.Equal(Block(config), data.Get<ConfigFeature>().ConfigurationRaw);
-            var info = data.Get<DeviceInfoFeature>();
-            Assert.Equal((factory, user), (info.FactoryData, info.UserData));
-            Assert.NotNull(FirmwareInfoFactory.ReadFirmwareDataZeroTermStrings(info.FirmwareInfoRaw));
+        Assert.Equal(pri, data.Get<PriInfoFeature>().PriInfo);
+        var records = data.Get<RecordFeature>();
+        Assert.Equal(app.RecordImage(), records.RawData);
+        Assert.Equal((ushort)2, records.RecordData.Records.Single().Header.NumberOfEntries);
+        var logs = data.Get<LogFeature>();
+        Assert.Equal((object)(byte)0x2A, logs.Statistics[1].Records.Single().Entries.Single().Values[1].Value);
+        Assert.Equal((object)(short)0x092E, logs.LTLs.Single().Records.Single().Entries.Single().Values[1].Value);
+        Assert.Equal(new StatisticCounters(123, app.BatteryTime, app.SleepTime, app.ServiceTime, 1), logs.Counters);
+        Assert.Equal(app.LongTermLog.MemoryInfo(), logs.LTLMemInfoRaw);
+        Assert.Equal(app.Statistics.MemoryInfo(), logs.StatMemInfoRaw);
+        Assert.Equal(12, logs.CountMemInfoRaw.Length);
+        Assert.Equal(12, logs.AlarmStateMemInfoRaw.Length);
+        Assert.Equal(Block(config), data.Get<ConfigFeature>().ConfigurationRaw);
+        var info = data.Get<DeviceInfoFeature>();
+        Assert.Equal((factory, user), (info.FactoryData, info.UserData));
+        Assert.NotNull(FirmwareInfoFactory.ReadFirmwareDataZeroTermStrings(info.FirmwareInfoRaw));
 
-            // The configuration of a PRI file is refused for another device's versions.
-            Assert.True(DeviceExportHelpers.ParseConfiguration(path, versions).IsOk);
-            Assert.True(DeviceExportHelpers.ParseConfiguration(path, versions with { ApplVersion = new VersionExt("MobSenA", 9, 0, 0) }).IsError);
+        // The configuration of a PRI file is refused for another device's versions.
+        Assert.True(DeviceExportHelpers.ParseConfiguration(path, versions).IsOk);
+        Assert.True(DeviceExportHelpers.ParseConfiguration(path, versions with { ApplVersion = new VersionExt("MobSenA", 9, 0, 0) }).IsError);
 
-            // An older PRI file without the long-term log opens, and its data can be written again.
-            string older = Path.Combine(Dir, $"{s.Emu.SerialNumber}_old.ms_pri");
-            File.WriteAllBytes(older, WithoutSubSectors(File.ReadAllBytes(path), 0x30, 0xA4, 0xA5));
-            IControlData oldData = DeviceExportHelpers.ParsePriFile(older).Value.Data;
-            Assert.Empty(oldData.Get<LogFeature>().LTLs);
-            Assert.True(ControlDataWriter.Write(SectorFileControlFactory.CreateFromData(older, oldData, SectorFileType.PRI, null), null));
-        }
-        finally { await CloseAsync(s); }
+        // An older PRI file without the long-term log opens, and its data can be written again.
+        string older = Path.Combine(Dir, $"{s.Emu.SerialNumber}_old.ms_pri");
+        File.WriteAllBytes(older, WithoutSubSectors(File.ReadAllBytes(path), 0x30, 0xA4, 0xA5));
+        IControlData oldData = DeviceExportHelpers.ParsePriFile(older).Value.Data;
+        Assert.Empty(oldData.Get<LogFeature>().LTLs);
+        Assert.True(ControlDataWriter.Write(SectorFileControlFactory.CreateFromData(older, oldData, SectorFileType.PRI, null), null));
     }
 
     /// <summary>

@@ -20,7 +20,8 @@ public class DeviceTests
 {
     private static int next;
 
-    private sealed record Setup(EmulatedDevice Emu, MobileSensDeviceCollector Collector, MobileSens Device, DeviceTaskHandler Handler)
+    /// <summary>A freshly attached emulated device, opened through the collector, with its job queue.</summary>
+    internal sealed record Setup(EmulatedDevice Emu, MobileSensDeviceCollector Collector, MobileSens Device, DeviceTaskHandler Handler)
         : IAsyncDisposable
     {
         public ApplicationState App => Emu.Application;
@@ -37,7 +38,7 @@ public class DeviceTests
         }
     }
 
-    private static async Task<Setup> OpenAsync(MobileSensMode mode = MobileSensMode.Service)
+    internal static async Task<Setup> OpenAsync(MobileSensMode mode = MobileSensMode.Service)
     {
         var emu = UsbBus.Attach($"MS2{Interlocked.Increment(ref next):D5}");
         var collector = new MobileSensDeviceCollector(new FTDIHandleCollector());

@@ -2,8 +2,6 @@ using System.Text;
 using DRAVANOR.Device;
 using DRAVANOR.MobileSens.SerialIf;
 using DRAVANOR.MobileSens.SerialIf.Tasks;
-using DRAVANOR.SerialIf.FTDI;
-using DRAVANOR.SerialIf.FTDI.D2XX.Emulation;
 
 namespace DRAVANOR.Tests;
 
@@ -105,29 +103,19 @@ public class FirmwareTests
     [Fact]
     public async Task WriteFirmware_DeviceRunsTheNewImage()
     {
-        var emu = UsbBus.Attach("MS000088");
-        var collector = new MobileSensDeviceCollector(new FTDIHandleCollector());
-        collector.Start();
-        MobileSens.SerialIf.MobileSens device = collector.Devices.Single(d => d.SerialNumber == emu.SerialNumber);
-        Assert.True((await device.OpenAsync(MobileSensMode.Service, null)).IsOk);
+        await using var s = await DeviceTests.OpenAsync();
 
         string path = WriteHexFile(Hex((0x08004000, Image(FirmwareType.Application, AppVersion, AppInfo, 2500))));
         UpdaterImage image = UpdateHelper.ParseImages(path).Value.Single();
-        var handler = new DeviceTaskHandler(device);
         DeviceTaskAction? group = null;
-        handler.ActionGroupFactory = title => group = new DeviceTaskAction(title);
-        await handler.Execute("Write Image".ToFixedString(), (dev, _, g) => UpdateHelper.WriteFirmwareAsync(dev, image, true, g));
+        s.Handler.ActionGroupFactory = title => group = new DeviceTaskAction(title);
+        await s.Handler.Execute("Write Image".ToFixedString(), (dev, _, g) => UpdateHelper.WriteFirmwareAsync(dev, image, true, g));
 
         Assert.False(group!.HasError);
         Assert.Equal(image.Size, group.Actions[1].Count);
-        Assert.True(device.IsService);
-        Assert.Equal(AppVersion, (await device.SerialIf.GetApplVersionAsync()).Value);
-        Assert.Equal(AppInfo, (await device.SerialIf.GetFirmwareInfoAsync()).Value);
-
-        handler.Abort();
-        await device.CloseAsync();
-        collector.Dispose();
-        UsbBus.Detach(emu);
+        Assert.True(s.Device.IsService);
+        Assert.Equal(AppVersion, (await s.Device.SerialIf.GetApplVersionAsync()).Value);
+        Assert.Equal(AppInfo, (await s.Device.SerialIf.GetFirmwareInfoAsync()).Value);
         File.Delete(path);
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using DRAVANOR.Cryptography;
+using DRAVANOR.MobileSens.SerialIf;
 using DRAVANOR.SerialIf;
 using DRAVANOR.SerialIf.FTDI;
 using DRAVANOR.SerialIf.FTDI.D2XX.Emulation;
@@ -13,8 +14,7 @@ namespace DRAVANOR.Tests;
 [Collection("FTD2XX bus")]
 public class SerialTests
 {
-    private static readonly SerialIfConfig Config = new(115200, DataBits.Eight, Parity.None, StopBits.One, FlowControl.None, 1024);
-    private static readonly SerialIfMode Service = new("Service", new VersionExt("MobSenS", 1, 0, 0, "SERV"), 0x01);
+    private static readonly SerialIfMode Service = MobileSensModeHelpers.ServiceMode;
 
     /// <summary>Collector started on the bus and the device attached at process start, in a fresh state.</summary>
     private static (SerialIfDeviceCollector, SerialIfDevice, EmulatedDevice) Start()
@@ -22,7 +22,7 @@ public class SerialTests
         var emu = UsbBus.Find(UsbBus.DefaultSerialNumber)!;
         emu.State.Restart();
         emu.State.Password = [];
-        var collector = new SerialIfDeviceCollector(Config, new FTDIHandleCollector());
+        var collector = new SerialIfDeviceCollector(MobileSensDeviceCollector.Config, new FTDIHandleCollector());
         collector.Start();
         return (collector, collector.Devices.Single(d => d.SerialNumber == emu.SerialNumber), emu);
     }

@@ -18,8 +18,8 @@ namespace DRAVANOR.Device
     }
 
     /// <summary>
-    /// Reads firmware infos as the device sends them (the layout the emulated device in
-    /// stubs/FTD2XX follows): one info is six zero-terminated UTF-8 strings in this order
+    /// Reads firmware infos as the device sends them: one info is six zero-terminated UTF-8
+    /// strings in this order
     /// <code>Name \0 Device \0 Version \0 Date \0 Time \0 Revision \0</code>
     /// (an empty field is just its terminator). Several infos (0x31) come back to back without a
     /// count, up to the end of the payload; a payload that ends inside an info is invalid.
@@ -47,7 +47,7 @@ namespace DRAVANOR.Device
             string[] fields = new string[FieldCount];
             for (int i = 0; i < FieldCount; i++)
             {
-                string? field = ReadZeroTermString(stream);
+                string? field = stream.ReadZeroTermString();
                 if (field == null)
                 { return null; }
                 fields[i] = field;
@@ -70,16 +70,6 @@ namespace DRAVANOR.Device
                 infos.Add(info);
             }
             return infos.ToArray();
-        }
-
-        private static string? ReadZeroTermString(Stream stream)
-        {
-            List<byte> bytes = new();
-            int b;
-            while ((b = stream.ReadByte()) > 0)
-            { bytes.Add((byte)b); }
-
-            return b == 0 ? Encoding.UTF8.GetString(bytes.ToArray()) : null;
         }
     }
 }

@@ -7,23 +7,17 @@ public static class ValueFactoryHelper
 {
     public static IEnumerable<IValueFactory> Factories { get; } = new IValueFactory[]
     {
-        new NumberValueFactory<byte>("UInt8"),
-        new NumberValueFactory<sbyte>("Int8"),
-        new NumberValueFactory<ushort>("UInt16"),
-        new NumberValueFactory<short>("Int16"),
-        new NumberValueFactory<uint>("UInt32"),
-        new NumberValueFactory<int>("Int32"),
-        new NumberValueFactory<float>("Float32"),
-        new StringValueFactory("String(UTF8)"),
+        new ValueFactory("UInt8"),
+        new ValueFactory("Int8"),
+        new ValueFactory("UInt16"),
+        new ValueFactory("Int16"),
+        new ValueFactory("UInt32"),
+        new ValueFactory("Int32"),
+        new ValueFactory("Float32"),
+        new ValueFactory("String(UTF8)"),
     };
 
-    private sealed class NumberValueFactory<T>(string descr) : IValueFactory
-        where T : unmanaged, IParsable<T>
-    {
-        public string Descr { get; } = descr;
-    }
-
-    private sealed class StringValueFactory(string descr) : IValueFactory
+    private sealed class ValueFactory(string descr) : IValueFactory
     {
         public string Descr { get; } = descr;
     }

@@ -1,49 +1,17 @@
 namespace DRAVANOR.MobileSens.SerialIf.Tasks
 {
     /// <summary>
-    /// A job without result; <see cref="Task"/> ends with the job.
+    /// A job without result; <see cref="DeviceTask{T}.Task"/> ends with the job.
     /// </summary>
-    public class DeviceTask : IDeviceTask
+    public class DeviceTask : DeviceTask<bool>
     {
-        private readonly Func<MobileSens, CancellationToken, Task> _Job;
-        private readonly CancellationTokenSource _Cts;
-        private readonly TaskCompletionSource _Tcs = new(TaskCreationOptions.RunContinuationsAsynchronously);
-
         public DeviceTask(Func<MobileSens, CancellationToken, Task> job, CancellationTokenSource cts)
+            : base(async (device, token) =>
+            {
+                await job(device, token);
+                return true;
+            }, cts)
         {
-            _Job = job;
-            _Cts = cts;
-        }
-
-        public Task Task => _Tcs.Task;
-
-        public bool IsCancellationRequested => _Cts.IsCancellationRequested;
-
-        public void SetCanceled()
-        {
-            _Tcs.TrySetCanceled(_Cts.Token);
-            _Cts.Dispose();
-        }
-
-        public async Task Execute(MobileSens device)
-        {
-            try
-            {
-                await _Job(device, _Cts.Token);
-                _Tcs.TrySetResult();
-            }
-            catch (OperationCanceledException)
-            {
-                _Tcs.TrySetCanceled(_Cts.Token);
-            }
-            catch (Exception ex)
-            {
-                _Tcs.TrySetException(ex);
-            }
-            finally
-            {
-                _Cts.Dispose();
-            }
         }
     }
 

@@ -69,7 +69,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
                 // Short pause before finishing so the completed progress stays visible.
                 await Task.Delay(1000);
 
-                return StepNavigationStepResult.Finish;
+                return StepNavigationStepResult.Ok;
             }
         }
     }

@@ -44,7 +44,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 
             // Pause on success only, so the finished progress stays visible; failures return at
             // once.
-            if ( res == StepNavigationStepResult.Finish ) await Task.Delay(1000);
+            if ( res == StepNavigationStepResult.Ok ) await Task.Delay(1000);
 
             return res;
         }
@@ -70,7 +70,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             // the editor data is set.
             SetupData.SetData(control.Data);
 
-            return StepNavigationStepResult.Finish;
+            return StepNavigationStepResult.Ok;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             Maybe<string> path = FileHelperGUI.CreateSetupFilePath(SetupData.Name);
             if (path.IsNothing)
             {
-                return StepNavigationStepResult.Canceled;
+                return StepNavigationStepResult.Abort;
             }
 
             ControlData outputData = new(MobileSens.DeviceBrand);

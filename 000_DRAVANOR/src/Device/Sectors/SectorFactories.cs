@@ -55,8 +55,7 @@ namespace DRAVANOR.Device.Sectors
 
         private static T ReadBin(BinaryReader reader, SectorHeader header)
         {
-            byte[] data = reader.ReadBytes((int)(reader.BaseStream.Length - reader.BaseStream.Position));
-            return (T)Activator.CreateInstance(typeof(T), [data])!;
+            return (T)Activator.CreateInstance(typeof(T), [reader.ReadBytes()])!;
         }
     }
 
@@ -105,8 +104,7 @@ namespace DRAVANOR.Device.Sectors
         public static Sector ReadSector(BinaryReader reader, Func<byte, ISectorFactory> getFactory)
         {
             SectorHeader header = new(reader.ReadByte(), reader.ReadUInt16(), reader.ReadUInt32());
-            long left = reader.BaseStream.Length - reader.BaseStream.Position;
-            if (header.Length > left)
+            if (header.Length > reader.szData())
             { throw new InvalidDataException($"Sector 0x{header.Type:X2} longer than its container"); }
 
             ISectorFactory factory = getFactory(header.Type);

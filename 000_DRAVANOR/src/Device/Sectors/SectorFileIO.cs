@@ -38,11 +38,9 @@ namespace DRAVANOR.Device.Sectors
             using BinaryWriter writer = new(stream, Encoding.UTF8, true);
             writer.Write(Encoding.ASCII.GetBytes(Magic));
             writer.Write(FormatVersion);
-            writer.Write(collection.Description.Version.ToBytes());
+            writer.Write(collection.Description.Version);
             writer.Write((byte)collection.Description.Type);
-            byte[] brand = Encoding.UTF8.GetBytes(collection.Description.Brand.Name);
-            writer.Write((ushort)brand.Length);
-            writer.Write(brand);
+            writer.WriteLenString(collection.Description.Brand.Name, LenStringConverter.LenUInt16, Encoding.UTF8);
             writer.Write((byte)options.Crypt);
             writer.Write((byte)options.CRC);
             writer.Write((byte)options.Compression);
@@ -64,7 +62,7 @@ namespace DRAVANOR.Device.Sectors
 
             VersionExt version = new(reader.ReadBytes(VersionExt.Size));
             SectorFileType type = (SectorFileType)reader.ReadByte();
-            string brand = Encoding.UTF8.GetString(reader.ReadBytes(reader.ReadUInt16()));
+            string brand = reader.ReadLenString(LenStringConverter.LenUInt16, Encoding.UTF8);
             SectorOptions options = new((CryptTypes)reader.ReadByte(), (CrcTypes)reader.ReadByte(), (CompressionTypes)reader.ReadByte());
             return new FileHead(version, type, brand, options);
         }
