@@ -56,11 +56,42 @@ namespace DRAVANOR.MobileSens.SerialIf
         /// </summary>
         public DeviceDataFactory? DeviceData { get; private set; }
 
-        public Task<Result<SerialIfError>> OpenAsync(MobileSensMode targetMode, IAuthenticator? authenticator)
-            => OpenAsync(targetMode.ToSerialIfMode(), authenticator!);
+        /// <summary>
+        /// Opens the device in <paramref name="targetMode"/>; <see cref="SerialIfError.NoDevice"/> when service mode is
+        /// asked and the device runs the updater (the open handlers then open it in updater mode).
+        /// </summary>
+        public async Task<Result<SerialIfError>> OpenAsync(MobileSensMode targetMode, IAuthenticator? authenticator)
+        {
+            var res = await OpenAsync(targetMode.ToSerialIfMode(), authenticator!);
+            if (!IsServiceFailed(targetMode, res) || (await OpenAsync()).IsError)
+            {
+                return res;
+            }
+            // The failed open closed the link; it was opened again only to ask for the running mode.
+            res = await UpdaterAsNoDeviceAsync(res);
+            await CloseAsync();
+            return res;
+        }
 
-        public Task<Result<SerialIfError>> SetStateAsync(MobileSensMode targetMode)
-            => SetStateAsync(targetMode.ToSerialIfMode());
+        /// <summary>
+        /// Sets <paramref name="targetMode"/>; <see cref="SerialIfError.NoDevice"/> when service mode is asked and the
+        /// device runs the updater.
+        /// </summary>
+        public async Task<Result<SerialIfError>> SetStateAsync(MobileSensMode targetMode)
+        {
+            var res = await SetStateAsync(targetMode.ToSerialIfMode());
+            return IsServiceFailed(targetMode, res) ? await UpdaterAsNoDeviceAsync(res) : res;
+        }
+
+        /// <summary>Service mode was asked and the device reported another mode's version.</summary>
+        private static bool IsServiceFailed(MobileSensMode targetMode, Result<SerialIfError> res)
+            => targetMode == MobileSensMode.Service && res.IsError && res.Error == SerialIfError.IfFailed;
+
+        private async Task<Result<SerialIfError>> UpdaterAsNoDeviceAsync(Result<SerialIfError> res)
+        {
+            var version = await SerialIf.GetModeVersionAsync();
+            return version.IsOk && version.Value.Equals(MobileSensModeHelpers.UpdaterMode.Version) ? SerialIfError.NoDevice : res;
+        }
 
         /// <summary>
         /// Unlocks the current mode without credentials.

@@ -50,6 +50,11 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// <summary>Sectors in use: the full ones and the one being written.</summary>
         public int UsedSectors => Entries.Count / ChunksPerSector + 1;
 
+        /// <summary>A new entry of this ID: bit 7 is set on the first entry of the ID in the log, so all entries of
+        /// an ID form its one record.</summary>
+        public byte[] NewEntry(byte id, params byte[] values)
+            => [(byte)(Entries.Any(e => (e[0] & 0x7F) == id) ? id : 0x80 | id), .. values];
+
         public void Add(byte[] entry)
         {
             Entries.Add(entry);
@@ -126,10 +131,15 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// <summary>Header of the sensor configuration (live stream configuration and record memory).</summary>
         public byte[] SensorConfigVersion { get; set; } = CfsLog.Header("SCfg", 1, 0, 0);
 
-        /// <summary>The sensors: u16 ID, sample size, and where its config lies in the active configuration
-        /// (offset, size; size 0 = none). The tick sensor (ID 0) is in the live stream only.</summary>
+        /// <summary>The sensors of the live stream: u16 ID, sample size, and where its config lies in the active
+        /// configuration (offset, size; size 0 = none): tick, acceleration, temperature.</summary>
         public List<(ushort Id, byte DataSize, int ConfigOffset, byte ConfigSize)> Sensors { get; } =
             new() { (0x0000, 2, 0, 0), (0x0001, 6, 80, 7), (0x0003, 2, 0, 0) };
+
+        /// <summary>The sensors of the records, in the order of their samples: acceleration (static config: range,
+        /// rate, filter, OSR), trigger (static config: the trigger block), ramp (no static config).</summary>
+        public static readonly (ushort Id, byte DataSize, int ConfigOffset, byte ConfigSize, byte StaticSize)[] RecordSensors =
+            [(0x0001, 6, 80, 7, 4), (0x0002, 8, 94, 16, 16), (0x8000, 2, 72, 8, 0)];
 
         public byte[] DefaultConfig { get; set; }
         public byte[] ActiveConfig { get; set; }
@@ -177,6 +187,9 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// <summary>Samples produced so far (drives the live sample values).</summary>
         public uint SampleCount { get; set; }
         public short TemperatureCentiDeg { get; set; } = 2350;
+        /// <summary>Raw 12-bit accelerometer Y and Z; X swings around 0 with the sample count.</summary>
+        public short AccY { get; set; }
+        public short AccZ { get; set; } = 512;
 
         public ApplicationState()
         {
@@ -214,14 +227,59 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         private ushort Tick => (ushort)clock.ElapsedMilliseconds;
 
         /// <summary>A statistics entry: entry ID (0 DeviceState, 1 RecordSaved, 2 Deleted), u32 time, u8 value.</summary>
-        public byte[] StatEntry(byte id, byte value)
+        public byte[] StatEntry(byte id, byte value) => Statistics.NewEntry(id, [.. BitConverter.GetBytes(Now), value]);
+
+        /// <summary>A long-term-log entry of the present temperature: entry ID 0, u32 time, i16 temperature.</summary>
+        public void LogTemperature()
+            => LongTermLog.Add(LongTermLog.NewEntry(0x00, [.. BitConverter.GetBytes(Now), .. BitConverter.GetBytes(TemperatureCentiDeg)]));
+
+        public void EraseRecords()
         {
-            var data = new byte[6];
-            data[0] = (byte)(0x80 | id);
-            BinaryPrimitives.WriteUInt32LittleEndian(data.AsSpan(1), Now);
-            data[5] = value;
-            return data;
+            Records.Clear();
+            Statistics.Add(StatEntry(0x02, 0x10)); // Deleted: Records
         }
+
+        internal ushort ConfigU16(int offset) => BinaryPrimitives.ReadUInt16LittleEndian(ActiveConfig.AsSpan(offset));
+
+        /// <summary>
+        /// A trigger event: NumEntries sample sets of the record sensors at the configured rate, stored as the next
+        /// "RECO" record, and a RecordSaved statistics entry with its trigger peak. Trigger = |X|, hold = the sum of
+        /// the trigger over the last TrgThresholdTime (at most 128 samples); ramp = IncVal every TickMS up to MaxVal.
+        /// </summary>
+        public void SaveRecord(string serial, byte[] firmwareVersion)
+        {
+            ushort freq = Math.Max(ConfigU16(88), (ushort)1), entries = ConfigU16(90);
+            uint tickMs = Math.Max(BinaryPrimitives.ReadUInt32LittleEndian(ActiveConfig.AsSpan(72)), 1u);
+            int window = Math.Clamp(ConfigU16(100) * freq / 10000, 1, 128);
+            var acc = Enumerable.Range(0, entries).Select(_ => AccSample(SampleCount++)).ToArray();
+            int[] trg = acc.Select(a => Math.Abs((int)a.X)).ToArray();
+            using var ms = new MemoryStream();
+            using var w = new BinaryWriter(ms);
+            w.Write(RecordVersion);
+            w.Write(Now);
+            w.Write(Encoding.ASCII.GetBytes(serial.PadRight(16, '\0')[..16]));
+            w.Write(firmwareVersion);
+            ushort[] fields = [(ushort)trg.DefaultIfEmpty().Max(), (ushort)RecordSensors.Length, freq, (ushort)(Records.Count + 1),
+                entries, (ushort)(entries / 4), 0];
+            foreach (ushort field in fields) w.Write(field);
+            w.Write(TemperatureCentiDeg);
+            foreach (var sensor in RecordSensors) { w.Write(sensor.Id); w.Write(sensor.DataSize); w.Write(sensor.StaticSize); }
+            foreach (var sensor in RecordSensors) w.Write(ActiveConfig, sensor.ConfigOffset, sensor.StaticSize);
+            w.Write(0u);
+            for (int i = 0; i < entries; i++)
+            {
+                foreach (short axis in new[] { acc[i].X, acc[i].Y, acc[i].Z }) w.Write((ushort)(axis & 0xFFF));
+                w.Write(trg[i]);
+                w.Write(trg[Math.Max(0, i - window + 1)..(i + 1)].Sum());
+                w.Write((ushort)((uint)i * 10000 / freq / tickMs * ConfigU16(76) % (ConfigU16(78) + 1)));
+            }
+            while (ms.Length % 4 != 0) w.Write((byte)0);
+            w.Write(Crc32.Calculate(ms.ToArray()));
+            Records.Add(ms.ToArray());
+            Statistics.Add(StatEntry(0x01, (byte)Math.Min(255, (int)fields[0]))); // RecordSaved: trigger level
+        }
+
+        private (short X, short Y, short Z) AccSample(uint n) => ((short)(n % 64 - 32), AccY, AccZ);
 
         /// <summary>STAT values (4,0) time, (1,1) state event, (1,2) trigger level, (1,3) deleted ID;
         /// entries 0 DeviceState [0,1], 1 RecordSaved [0,2], 2 Deleted [0,3], one chunk each.</summary>
@@ -275,15 +333,12 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             return c;
         }
 
-        private IEnumerable<(ushort Id, byte DataSize, int ConfigOffset, byte ConfigSize)> SensorsOf(bool withTick)
-            => Sensors.Where(s => withTick || s.Id != 0x0000);
-
         /// <summary>Sensor descriptors of the records and the live stream: u16 ID, u8 DataSize, u8 ConfigSize, config.</summary>
-        private byte[] SensorDescriptors(bool withTick)
+        private byte[] SensorDescriptors(IEnumerable<(ushort Id, byte DataSize, int ConfigOffset, byte ConfigSize)> sensors)
         {
             using var ms = new MemoryStream();
             using var w = new BinaryWriter(ms);
-            foreach (var sensor in SensorsOf(withTick))
+            foreach (var sensor in sensors)
             {
                 w.Write(sensor.Id); w.Write(sensor.DataSize); w.Write(sensor.ConfigSize);
                 w.Write(ActiveConfig, sensor.ConfigOffset, sensor.ConfigSize);
@@ -294,10 +349,10 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// <summary>The stream configuration: "SCfg" 1.0.0, u8 count, descriptors.</summary>
         public byte[] StreamConfig()
         {
-            var desc = SensorDescriptors(true);
+            var desc = SensorDescriptors(Sensors);
             var data = new byte[9 + desc.Length];
             SensorConfigVersion.CopyTo(data, 0);
-            data[8] = (byte)SensorsOf(true).Count();
+            data[8] = (byte)Sensors.Count;
             desc.CopyTo(data, 9);
             return data;
         }
@@ -316,9 +371,10 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             s[0] = 0;
             BinaryPrimitives.WriteUInt16LittleEndian(s[1..], Tick);
             s[3] = 1;
-            BinaryPrimitives.WriteInt16LittleEndian(s[4..], (short)(n % 64 - 32));
-            BinaryPrimitives.WriteInt16LittleEndian(s[6..], 0);
-            BinaryPrimitives.WriteInt16LittleEndian(s[8..], 512);
+            var (x, y, z) = AccSample(n);
+            BinaryPrimitives.WriteInt16LittleEndian(s[4..], x);
+            BinaryPrimitives.WriteInt16LittleEndian(s[6..], y);
+            BinaryPrimitives.WriteInt16LittleEndian(s[8..], z);
             s[10] = 2;
             BinaryPrimitives.WriteInt16LittleEndian(s[11..], TemperatureCentiDeg);
             return data;
@@ -331,8 +387,8 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
             using var ms = new MemoryStream();
             ms.Write(SensorConfigVersion);
             ms.Write(ActiveConfig, 88, 6);
-            ms.WriteByte((byte)SensorsOf(false).Count());
-            ms.Write(SensorDescriptors(false));
+            ms.WriteByte((byte)RecordSensors.Length);
+            ms.Write(SensorDescriptors(RecordSensors.Select(s => (s.Id, s.DataSize, s.ConfigOffset, s.ConfigSize))));
             long area = ms.Length;
             foreach (var record in Records)
             {
@@ -378,6 +434,30 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
 
         /// <summary>Extension point for the updater command groups.</summary>
         partial void InstallUpdaterGroups();
+
+        /// <summary>A trigger event of this device (<see cref="ApplicationState.SaveRecord"/>).</summary>
+        public void SaveRecord()
+        {
+            lock (Application) Application.SaveRecord(SerialNumber, State.ApplVersion.ToBytes());
+        }
+
+        /// <summary>
+        /// What a device in use holds, put there by its own recording and logging: a day of long-term-log temperatures
+        /// at the configured sample time (polling x multiplier), a record, an erase of the records, two more records.
+        /// </summary>
+        public void FillAsInUse()
+        {
+            var app = Application;
+            uint start = app.Now, sampleTime = (uint)app.ConfigU16(134) * app.ConfigU16(136);
+            for (uint i = 0; i < 144; i++)
+            {
+                app.SetClock(start + i * sampleTime);
+                app.TemperatureCentiDeg = (short)(2000 + 300 * Math.Sin(i * Math.PI / 72));
+                app.LogTemperature();
+                if (i is 30 or 90 or 120) SaveRecord();
+                if (i == 60) app.EraseRecords();
+            }
+        }
 
         private static DeviceReply Invalid(uint code = DeviceErrors.InvalidPayload) => throw new DeviceErrorException(code);
 
@@ -448,8 +528,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
                     case 0x01: return DeviceReply.Stream(Chunks(app.RecordImage()));
                     case 0x02:
                     case 0x03:
-                        app.Records.Clear();
-                        app.Statistics.Add(app.StatEntry(0x02, 0x10)); // Deleted: Records
+                        app.EraseRecords();
                         return DeviceReply.Answer();
                     default: return NotImplemented();
                 }

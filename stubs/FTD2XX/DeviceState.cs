@@ -98,9 +98,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         /// <summary>The request ID the device expects next.</summary>
         public byte RequestId { get; set; }
 
-        /// <summary>Number of ModeTrigger commands received.</summary>
-        public int TriggerCount { get; set; }
-
         /// <summary>Largest payload of a frame the device receives or sends (SerialIfConfig.MaxPayloadSize).</summary>
         public int MaxPayloadSize { get; set; } = 1024;
 

@@ -71,11 +71,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
                     {
                         return DeviceReply.Error(DeviceErrors.Closed);
                     }
-                    if (request.Sub == SysModeTrigger)
-                    {
-                        state.TriggerCount++;
-                    }
-                    else
+                    if (request.Sub != SysModeTrigger)
                     {
                         state.Password = request.Sub == SysSetPasswd ? request.Payload : [];
                     }

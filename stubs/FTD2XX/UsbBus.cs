@@ -1,5 +1,6 @@
 // Stand-in part: the USB bus behind the FTDI D2XX stand-in, with the emulated MobileSens devices plugged into it.
-// One device is attached when the process starts (first use of the bus); tests attach and detach more.
+// One device, filled as a device in use, is attached when the process starts (first use of the bus); tests attach
+// and detach more, which stay empty unless the test fills them.
 // The System.Management stand-in turns the bus events into WMI creation/deletion events.
 namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
 {
@@ -11,7 +12,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
 
     public static class UsbBus
     {
-        /// <summary>Adapter serial number of the device attached at process start.</summary>
+        /// <summary>Adapter serial number of the device attached at process start (it holds what a device in use holds).</summary>
         public const string DefaultSerialNumber = "MS000001";
 
         private static readonly object sync = new();
@@ -23,7 +24,9 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
 
         static UsbBus()
         {
-            Attach(new EmulatedDevice(DefaultSerialNumber));
+            var device = new EmulatedDevice(DefaultSerialNumber);
+            device.FillAsInUse();
+            Attach(device);
         }
 
         /// <summary>The attached devices, in attach order.</summary>

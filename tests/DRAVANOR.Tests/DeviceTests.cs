@@ -1,7 +1,9 @@
 using DRAVANOR.MobileSens.SerialIf;
 using DRAVANOR.MobileSens.SerialIf.Application;
+using DRAVANOR.MobileSens.SerialIf.Application.Features;
 using DRAVANOR.MobileSens.SerialIf.Tasks;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0;
+using DRAVANOR.MobileSens.SerialIf.V1_0_0.LTL;
 using DRAVANOR.MobileSens.SerialIf.V1_0_0.Statistic;
 using DRAVANOR.SerialIf;
 using DRAVANOR.SerialIf.FTDI;
@@ -20,8 +22,8 @@ public class DeviceTests
 {
     private static int next;
 
-    /// <summary>A freshly attached emulated device, opened through the collector, with its job queue.</summary>
-    internal sealed record Setup(EmulatedDevice Emu, MobileSensDeviceCollector Collector, MobileSens Device, DeviceTaskHandler Handler)
+    /// <summary>An emulated device (freshly attached unless given), opened through the collector, with its job queue.</summary>
+    internal sealed record Setup(EmulatedDevice Emu, MobileSensDeviceCollector Collector, MobileSens Device, DeviceTaskHandler Handler, bool Own)
         : IAsyncDisposable
     {
         public ApplicationState App => Emu.Application;
@@ -34,18 +36,21 @@ public class DeviceTests
             Handler.Abort();
             await Device.CloseAsync();
             Collector.Dispose();
-            UsbBus.Detach(Emu);
+            if (Own)
+            {
+                UsbBus.Detach(Emu);
+            }
         }
     }
 
-    internal static async Task<Setup> OpenAsync(MobileSensMode mode = MobileSensMode.Service)
+    internal static async Task<Setup> OpenAsync(MobileSensMode mode = MobileSensMode.Service, EmulatedDevice? atStart = null)
     {
-        var emu = UsbBus.Attach($"MS2{Interlocked.Increment(ref next):D5}");
+        var emu = atStart ?? UsbBus.Attach($"MS2{Interlocked.Increment(ref next):D5}");
         var collector = new MobileSensDeviceCollector(new FTDIHandleCollector());
         collector.Start();
         var device = collector.Devices.Single(d => d.SerialNumber == emu.SerialNumber);
         Assert.True((await device.OpenAsync(mode, null)).IsOk);
-        return new Setup(emu, collector, device, new DeviceTaskHandler(device));
+        return new Setup(emu, collector, device, new DeviceTaskHandler(device), atStart is null);
     }
 
     [Fact]
@@ -284,6 +289,70 @@ public class DeviceTests
         Assert.Null(s.Device.ApplProto);
         var res = await s.Handler.Execute((device, token) => new ApplicationProtocol(device.SerialIf).DeviceUBattRawGetAsync());
         Assert.Equal(SerialIfError.InvalidMode, res.Error);
+    }
+
+    [Fact]
+    public async Task DeviceAtStart_RecordsReadAndDecoded_LogsOneRecordEachAfterTimeSet()
+    {
+        await using var s = await OpenAsync(atStart: UsbBus.Find(UsbBus.DefaultSerialNumber));
+        var raw = await s.Appl(p => p.GetRecordsDataAsync(null));
+        var (records, bytes) = RecordStreamHelpers.ParseRecordDataAndRaw(raw.Value).Value;
+        Assert.Equal(raw.Value.ToArray(), bytes);
+        Assert.Equal(new ushort[] { 1, 2 }, records.Records.Select(r => r.Header.RecordNumber));
+
+        // As the record plot: sensors from the memory's descriptors, each signal's static config by ID, then the samples.
+        ISensor[] sensors = SensorFactory.CreateSensors(records.Sensors);
+        var acc = Assert.IsType<AccLowSensor>(sensors[0]);
+        var trg = Assert.IsType<TrgSensor>(sensors[1]);
+        Assert.IsType<RampSensor>(sensors[2]);
+        trg.Acc = acc;
+        var record = records.Records[1];
+        foreach (var signal in record.Signals)
+        {
+            sensors.Single(sensor => sensor.ID == signal.ID).ProcessStaticConfig(signal.Config);
+        }
+        double lsb = 2 * ConfigExtensions.ToDouble(acc.Config!.Range) * 9.80665 / 4096;
+        var entries = record.Entries;
+        var (x, y, z) = acc.GetValue(entries[0][0]);
+        Assert.Equal((0.0, 512 * lsb), (Math.Round(y, 9), Math.Round(z, 9)));
+        Assert.Equal(Math.Abs(x), trg.GetValue(entries[0][1]).Trg, 6);
+        Assert.Equal(entries.Max(e => Math.Abs(acc.GetValue(e[0]).Item1)), record.Header.MaxTriggerValue * lsb, 6);
+
+        // Export device: the .ms_pri file converts every record signal and reads back.
+        string path = Path.Combine(Path.GetTempPath(), $"{s.Emu.SerialNumber}_{Guid.NewGuid():N}.ms_pri");
+        var pri = new PriInfo(DateTime.UtcNow, DateTime.UtcNow, "Tester", "in use");
+        Assert.True((await s.Handler.Execute((d, t) => DeviceExportHelpers.CreatePriFile(d, path, pri, null!))).IsOk);
+        Assert.Equal(bytes, DeviceExportHelpers.ParsePriFile(path).Value.Data.Get<RecordFeature>().RawData);
+
+        Assert.True((await s.Appl(p => p.DeviceDateTimeSetAsync(DateTime.UtcNow))).IsOk);
+        var logs = (await s.Appl(p => p.StatisticsGetDataAsync(null))).Value.ParseStatisticLogs().Value;
+        Assert.Equal(new[] { "DeviceState", "RecordSaved", "Deleted" }, logs.Select(l => l.Name.Value));
+        Assert.All(logs, log => Assert.Equal(1u, log.RecordCount));
+        Assert.Equal(3, logs[1].Records[0].Entries.Length);
+        var ltl = (await s.Appl(p => p.LTLGetDataAsync(null))).Value.ParseLTLLogs().Value.Single();
+        Assert.Equal(144, ltl.Records.Sum(r => r.Entries.Length));
+    }
+
+    [Fact]
+    public async Task DeviceInUpdaterMode_ServiceAsksGiveNoDevice_SoTheHandlersOpenTheUpdater()
+    {
+        var emu = UsbBus.Attach($"MS2{Interlocked.Increment(ref next):D5}");
+        using var collector = new MobileSensDeviceCollector(new FTDIHandleCollector());
+        collector.Start();
+        var device = collector.Devices.Single(d => d.SerialNumber == emu.SerialNumber);
+        emu.State.ModeId = DeviceState.UpdaterModeId;
+
+        // MobileSensOpenCloseHandler: open in service mode, on NoDevice in updater mode.
+        Assert.Equal(SerialIfError.NoDevice, (await device.OpenAsync(MobileSensMode.Service, null)).Error);
+        Assert.False(device.IsOpen);
+        // MobileSensOpenCloseHandlerAuth: open the link, set service mode, on NoDevice the updater mode.
+        Assert.True((await device.OpenAsync()).IsOk);
+        Assert.Equal(SerialIfError.NoDevice, (await device.SetStateAsync(MobileSensMode.Service)).Error);
+        Assert.True((await device.SetStateAsync(MobileSensMode.Updater)).IsOk);
+        Assert.True(device.IsUpdater && device.UpdaterProto is not null);
+
+        await device.CloseAsync();
+        UsbBus.Detach(emu);
     }
 
     [Fact]
