@@ -25,13 +25,26 @@ public class App : Application
         base.OnStartup(e);
         // First: collector events, command refreshes and message boxes go through it.
         DispatcherHelper.Setup(Dispatcher);
+        // An exception that no command catches is shown, and the program keeps running.
+        DispatcherUnhandledException += (sender, args) =>
+        {
+            ExceptionMessageBox.Show(args.Exception);
+            args.Handled = true;
+        };
 
         ApplicationBuilder builder = new();
         builder.ConfigureMobileSensGUI();
         services = (ServiceProvider)builder.Build();
         MessageService.Current = services.GetRequiredService<IMessageService>();
 
-        PlotSettingsSerializer.Load(PlotGUISettings.GlobalPath);
+        // A settings file that cannot be read keeps the built-in settings, as the watcher does.
+        try
+        {
+            PlotSettingsSerializer.Load(PlotGUISettings.GlobalPath);
+        }
+        catch (Exception)
+        {
+        }
         SettingsWatcher.SetupWatch(PlotGUISettings.GlobalPath, PlotSettingsSerializer.Load);
 
         // FTDI handles -> MobileSens devices -> one view model per device -> the selected device.

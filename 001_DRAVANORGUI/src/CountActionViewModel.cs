@@ -23,7 +23,7 @@ namespace DRAVANOR.GUI
             OnPropertyChanged(nameof(Value));
         }
 
-        public string Unit => _action.Unit.Value;
+        public string Unit => _action.Unit?.Value;
 
         public virtual uint Value => _action.Current;
         public CountActionViewModel(ICountActionHandler action) : base(action)

@@ -142,8 +142,8 @@ public class DeviceAuthCHAPDialogViewModel : DlgViewModel<XoRChallengeAuthentica
     /// </summary>
     protected override void OnOk()
     {
-        // OK is ignored while CanOk is false.
-        if (this.CanOk)
+        // OK is ignored while AllowOk is false.
+        if (this.AllowOk)
         {
             // The authenticator is built from the response block.
             this.Ok(new XoRChallengeAuthenticator(this.Response.ToBlock()));

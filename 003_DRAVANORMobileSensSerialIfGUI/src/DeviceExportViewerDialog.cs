@@ -101,7 +101,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public DeviceDataUserViewModel DeviceUserVM { get; }
 
 
-        public LogHandleViewModel? Statistics { get; set; }
+        private LogHandleViewModel? statistics;
+        public LogHandleViewModel? Statistics { get => statistics; set => SetProperty(ref statistics, value); }
 
         public LTLLogControlViewModel LTLVM { get; set; }
 

@@ -116,6 +116,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             // A titled job reports to a progress dialog shown while it runs.
             TaskHandler.ActionGroupFactory = ActionDialogViewModel.Show;
             SerialIf = new SerialIfDeviceViewModel(model.SerialIfDevice);
+            // SerialIf raises its state on every device state change; the mode is read again then.
+            SerialIf.PropertyChanged += (_, _) => OnPropertyChanged(nameof(Mode));
         }
 
         /// <summary>

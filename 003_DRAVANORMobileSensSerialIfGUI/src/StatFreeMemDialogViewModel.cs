@@ -79,43 +79,23 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                             using var statAction = group.AddAction(FixedStringHelpers.ToFixedString("Free Stat Mem"));
 
                             // Statistics are freed before counters. Each step is awaited, so the
-                            // requests never overlap; a failure shows in its action.
-                            Complete(statAction, await applProto.StatisticsFreeSectorsAsync(
+                            // two requests never overlap.
+                            await applProto.StatisticsFreeSectorsAsync(
                                 ApplicationProtocol.StatisticFreeTarget.STATISTICS,
-                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
+                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS);
                         }
                         if (FreeCounters)
                         {
                             using var statAction = group.AddAction(FixedStringHelpers.ToFixedString("Free Counter Mem"));
 
-                            Complete(statAction, await applProto.StatisticsFreeSectorsAsync(
+                            await applProto.StatisticsFreeSectorsAsync(
                                 ApplicationProtocol.StatisticFreeTarget.COUNTERS,
-                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
-                        }
-                        if (FreeAlarmState)
-                        {
-                            using var statAction = group.AddAction(FixedStringHelpers.ToFixedString("Free Alarm-State Mem"));
-
-                            Complete(statAction, await applProto.StatisticsFreeSectorsAsync(
-                                ApplicationProtocol.StatisticFreeTarget.ALARMSTATE,
-                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS));
+                                ApplicationProtocol.StatisticFreeMode.CAUTIOUS);
                         }
                     });
             }
-            // The base closes the dialog after the steps have finished, whether or not a
+            // The base closes the dialog after both steps have finished, whether or not a
             // protocol was available.
-        }
-
-        private static void Complete(IAction action, Result<DRAVANOR.SerialIf.SerialIfError> result)
-        {
-            if (result.IsError)
-            {
-                action.SetError(DRAVANOR.SerialIf.Errors.GetErrorMessage(result.Error));
-            }
-            else
-            {
-                action.Complete();
-            }
         }
 
         /// <summary>

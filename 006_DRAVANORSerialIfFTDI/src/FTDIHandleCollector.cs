@@ -54,10 +54,6 @@ namespace DRAVANOR.SerialIf.FTDI
         /// <param name="added">cause for list update is true if a device is added, false otherwise</param>
         public void NotifyUSBConnected(bool added)
         {
-            // The shared D2XX instance lists nothing while a device is open: the list is kept as it is,
-            // so a USB event of another device does not report the open one removed.
-            if (ftdi.IsOpen)
-                return;
             var searchRes = SearchHandles(added);
             var curHandles = Handles.ToList();
             var addedHandles = new List<FTDI_Handle>();

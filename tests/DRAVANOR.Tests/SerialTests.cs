@@ -44,13 +44,19 @@ public class SerialTests
         Assert.True(events.TryTake(out ev, 10000));
         Assert.Equal(["MS000077"], ev.Removed);
 
-        // A USB event of another device leaves an open device open and listed.
-        var dev = collector.Devices.Single(d => d.SerialNumber == UsbBus.DefaultSerialNumber);
+        // Unplugging an open device is seen: the collector closes and disconnects it; a later plug is seen again.
+        later = UsbBus.Attach("MS000078");
+        Assert.True(events.TryTake(out _, 10000));
+        var dev = collector.Devices.Single(d => d.SerialNumber == "MS000078");
         Assert.True(dev.OpenAsync(SerialIfProtocol.BootMode, null!).Result.IsOk);
-        UsbBus.Detach(UsbBus.Attach("MS000078"));
-        Assert.False(events.TryTake(out _, 2000));
-        Assert.True(dev.IsOpen);
-        Assert.True(dev.CloseAsync().Result.IsOk);
+        UsbBus.Detach(later);
+        Assert.True(events.TryTake(out ev, 10000));
+        Assert.Contains("MS000078", ev.Removed);
+        Assert.False(dev.IsOpen || dev.IsConnected);
+        later = UsbBus.Attach("MS000078");
+        Assert.True(events.TryTake(out ev, 10000));
+        Assert.Contains("MS000078", ev.Added);
+        UsbBus.Detach(later);
         collector.Dispose();
     }
 

@@ -11,10 +11,10 @@ namespace DRAVANOR.Progress
     {
         private int _Current;
 
-        /// <param name="unit">Unit shown after the count; null for none (an empty unit).</param>
+        /// <param name="unit">Unit shown after the count; null for none.</param>
         public CountAction(IString name, IString? unit) : base(name)
         {
-            Unit = unit ?? FixedStringHelpers.Empty;
+            Unit = unit!;
         }
 
         public IString Unit { get; }

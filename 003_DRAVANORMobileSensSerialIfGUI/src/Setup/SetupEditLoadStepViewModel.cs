@@ -51,6 +51,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 
         private StepNavigationStepResult Execute(IActionGroup actionGroup)
         {
+            MSSectorFileFactory.Setup();
+
             ISectorFileControl control;
 
             using (ICountAction action = actionGroup.AddCountAction(FixedStringHelpers.ToFixedString("Load Setup File")))

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using DRAVANOR.Device;
 using DRAVANOR.Device.Sectors;
 using DRAVANOR.GUI;
+using DRAVANOR.MobileSens.SerialIf.Application.Sectors;
 using DRAVANOR.MobileSens.SerialIf.Applicaton.Sectors.Setup;
 using DRAVANOR.MobileSens.SerialIf.Tasks;
 
@@ -38,6 +39,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         /// </summary>
         public static void ShowDialog(IDeviceTaskHandler taskHandler, string path)
         {
+            MSSectorFileFactory.Setup();
+
             ISectorFileControl? file = ControlDataReader.ReadSetupFile(path, new SetupSectorConverter(), MobileSens.DeviceBrand, null);
             if (file is null)
             {
