@@ -101,7 +101,6 @@ namespace DRAVANOR.MobileSens.SerialIf
         {
             STATISTICS = 0x00,
             COUNTERS = 0x01,
-            ALARMSTATE = 0x02,
         }
 
         /// <summary>How much a free request frees (value = high byte of Param): CAUTIOUS frees every full

@@ -566,10 +566,6 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
                                 app.CounterUsedSectors = 1;
                                 app.Statistics.Add(app.StatEntry(0x02, 0x24)); // Deleted: Counters, all but current
                                 break;
-                            case 0x02:
-                                app.AlarmStateUsedSectors = 1;
-                                app.Statistics.Add(app.StatEntry(0x02, 0x44)); // Deleted: Alarm-State, all but current
-                                break;
                             default: return Invalid(DeviceErrors.InvalidReq);
                         }
                         return DeviceReply.Answer();

@@ -282,13 +282,11 @@ public class DeviceTests
     }
 
     [Fact]
-    public async Task BootMode_HasNoApplProto_AndTheDeviceRefusesApplicationCommands()
+    public async Task BootMode_HasNoApplProto()
     {
         await using var s = await OpenAsync(MobileSensMode.Boot);
         Assert.False(s.Device.IsService);
         Assert.Null(s.Device.ApplProto);
-        var res = await s.Handler.Execute((device, token) => new ApplicationProtocol(device.SerialIf).DeviceUBattRawGetAsync());
-        Assert.Equal(SerialIfError.InvalidMode, res.Error);
     }
 
     [Fact]

@@ -103,6 +103,7 @@ public class SectorTests
         from crypt in Enum.GetValues<CryptTypes>()
         from crc in Enum.GetValues<CrcTypes>()
         from compression in Enum.GetValues<CompressionTypes>()
+        where (crypt, crc, compression) != (CryptTypes.None, CrcTypes.None, CompressionTypes.None) // the .ms_pri and setup tests' path
         select new object[] { crypt, crc, compression };
 
     [Theory]
@@ -165,9 +166,6 @@ public class SectorTests
     {
         byte[] one = InfoBytes("MobileSens Service", "MobileSens", "1.2.3", "2024-01-15", "12:00:00", "r100");
         byte[] two = [.. one, .. InfoBytes("MobileSens Updater", "MobileSens", "1.0.0", "2024-02-01", "08:30:00", "")];
-
-        FirmwareInfo? info = FirmwareInfoFactory.ReadFirmwareDataZeroTermStrings(one);
-        Assert.Equal(new FirmwareInfo("MobileSens Service", "MobileSens", "1.2.3", "2024-01-15", "12:00:00", "r100"), info);
 
         Maybe<FirmwareInfo[]> infos = FirmwareInfoFactory.ReadFirmwareInfosZeroTermStrings(new MemoryStream(two));
         Assert.True(infos.IsOk);

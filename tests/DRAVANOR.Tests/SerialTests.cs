@@ -4,6 +4,7 @@ using DRAVANOR.MobileSens.SerialIf;
 using DRAVANOR.SerialIf;
 using DRAVANOR.SerialIf.FTDI;
 using DRAVANOR.SerialIf.FTDI.D2XX.Emulation;
+using D2XX = DRAVANOR.SerialIf.FTDI.D2XX.FTDI;
 
 namespace DRAVANOR.Tests;
 
@@ -157,5 +158,58 @@ public class SerialTests
         Assert.True((await dev.CloseAsync()).IsOk);
         emu.UnregisterGroup(0x70);
         collector.Dispose();
+    }
+
+    [Fact]
+    public async Task WireTrace_LogsTheFramesOfARequestAndItsAnswer()
+    {
+        var (collector, dev, _) = Start();
+        Assert.True((await dev.OpenAsync(SerialIfProtocol.BootMode, null!)).IsOk);
+        using var trace = new StringWriter();
+        using var listener = new System.Diagnostics.TextWriterTraceListener(trace);
+        System.Diagnostics.Trace.Listeners.Add(listener);
+        dev.SerialIf.LogEnable();
+        Assert.True((await dev.SerialIf.GetModeVersionAsync()).IsOk);
+        dev.SerialIf.LogDisable();
+        Assert.True((await dev.SerialIf.GetModeVersionAsync()).IsOk);
+        System.Diagnostics.Trace.Listeners.Remove(listener);
+        listener.Flush();
+
+        string[] frames = trace.ToString().Split('\n').Where(l => l.Contains("] Send ") || l.Contains("] Received ")).ToArray();
+        Assert.Equal(2, frames.Length);
+        Assert.Contains("] Send 0x00:0x00,0x0000(pl:0x0000)", frames[0]);
+        Assert.Contains($"] Received 0x00:0x00,0x0000(pl:0x{VersionExt.Size:X4})", frames[1]);
+        Assert.True((await dev.CloseAsync()).IsOk);
+        collector.Dispose();
+    }
+
+    [Fact]
+    public async Task Adapter_DiagnosticsAndEepromStrings()
+    {
+        var emu = UsbBus.Attach("MS000079");
+        emu.ChipType = D2XX.FT_DEVICE.FT_DEVICE_232R;
+        var collector = new SerialIfDeviceCollector(MobileSensDeviceCollector.Config, new FTDIHandleCollector());
+        collector.Start();
+        var dev = collector.Devices.Single(d => d.SerialNumber == "MS000079");
+        Assert.True((await dev.OpenAsync(SerialIfProtocol.BootMode, null!)).IsOk);
+        var hal = (SerialIf_HAL)dev.SerialIf.HAL;
+
+        Assert.Matches(@"^DriverVersion:\d+, LibraryVersion:\d+$", hal.FTDI.GetDriverInfo());
+        Assert.True(hal.FTDI.TryGetNodeDescription(hal.Handle!, out var node));
+        Assert.Equal($"MobileSens(MS000079){Environment.NewLine}ID/LocID(Type): 0x04036015/0x{emu.LocId:X8}(FT_DEVICE_232R){Environment.NewLine}",
+            node.Stringify());
+
+        Assert.True(hal.FTDI.WriteEEPROM("MS000080", "Crane 4", "ACME"));
+        var eeprom = new D2XX.FT232R_EEPROM_STRUCTURE();
+        Assert.Equal(D2XX.FT_STATUS.FT_OK, hal.FTDI.ReadFT232REEPROM(eeprom));
+        Assert.Equal($"Vendor/ProductID : 0x0403/0x6015{Environment.NewLine}Manufacturer(ID) : ACME(MS){Environment.NewLine}" +
+            $"Description(SerialNumber) : Crane 4(MS000080){Environment.NewLine}", eeprom.Stringify());
+
+        // Only FT232R adapters are written.
+        emu.ChipType = D2XX.FT_DEVICE.FT_DEVICE_X_SERIES;
+        Assert.Throws<NotSupportedException>(() => hal.FTDI.WriteEEPROM("MS000081", "", ""));
+        Assert.True((await dev.CloseAsync()).IsOk);
+        collector.Dispose();
+        UsbBus.Detach(emu);
     }
 }
