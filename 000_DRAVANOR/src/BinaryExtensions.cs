@@ -33,12 +33,13 @@ public static class HeaderExtension
     public static Version ReadVersion(this BinaryReader reader) => Version.FromBytes(reader.ReadBytes(Version.Size));
 
     /// <summary>
-    /// The next 8 bytes as header; null when fewer are left.
+    /// The next 8 bytes as header; when fewer are left, the all-zero header, which no block's header
+    /// check accepts.
     /// </summary>
-    public static Header? ReadHeader(this BinaryReader reader)
+    public static Header ReadHeader(this BinaryReader reader)
     {
         var data = reader.ReadBytes(Header.Size);
-        return data.Length < Header.Size ? null : Header.FromBytes(data);
+        return Header.FromBytes(data.Length < Header.Size ? new byte[Header.Size] : data);
     }
 
     /// <summary>

@@ -22,8 +22,8 @@ public class CoreTests
         var reader = new BinaryReader(stream);
         Assert.Equal(header, reader.ReadHeader());
         Assert.Equal(version, reader.ReadVersionExt());
-        // Nothing left: no header.
-        Assert.Null(reader.ReadHeader());
+        // Nothing left: the all-zero header.
+        Assert.Equal(Header.FromBytes(new byte[Header.Size]), reader.ReadHeader());
     }
 
     [Fact]

@@ -315,4 +315,62 @@ public class DataFileTests
         }
         return ms.ToArray();
     }
+
+    [Fact]
+    public void RecordStream_EmptyOrCutFile_InvalidRecordStream()
+    {
+        string empty = Path.Combine(Dir, "empty.msrd"), cut = Path.Combine(Dir, "cut.msrd");
+        File.WriteAllBytes(empty, []);
+        File.WriteAllBytes(cut, [.. Sensors.Header.ToBytes(), 0x10]);
+
+        Assert.Equal("Invalid Record Stream", RecordStreamHelpers.ParseRecordDataAndRaw(empty).Error.Value);
+        Assert.Equal("Invalid Record Stream", RecordStreamHelpers.ParseRecordDataAndRaw(cut).Error.Value);
+        Assert.Equal("Invalid Record Stream", RecordStreamHelpers.ParseStreamData(new MemoryStream(Sensors.Header.ToBytes())).Error.Value);
+    }
+
+    /// <summary>The setup file of <paramref name="data"/> written as the setup editor saves it, then read as it opens it.</summary>
+    private static IControlData SavedAndRead(string name, IControlData data)
+    {
+        string path = Path.Combine(Dir, SetupPackageExtensions.GenFileName(name));
+        Assert.True(DeviceExportHelpers.CreateSetupFile(path, data, null!, (IProgressAction?)null).IsOk);
+        return ControlDataReader.ReadSetupFile(path, new SetupSectorConverter { IgnoreErrors = true }, MobileSens.DeviceBrand, null)!.Data;
+    }
+
+    [Fact]
+    public void SetupEdited_ConfigurationEditsAreSaved()
+    {
+        var data = new ControlData(MobileSens.DeviceBrand);
+        data.Replace(new SetupFeature(SetupPackage.Create("Bridge", true, null, null, null, null, null, null)));
+        data.Replace(new ConfigFeature(SampleLow(), Block(SampleLow())));
+        data.Replace(Versions());
+        IControlData opened = SavedAndRead("Bridge", data);
+
+        Configuration edited = opened.Get<ConfigFeature>().Configuration;
+        edited.Name = "Edited";
+        edited.Record.Freq_10thHz = 1234;
+        Configuration read = SavedAndRead("Edited", opened).Get<ConfigFeature>().Configuration;
+        Assert.Equal(("Edited", (ushort)1234), (read.Name, read.Record.Freq_10thHz));
+    }
+
+    [Fact]
+    public void SetupWithoutConfiguration_EditedAndSaved_ReadsBack()
+    {
+        byte[] image = Encoding.ASCII.GetBytes(FirmwareTests.Hex((0x08004000,
+            FirmwareTests.Image(FirmwareType.Application, FirmwareTests.AppVersion, FirmwareTests.AppInfo, 100))));
+        var data = new ControlData(MobileSens.DeviceBrand);
+        data.Replace(new SetupFeature(SetupPackage.Create("Update", false, null, null, null, null, image, null)));
+        data.Replace(Versions());
+        IControlData opened = SavedAndRead("Update", data);
+
+        SetupPackage setup = opened.Get<SetupFeature>().Setup;
+        opened.Replace(new SetupFeature(SetupPackage.Create("Update 2", setup.HasConfiguration, setup.Description, setup.SerialNumber,
+            setup.VersionMin, setup.VersionMax, setup.ApplicationImageData, setup.PluginData)));
+        IControlData read = SavedAndRead("Update 2", opened);
+
+        SetupPackage readSetup = read.Get<SetupFeature>().Setup;
+        Assert.Equal(("Update 2", false, true), (readSetup.Name, readSetup.HasConfiguration, readSetup.HasImage));
+        Assert.Equal(image, readSetup.ApplicationImageData);
+        Assert.False(read.TryGet<ConfigFeature>(out _));
+        Assert.Equal(Versions(), read.Get<DeviceVersionFeature>());
+    }
 }

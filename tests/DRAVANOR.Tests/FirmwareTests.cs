@@ -12,11 +12,11 @@ namespace DRAVANOR.Tests;
 [Collection("FTD2XX bus")]
 public class FirmwareTests
 {
-    private static readonly FirmwareInfo AppInfo = new("MobileSens App", "MobileSens", "2.1.3", "2025-03-01", "10:20:30", "r2130");
-    private static readonly VersionExt AppVersion = new("MobSenS", 2, 1, 3, "APPL");
+    internal static readonly FirmwareInfo AppInfo = new("MobileSens App", "MobileSens", "2.1.3", "2025-03-01", "10:20:30", "r2130");
+    internal static readonly VersionExt AppVersion = new("MobSenS", 2, 1, 3, "APPL");
 
     /// <summary>An image as the files carry it: header, firmware info, brand, then program bytes.</summary>
-    private static byte[] Image(FirmwareType type, VersionExt version, FirmwareInfo info, int programSize)
+    internal static byte[] Image(FirmwareType type, VersionExt version, FirmwareInfo info, int programSize)
     {
         using var ms = new MemoryStream();
         ms.Write("FWIM"u8);
@@ -34,7 +34,7 @@ public class FirmwareTests
     }
 
     /// <summary>Intel HEX of the images at the given addresses (16-byte data records, linear address records).</summary>
-    private static string Hex(params (uint Address, byte[] Data)[] images)
+    internal static string Hex(params (uint Address, byte[] Data)[] images)
     {
         var sb = new StringBuilder();
         void Record(byte type, ushort address, ReadOnlySpan<byte> data)

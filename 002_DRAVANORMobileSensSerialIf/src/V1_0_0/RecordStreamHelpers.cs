@@ -80,16 +80,24 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
                 return "Invalid Record Stream".ToFixedResult<RecordData>();
             }
 
-            RecordConfig recConf = reader.ReadRecConfig();
-            // A single byte gives the sensor count, so a stream can describe at most 255 sensors.
-            byte n = reader.ReadByte();
+            // A stream that ends before what follows the header is as invalid as a wrong header.
+            try
+            {
+                RecordConfig recConf = reader.ReadRecConfig();
+                // A single byte gives the sensor count, so a stream can describe at most 255 sensors.
+                byte n = reader.ReadByte();
 
-            SensorDescr[] sensors = reader.ReadSensorDescrs(n);
+                SensorDescr[] sensors = reader.ReadSensorDescrs(n);
 
-            // The records follow the sensor descriptions directly, so the read order here must
-            // match the stream layout.
-            Record[] records = RecordFactory.GetRecords(reader);
-            return new RecordData(recConf, sensors, records);
+                // The records follow the sensor descriptions directly, so the read order here must
+                // match the stream layout.
+                Record[] records = RecordFactory.GetRecords(reader);
+                return new RecordData(recConf, sensors, records);
+            }
+            catch (EndOfStreamException)
+            {
+                return "Invalid Record Stream".ToFixedResult<RecordData>();
+            }
         }
 
         public static Result<SensorDescr[], IString> ParseStreamData(Stream stream)
@@ -112,11 +120,18 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
             {
                 return "Invalid Record Stream".ToFixedResult<SensorDescr[]>();
             }
-            byte n = reader.ReadByte();
+            try
+            {
+                byte n = reader.ReadByte();
 
-            SensorDescr[] ret = reader.ReadSensorDescrs(n);
+                SensorDescr[] ret = reader.ReadSensorDescrs(n);
 
-            return ret; 
+                return ret; 
+            }
+            catch (EndOfStreamException)
+            {
+                return "Invalid Record Stream".ToFixedResult<SensorDescr[]>();
+            }
         }
 
       

@@ -62,6 +62,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
             }
 
             SetupData.Name = setup.Name;
+            SetupData.Configure = setup.HasConfiguration;
 
             if ( setup.HasImage )
             {

@@ -166,7 +166,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
         }
 
         /// <summary>
-        /// Keeps both the parsed configuration and the raw bytes it came from in the feature.
+        /// The feature keeps the parsed configuration; its block is made from that configuration.
         /// </summary>
         private static ConfigFeature GetConfigurationFeature(this ConfigRawSector configSector)
         {

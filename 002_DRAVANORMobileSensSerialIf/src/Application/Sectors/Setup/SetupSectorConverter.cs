@@ -9,8 +9,9 @@ using DRAVANOR.MobileSens.SerialIf.Application.Setup;
 namespace DRAVANOR.MobileSens.SerialIf.Applicaton.Sectors.Setup
 {
     /// <summary>
-    /// Setup files: the setup sector, the device info (configuration and the image's firmware info)
-    /// and the device data (versions, and the configuration block when the package has one).
+    /// Setup files: the setup sector, the device info (configuration and the image's firmware info;
+    /// left out without a configuration, which it needs) and the device data (versions, and the
+    /// configuration block when the package has one).
     /// </summary>
     public class SetupSectorConverter : ISectorConverter
     {
@@ -44,7 +45,8 @@ namespace DRAVANOR.MobileSens.SerialIf.Applicaton.Sectors.Setup
             SectorCollection coll = new(fileFactory, descr, options?.Post);
             coll.Add(new SetupSector(setup.Name, setup.HasConfiguration, setup.Description, setup.SerialNumber,
                 setup.VersionMin, setup.VersionMax, setup.ApplicationImageData, setup.PluginData));
-            coll.Add(data.ToSetupDeviceInfoSector());
+            if (data.TryGet<ConfigFeature>(out _))
+            { coll.Add(data.ToSetupDeviceInfoSector()); }
             coll.Add(data.ToSetupDeviceDataSector(options!));
             return coll;
         }
