@@ -185,27 +185,6 @@ public class DataFileTests
         new Header(MagicNumber.FromString("STAT"), new Version(1, 0, 1)));
 
     [Fact]
-    public void SetupPackage_WrittenAndReadBack()
-    {
-        var config = SampleLow();
-        var data = new ControlData(MobileSens.DeviceBrand);
-        data.Replace(new SetupFeature(SetupPackage.Create("Bridge", true, "Setup of a bridge", "MS200042",
-            new Version(1, 0, 0), new Version(2, 0, 0), null, null, false)));
-        data.Replace(new ConfigFeature(config, Block(config)));
-        data.Replace(Versions());
-        string path = Path.Combine(Dir, SetupPackageExtensions.GenFileName("Bridge"));
-
-        Assert.True(DeviceExportHelpers.CreateSetupFile(path, data, null!, (IProgressAction?)null).IsOk);
-        ISectorFileControl? file = ControlDataReader.ReadSetupFile(path, new SetupSectorConverter { IgnoreErrors = true }, MobileSens.DeviceBrand, null);
-
-        SetupPackage setup = file!.Data.Get<SetupFeature>().Setup;
-        Assert.Equal(("Bridge", true, "Setup of a bridge", "MS200042", new Version(1, 0, 0), new Version(2, 0, 0), false, false),
-            (setup.Name, setup.HasConfiguration, setup.Description, setup.SerialNumber, setup.VersionMin, setup.VersionMax, setup.HasImage, setup.HasPlugin));
-        Assert.Equal(Block(config), file.Data.Get<ConfigFeature>().ConfigurationRaw);
-        Assert.Equal(Versions(), file.Data.Get<DeviceVersionFeature>());
-    }
-
-    [Fact]
     public async Task ConfigFile_WrittenFromTheDevice_LoadedAndRefusedForOtherVersions()
     {
         await using var s = await DeviceTests.OpenAsync();
@@ -255,12 +234,14 @@ public class DataFileTests
         Assert.Equal(new StatisticCounters(123, app.BatteryTime, app.SleepTime, app.ServiceTime, 1), logs.Counters);
         Assert.Equal(app.LongTermLog.MemoryInfo(), logs.LTLMemInfoRaw);
         Assert.Equal(app.Statistics.MemoryInfo(), logs.StatMemInfoRaw);
-        Assert.Equal(12, logs.CountMemInfoRaw.Length);
-        Assert.Equal(12, logs.AlarmStateMemInfoRaw.Length);
+        Assert.Equal(ApplicationState.MemoryInfo(app.CounterSectors, app.CounterUsedSectors), logs.CountMemInfoRaw);
+        Assert.Equal(ApplicationState.MemoryInfo(app.AlarmStateSectors, app.AlarmStateUsedSectors), logs.AlarmStateMemInfoRaw);
         Assert.Equal(Block(config), data.Get<ConfigFeature>().ConfigurationRaw);
         var info = data.Get<DeviceInfoFeature>();
         Assert.Equal((factory, user), (info.FactoryData, info.UserData));
-        Assert.NotNull(FirmwareInfoFactory.ReadFirmwareDataZeroTermStrings(info.FirmwareInfoRaw));
+        var firmware = s.Emu.State.Modes[DeviceState.ServiceModeId].Firmware;
+        Assert.Equal(new FirmwareInfo(firmware.Name, firmware.Device, firmware.Version, firmware.Date, firmware.Time, firmware.Revision),
+            FirmwareInfoFactory.ReadFirmwareDataZeroTermStrings(info.FirmwareInfoRaw));
 
         // The configuration of a PRI file is refused for another device's versions.
         Assert.True(DeviceExportHelpers.ParseConfiguration(path, versions).IsOk);
@@ -337,14 +318,22 @@ public class DataFileTests
     }
 
     [Fact]
-    public void SetupEdited_ConfigurationEditsAreSaved()
+    public void SetupPackage_WrittenReadEditedAndSavedWithTheEdits()
     {
         var data = new ControlData(MobileSens.DeviceBrand);
-        data.Replace(new SetupFeature(SetupPackage.Create("Bridge", true, null, null, null, null, null, null)));
+        data.Replace(new SetupFeature(SetupPackage.Create("Bridge", true, "Setup of a bridge", "MS200042",
+            new Version(1, 0, 0), new Version(2, 0, 0), null, null, false)));
         data.Replace(new ConfigFeature(SampleLow(), Block(SampleLow())));
         data.Replace(Versions());
         IControlData opened = SavedAndRead("Bridge", data);
 
+        SetupPackage setup = opened.Get<SetupFeature>().Setup;
+        Assert.Equal(("Bridge", true, "Setup of a bridge", "MS200042", new Version(1, 0, 0), new Version(2, 0, 0), false, false),
+            (setup.Name, setup.HasConfiguration, setup.Description, setup.SerialNumber, setup.VersionMin, setup.VersionMax, setup.HasImage, setup.HasPlugin));
+        Assert.Equal(Block(SampleLow()), opened.Get<ConfigFeature>().ConfigurationRaw);
+        Assert.Equal(Versions(), opened.Get<DeviceVersionFeature>());
+
+        // As the setup editor: the configuration is edited in place, then saved.
         Configuration edited = opened.Get<ConfigFeature>().Configuration;
         edited.Name = "Edited";
         edited.Record.Freq_10thHz = 1234;
