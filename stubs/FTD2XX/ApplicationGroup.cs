@@ -233,10 +233,11 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
         public void LogTemperature()
             => LongTermLog.Add(LongTermLog.NewEntry(0x00, [.. BitConverter.GetBytes(Now), .. BitConverter.GetBytes(TemperatureCentiDeg)]));
 
+        /// <summary>Erases the record memory and logs it (Deleted: Records).</summary>
         public void EraseRecords()
         {
             Records.Clear();
-            Statistics.Add(StatEntry(0x02, 0x10)); // Deleted: Records
+            Statistics.Add(StatEntry(0x02, 0x10));
         }
 
         internal ushort ConfigU16(int offset) => BinaryPrimitives.ReadUInt16LittleEndian(ActiveConfig.AsSpan(offset));
