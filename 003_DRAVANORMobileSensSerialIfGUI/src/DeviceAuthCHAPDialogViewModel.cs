@@ -95,6 +95,11 @@ public class DeviceAuthCHAPDialogViewModel : DlgViewModel<XoRChallengeAuthentica
     public bool IsError => !this.IsResponseValid;
 
     /// <summary>
+    /// OK is allowed only for a valid response.
+    /// </summary>
+    public override bool AllowOk => this.IsResponseValid;
+
+    /// <summary>
     /// Checks the authentication response for its validation.
     /// </summary>
     private void CheckResponse()
