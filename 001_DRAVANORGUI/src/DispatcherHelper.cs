@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -113,19 +114,22 @@ public static class DispatcherHelper
     public static T RunOnSTAThread<T>(Func<T> func)
     {
         T result = default;
+        ExceptionDispatchInfo error = null;
         // The thread is joined right after, so syncEvent.Wait adds no further ordering.
         var syncEvent = new ManualResetEventSlim(false);
         var thread = new Thread(() =>
         {
-            // If func throws, syncEvent is never set and the calling thread waits forever.
-            result = func();
-            syncEvent.Set();
+            // If func throws, the exception is captured and rethrown on the calling thread.
+            try { result = func(); }
+            catch (Exception e) { error = ExceptionDispatchInfo.Capture(e); }
+            finally { syncEvent.Set(); }
         });
         // Apartment state must be set before Start; setting it afterwards throws.
         thread.SetApartmentState(ApartmentState.STA);
         thread.Start();
         syncEvent.Wait();  // <--- This causes your main thread to stall
         thread.Join();
+        error?.Throw();
         // A null result is treated as failure, so a func that legitimately returns null, or a
         // reference type default, always throws.
         return result ?? throw new Exception("Failed to execute action on sta thread");
