@@ -316,9 +316,10 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
         public override double DefaultGravitationalOffsetMS2 => GFactor;   
 
         /// <summary>
-        /// Uses StaticConfig, so it needs ProcessStaticConfig to have run first; a record-stream
-        /// config alone does not set it.
+        /// Uses StaticConfig when ProcessStaticConfig has run, otherwise the record-stream config.
         /// </summary>
-        public override double DataRate => StaticConfig.DataRate.AccHighDataRateToDoubleFreq();
+        public override double DataRate => StaticConfig != null
+            ? StaticConfig.DataRate.AccHighDataRateToDoubleFreq()
+            : Config!.DataRate.AccHighDataRateToDoubleFreq();
     }
 }

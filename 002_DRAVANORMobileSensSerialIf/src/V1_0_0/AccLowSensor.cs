@@ -324,8 +324,10 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
         public override double DefaultGravitationalOffsetMS2 => GFactor;   
 
         /// <summary>
-        /// Needs StaticConfig; it is not set from the record-stream config.
+        /// Uses StaticConfig when ProcessStaticConfig has run, otherwise the record-stream config.
         /// </summary>
-        public override double DataRate => StaticConfig.DataRate.AccLowDataRateToDoubleFreq();
+        public override double DataRate => StaticConfig != null
+            ? StaticConfig.DataRate.AccLowDataRateToDoubleFreq()
+            : Config!.DataRate.AccLowDataRateToDoubleFreq();
     }
 }
