@@ -44,11 +44,10 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0.Statistic {
         }
 
         /// <summary>
-        /// Parses with the LTL header and not the STAT header, even though it uses the statistic
-        /// value parsers.
+        /// Parses with the STAT header and the statistic value parsers.
         /// </summary>
         public static Result<LogData, IString> ParseLog(Stream stream) {
-            return LogIOHelper.ParseLog(stream, LTLIOHelper.LTLHeader, Converter().converter);
+            return LogIOHelper.ParseLog(stream, StatsiticIOHelper.StatHeader, Converter().converter);
         }
 
         /// <summary>
