@@ -28,9 +28,11 @@ namespace DRAVANOR.MobileSens.SerialIf.install
             }
 
 
-            // The bundled installer is written to a fixed file name in the temp folder, so a
-            // second run overwrites the first copy.
-            var tempPath = Path.Combine(Path.GetTempPath(), "tempfile.exe");
+            // The bundled installer is written to a newly created, randomly named folder in the
+            // temp folder, so each run uses its own copy.
+            var tempDir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(tempDir);
+            var tempPath = Path.Combine(tempDir, "tempfile.exe");
 
             File.WriteAllBytes(tempPath, Ressources.Resource.CDM212364_Setup);
             Process process;
