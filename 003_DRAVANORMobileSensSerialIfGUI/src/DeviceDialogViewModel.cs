@@ -119,10 +119,11 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             // The timer is created and started inside the device task, after the first HW info and
             // battery read, so the first tick never runs before the average has an initial value.
             return TaskHandler.ExecuteAppl(async (proto, token) => {
-                timer = new DispatcherTimer()
+                var newTimer = new DispatcherTimer()
                 {
                     Interval = TimeSpan.FromMilliseconds(500)
                 };
+                timer = newTimer;
                 {
                     var res = await proto.DeviceGetHWInfos();
                     if (res.IsOk)
@@ -141,8 +142,11 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                         OnPropertyChanged(nameof(UBatt));
                     }
                 }
-                timer.Tick += Timer_Tick;
-                timer.Start();
+                if (ReferenceEquals(timer, newTimer))
+                {
+                    newTimer.Tick += Timer_Tick;
+                    newTimer.Start();
+                }
                 // Its result is ignored; a failed first read just leaves both data views empty.
                 await UpdateDeviceDataAsync(proto);
             });
