@@ -132,10 +132,13 @@ namespace MobileSensIf.gui
         public void Detach()
         {
             if (!IsAttached) return;
-            // This clears every axis and series on the model, including those added by other
-            // handlers that share it.
-            PlotModel.Axes.Clear();
-            PlotModel.Series.Clear();
+            // Only this handler's series are removed; the shared axes are cleared once no series remain.
+            foreach (var s in PlotModel.Series.Where(s => s is LineSeries ls &&
+                         DataProviders.Any(p => ReferenceEquals(p.ItemSource, ls.ItemsSource))).ToList())
+            {
+                PlotModel.Series.Remove(s);
+            }
+            if (PlotModel.Series.Count == 0) PlotModel.Axes.Clear();
             PlotModel = null;
         }
 

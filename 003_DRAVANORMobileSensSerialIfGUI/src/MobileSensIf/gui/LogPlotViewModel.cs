@@ -73,8 +73,7 @@ namespace MobileSensIf.gui
         {
             if (!IsAttached) return;
             LineSeriesVM.Detach();
-            // Clearing each handler empties the whole shared model, so later calls act on a model
-            // that is already empty.
+            // Each handler removes its own series; the shared axes go with the last one.
             foreach (var PlotHandler in PlotHandlers)
             {
                 PlotHandler.Detach();
