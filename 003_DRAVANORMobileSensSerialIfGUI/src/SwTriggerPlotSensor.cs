@@ -252,7 +252,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                         sAvg += fvm;
                     });
                     // If the first sample is already below a threshold, the filtered window is
-                    // filled with that value but nothing is added to its sum, so the filtered
+                    // filled with zeros and nothing is added to its sum, so the filtered
                     // average starts at 0.
                     if (fvm < Config.Lvl2 || fvm < Config.Lvl1)
                     {
@@ -264,7 +264,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                         }
                         nWindow.Times(() =>
                         {
-                            lAvgFilt.Add(fvm);
+                            lAvgFilt.Add(0);
                         });
                     }
                     else
