@@ -45,7 +45,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
             }
             // A device that closed before the job ran yields a cancelled task rather than a fault,
             // which is distinct from the handler-not-running case.
-            return handler.Execute((device, b) => device.IsOpen ? task(device.SerialIf, b) : Task.FromCanceled(CancellationToken.None), token);
+            return handler.Execute((device, b) => device.IsOpen ? task(device.SerialIf, b) : Task.FromCanceled(new CancellationToken(true)), token);
         }
 
         /// <summary>
