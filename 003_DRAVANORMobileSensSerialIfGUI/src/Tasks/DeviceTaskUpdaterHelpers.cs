@@ -41,9 +41,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
                 // A null or stopped handler yields a faulted task without queueing anything.
                 return Task.FromException(new DeviceClosedException());
             }
-            // A device not in updater mode completes silently with success, unlike the serial
-            // variant, which cancels.
-            return handler.Execute((device, b) => device.IsUpdater ? task(device.UpdaterProto, b) : Task.CompletedTask, token);
+            // A device not in updater mode yields a faulted task with a closed error.
+            return handler.Execute((device, b) => device.IsUpdater ? task(device.UpdaterProto, b) : Task.FromException(new DeviceClosedException()), token);
         }
 
         /// <summary>
