@@ -46,8 +46,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
                                            AccPlotSensorConfig other)
 
         {
-            // Only HP changes call for a backup; an FVM change alone returns false.
-            return config.UpdateHP(other);
+            // HP or FVM changes call for a backup.
+            return config.UpdateHP(other) || config.UpdateFVM(other);
         }
 
         /// <summary>
