@@ -161,8 +161,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
             // The FVM data must be rebuilt after Data is set, because it is computed from the
             // stored axis values.
             SetFVMData();
-            // The source copy receives the already filtered data when the high-pass is enabled.
-            MSVTSaveSourceData(data);
+            // The source copy receives the unfiltered data, also when the high-pass is enabled.
+            MSVTSaveSourceData(HPFEnabled ? raw! : data);
         }
 
         #region HPF
