@@ -50,6 +50,7 @@ namespace DRAVANOR.Plot.GUI.oxy
             {
                 Type = cursor.Line.Type,
                 X = cursor.Location,
+                Y = cursor.Location,
                 Color = OxyColor.FromAColor(127, cursor.Line.Color),
                 StrokeThickness = cursor.Line.StrokeThickness,
                 LineStyle = cursor.Line.LineStyle,
