@@ -46,11 +46,10 @@ namespace DRAVANOR.Plot.GUI.oxy
         {
             if (Cursor.Annotation != null)
             {
-                // Horizontal pairs are moved but then rejected; only vertical pairs are supported.
+                // Horizontal pairs are left where they are; only vertical pairs are supported.
                 if (Cursor.IsHorizontal)
                 {
-                    Cursor.Move(Rect.MinimumY, Rect.MaximumY);
-                    throw new NotSupportedException();
+                    return;
                 }
 
                 Cursor.Move(Rect.MinimumX, Rect.MaximumX);
