@@ -47,9 +47,9 @@ namespace DRAVANOR.Plot.GUI.oxy
         /// <inheritdoc />
         public double GetZero()
         {
-            // lastAxis is only set after a conversion has gone through AxisTimeSource, so before
-            // that this returns 0 even for an offset axis.
-            if (lastAxis is not DateTimeOffsetAxis dateTimeAxis) return 0;
+            // Reads the view model's current x axis, so the offset holds before any conversion
+            // and after the axis has been swapped.
+            if (PlotVM.xAxisTime is not DateTimeOffsetAxis dateTimeAxis) return 0;
         
             // The axis offset as an OxyPlot date value, in days.
             var zero = DateTimeAxis.ToDouble(dateTimeAxis.DateTimeOffset);
