@@ -16,15 +16,14 @@ namespace DRAVANOR.Plot.GUI.oxy
     /// <param name="dy">The y position.</param>
     public static void Reposition(this RectangleAnnotation rect, double dx, double dy)
     {
-      // IsNormal excludes zero, NaN, infinities and subnormals, so an edge exactly at zero or
-      // unset is not shifted.
-      if (double.IsNormal(rect.MinimumX))
+      // NaN and infinities are excluded, so an unset edge is not shifted.
+      if (double.IsFinite(rect.MinimumX))
       {
         (var min, var max) = DoubleHelper.MinMaxReposition(rect.MinimumX, rect.MaximumX, dx);
         rect.MinimumX = min;
         rect.MaximumX = max;
       }
-      if (double.IsNormal(rect.MinimumY))
+      if (double.IsFinite(rect.MinimumY))
       {
         (var min, var max) = DoubleHelper.MinMaxReposition(rect.MinimumY, rect.MaximumY, dy);
         rect.MinimumY = min;
