@@ -49,7 +49,7 @@ namespace DRAVANOR.Plot.GUI.oxy
             // Marked handled even when nothing is found, so other bindings do not react to the
             // same event.
             e.Handled = true;
-            Series? s = PlotModel.GetSeriesFromPoint(e.Position, Limit);
+            Series? s = PlotModel?.GetSeriesFromPoint(e.Position, Limit);
             if (s == null || PlotModel == null || !PlotModel.PlotArea.Contains(e.Position))
             {
                 return null;
