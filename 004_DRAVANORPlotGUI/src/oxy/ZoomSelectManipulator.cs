@@ -120,7 +120,7 @@ namespace DRAVANOR.Plot.GUI.oxy
 
         private void UpdateZoomX()
         {
-            if (XAxis.IsZoomEnabled)
+            if (XAxis.IsZoomEnabled && Rect.s.X < Rect.e.X)
             {
                 XAxis.Zoom(Rect.s.X, Rect.e.X);
             }
@@ -128,7 +128,7 @@ namespace DRAVANOR.Plot.GUI.oxy
 
         private void UpdateZoomY()
         {
-            if (YAxis.IsZoomEnabled)
+            if (YAxis.IsZoomEnabled && Rect.s.Y < Rect.e.Y)
             {
                 // The selection is converted to screen coordinates once, then mapped back through
                 // each vertical axis. All Y axes zoom to the same screen band even when their
@@ -151,12 +151,12 @@ namespace DRAVANOR.Plot.GUI.oxy
         {
             if (selectText != null)
             {
-                PlotModel.Annotations.Remove(selectText);
+                PlotModel?.Annotations.Remove(selectText);
             }
 
             if (selectRectangle != null)
             {
-                PlotModel.Annotations.Remove(selectRectangle);
+                PlotModel?.Annotations.Remove(selectRectangle);
             }
 
             PlotView.InvalidatePlot(true);
