@@ -1,4 +1,5 @@
 using OxyPlot;
+using System;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using System.Text;
@@ -121,11 +122,32 @@ namespace DRAVANOR.Plot.GUI.settings
         /// <returns>True if the settings were successfully loaded.</returns>
         public static bool TryLoad(string path, [NotNullWhen(true)] out PlotGUISettings settings)
         {
-            Load(path);
             settings = PlotGUISettings.Current;
-            // Always true because Current falls back to defaults; it does not show that the file
-            // was loaded.
-            return PlotGUISettings.Current != null;
+            if (!File.Exists(path))
+            {
+                return false;
+            }
+
+            PlotGUISettings loaded;
+            try
+            {
+                using FileStream file = File.OpenRead(path);
+                loaded = Deserialize(file);
+            }
+            catch (InvalidOperationException)
+            {
+                return false;
+            }
+
+            // True only when the file held PlotGUISettings and they were applied.
+            if (loaded == null)
+            {
+                return false;
+            }
+
+            PlotGUISettings.Set(loaded);
+            settings = PlotGUISettings.Current;
+            return true;
         }
     }
 
