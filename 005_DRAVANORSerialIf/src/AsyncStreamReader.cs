@@ -124,41 +124,56 @@ namespace DRAVANOR.SerialIf
                 }
                 finally
                 {
-                    // Cancelling lcts on every exit path, including an error or abort, wakes the
-                    // reader blocked in ReadAsync so the enumeration can finish.
-                    lcts.Cancel();
+                    // Completing the writer on every exit path, including an error or abort, lets the
+                    // reader drain queued messages and then finish the enumeration.
+                    w.TryComplete();
                 }
             }
 
             Task<Result<SerialIfError>> task = Task.Run(() => ReceiveAsync(this, channel, lrcts, lcts, req));
             ChannelReader<Message> reader = channel.Reader;
-            while (!lcts.IsCancellationRequested)
+            bool finished = false;
+            try
             {
-                Message msg;
-                try
+                while (!lcts.IsCancellationRequested)
                 {
-                    msg = await reader.ReadAsync(lcts.Token);
-                }
-                catch (OperationCanceledException)
-                {
-                    break;
-                }
+                    Message msg;
+                    try
+                    {
+                        msg = await reader.ReadAsync(lcts.Token);
+                    }
+                    catch (Exception e) when (e is OperationCanceledException || e is ChannelClosedException)
+                    {
+                        break;
+                    }
 
-                // Any message whose Flags is not 1 ends the stream. The receive loop is cancelled
-                // through lrcts, and that message is never yielded to the caller.
-                if (msg.Flags != 1)
+                    // Any message whose Flags is not 1 ends the stream. The receive loop is cancelled
+                    // through lrcts, and that message is never yielded to the caller.
+                    if (msg.Flags != 1)
+                    {
+                        lrcts.Cancel();
+                        break;
+                    }
+
+                    // Replies with no payload are dropped but do not end the stream.
+                    if (msg.SizePayload <= 0)
+                    {
+                        continue;
+                    }
+
+                    yield return msg;
+                }
+                finished = true;
+            }
+            finally
+            {
+                if (!finished)
                 {
                     lrcts.Cancel();
-                    break;
+                    Result<SerialIfError> abandoned = await task;
+                    await HandleCTSAsync();
+                    await HandlePostStreamAsync(abandoned);
                 }
-
-                // Replies with no payload are dropped but do not end the stream.
-                if (msg.SizePayload <= 0)
-                {
-                    continue;
-                }
-
-                yield return msg;
             }
 
             // The receive task must be awaited before CTS handling and the flush. Otherwise the
