@@ -311,9 +311,8 @@ namespace DRAVANOR.SerialIf
             SubCmd = subCmd;
             Param = param;
 
-            // A single Read may return fewer bytes than requested; the rest stays zero and
-            // SizePayload still claims the full length.
-            stream.Read(Payload);
+            // A single Read may return fewer bytes than requested, so read until the payload is full.
+            stream.ReadExactly(Payload);
         }
 
         /// <summary>
