@@ -95,11 +95,19 @@ namespace DRAVANOR.SerialIf
                 if (Devices.Count > 0)
                 {
                     removed = Devices.ToArray();
+                    foreach (var dev in removed)
+                    {
+                        dev.Close();
+                    }
                 }
                 Devices.Clear();
                 if (removed != null)
                 {
                     OnCollectionChanged(Enumerable.Empty<SerialIfDevice>(), removed);
+                    foreach (var dev in removed)
+                    {
+                        dev.Dispose();
+                    }
                 }
             }
         }
