@@ -25,6 +25,7 @@ namespace DRAVANOR.SerialIf.FTDI
         /// </summary>
         private static D2XX.FTDI ftdi => D2XX.FTDI.Instance;
         private List<FTDI_Handle> devices = new List<FTDI_Handle>();
+        private readonly object handlesLock = new object();
 
         /// <summary>
         /// The setter replaces the whole list, so a reference a caller kept from before Start or
@@ -54,33 +55,36 @@ namespace DRAVANOR.SerialIf.FTDI
         /// <param name="added">cause for list update is true if a device is added, false otherwise</param>
         public void NotifyUSBConnected(bool added)
         {
-            var searchRes = SearchHandles(added);
-            var curHandles = Handles.ToList();
-            var addedHandles = new List<FTDI_Handle>();
-            foreach (var handle in searchRes)
+            lock (handlesLock)
             {
-                // Handles are matched by Equals, so adds and removals depend on how FTDI_Handle
-                // defines equality.
-                var element = curHandles.FirstOrDefault(unm_device => unm_device.Equals(handle));
-                if (element == null)
+                var searchRes = SearchHandles(added);
+                var curHandles = Handles.ToList();
+                var addedHandles = new List<FTDI_Handle>();
+                foreach (var handle in searchRes)
                 {
-                    Handles.Add(handle);
-                    addedHandles.Add(handle);
+                    // Handles are matched by Equals, so adds and removals depend on how FTDI_Handle
+                    // defines equality.
+                    var element = curHandles.FirstOrDefault(unm_device => unm_device.Equals(handle));
+                    if (element == null)
+                    {
+                        Handles.Add(handle);
+                        addedHandles.Add(handle);
+                    }
+                    else
+                    {
+                        // Whatever remains in curHandles after this loop was not found again and is
+                        // reported as removed.
+                        curHandles.Remove(handle);
+                    }
                 }
-                else
+                foreach (var handle in curHandles)
                 {
-                    // Whatever remains in curHandles after this loop was not found again and is
-                    // reported as removed.
-                    curHandles.Remove(handle);
+                    Handles.Remove(handle);
                 }
-            }
-            foreach (var handle in curHandles)
-            {
-                Handles.Remove(handle);
-            }
-            if (addedHandles.Count > 0 || curHandles.Count > 0)
-            {
-                OnCollectionChanged(addedHandles, curHandles);
+                if (addedHandles.Count > 0 || curHandles.Count > 0)
+                {
+                    OnCollectionChanged(addedHandles, curHandles);
+                }
             }
         }
 
