@@ -131,6 +131,8 @@ public class DataFileTests
         var accSensor = Assert.IsType<AccLowSensor>(sensors[0]);
         var trgSensor = Assert.IsType<TrgSensor>(sensors[1]);
         Assert.Equal(AccLowConfig.eRange.Range_8G, accSensor.Config!.Range);
+        // The record-stream config alone gives the data rate that the software trigger reads.
+        Assert.Equal(400, accSensor.DataRate);
         accSensor.ProcessStaticConfig(record.Signals[0].Config);
         double lsb = 2 * 8 * 9.80665 / 4096;
         var (x, y, z) = accSensor.GetValue(record.Entries[0][0]);

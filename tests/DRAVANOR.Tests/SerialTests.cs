@@ -58,6 +58,16 @@ public class SerialTests
         Assert.True(events.TryTake(out ev, 10000));
         Assert.Contains("MS000078", ev.Added);
         UsbBus.Detach(later);
+        Assert.True(events.TryTake(out _, 10000));
+
+        // Stopping the search closes the devices it found, so a new search finds and opens them again.
+        dev = collector.Devices.Single(d => d.SerialNumber == UsbBus.DefaultSerialNumber);
+        Assert.True(dev.OpenAsync(SerialIfProtocol.BootMode, null!).Result.IsOk);
+        collector.Stop();
+        Assert.False(dev.IsOpen);
+        collector.Start();
+        dev = collector.Devices.Single(d => d.SerialNumber == UsbBus.DefaultSerialNumber);
+        Assert.True(dev.OpenAsync(SerialIfProtocol.BootMode, null!).Result.IsOk);
         collector.Dispose();
     }
 
@@ -139,7 +149,7 @@ public class SerialTests
         emu.RegisterGroup(0x70, req => req.Sub switch
         {
             0 => DeviceReply.Stream(frames),
-            1 => DeviceReply.Stream(frames.Take(1), DeviceErrors.Failed),
+            1 => DeviceReply.Stream(frames, DeviceErrors.Failed),
             _ => DeviceReply.Error(0x0B),
         });
         Assert.True((await dev.OpenAsync(Service, null!)).IsOk);
@@ -149,6 +159,20 @@ public class SerialTests
 
         var failed = await dev.SerialIf.StreamGetAsync(new Message(0x70, 1));
         Assert.Equal(SerialIfError.Failed, failed.Error);
+
+        // A slow reader still gets every frame that came before the error that ended the stream.
+        var items = new List<Result<Message, SerialIfError>>();
+        await foreach (var item in dev.SerialIf.StreamAsync(new Message(0x70, 1), CancellationToken.None))
+        {
+            items.Add(item);
+            await Task.Delay(100);
+        }
+        Assert.Equal(frames.Length, items.Count(item => item.IsOk));
+        Assert.Equal(SerialIfError.Failed, items.Last().Error);
+
+        // A reader that stops early leaves the link in step (checked below).
+        await foreach (var item in dev.SerialIf.StreamAsync(new Message(0x70, 0), CancellationToken.None))
+            break;
 
         // An error code the host has no text for still comes back as the error.
         Assert.Equal((SerialIfError)0x0B, (await dev.SerialIf.RequestAsync(new Message(0x70, 2))).Error);
