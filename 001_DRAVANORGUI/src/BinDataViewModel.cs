@@ -5,7 +5,7 @@ using System.Text;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// The view model for the <dravanor cref="BinDataViewer"/>.
+    /// The view model for the <see cref="BinDataViewer"/>.
     /// </summary>
     public sealed class BinDataViewModel : ViewModelBase
     {
@@ -50,7 +50,7 @@ namespace DRAVANOR.GUI
         /// </summary>
         private Memory<byte> PageData { get; set; }
         /// <summary>
-        /// Creates a new <dravanor cref="BinDataViewModel"/>.
+        /// Creates a new <see cref="BinDataViewModel"/>.
         /// </summary>
         /// <param name="data"> The data to display.</param>
         /// <param name="offset"> An optional address offset that is added to all addresses.</param>
@@ -69,7 +69,7 @@ namespace DRAVANOR.GUI
                 numPages++;
             }
             NumPages = numPages;
-            // Page starts at 0, so SetProperty may dravanor no change and skip its callback; the
+            // Page starts at 0, so SetProperty may see no change and skip its callback; the
             // explicit UpdatePage call makes sure the strings are built.
             Page = 0;
             UpdatePage();
@@ -176,7 +176,7 @@ namespace DRAVANOR.GUI
         }
         /// <summary>
         /// Update the string representation of the addresses
-        /// in <dravanor cref="Addresses"/>.
+        /// in <see cref="Addresses"/>.
         /// </summary>
         private void CreateAddressesString()
         {
@@ -215,7 +215,7 @@ namespace DRAVANOR.GUI
         }
         /// <summary>
         /// Update the string representation of the data
-        /// in <dravanor cref="HexData"/>.
+        /// in <see cref="HexData"/>.
         /// </summary>
         private void CreateHexString()
         {
@@ -249,7 +249,7 @@ namespace DRAVANOR.GUI
         }
         /// <summary>
         /// Update the string representation of the data
-        /// in <dravanor cref="StringData"/>.
+        /// in <see cref="StringData"/>.
         /// </summary>
         private void CreateString()
         {

@@ -4,8 +4,8 @@ using System.Windows.Controls;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// Shows the current page of a <dravanor cref="BinDataViewModel"/>: addresses, hex bytes and ASCII text.
-    /// Set through <dravanor cref="BinDataViewerHelper"/>.AddData or directly.
+    /// Shows the current page of a <see cref="BinDataViewModel"/>: addresses, hex bytes and ASCII text.
+    /// Set through <see cref="BinDataViewerHelper"/>.AddData or directly.
     /// </summary>
     public partial class BinDataViewer : UserControl
     {

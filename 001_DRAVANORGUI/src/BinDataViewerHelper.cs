@@ -5,7 +5,7 @@ namespace DRAVANOR.GUI
 {
     /// <summary>
     /// A static helper class to provide attached properties to the
-    /// <dravanor cref="BinDataViewer"/> control.
+    /// <see cref="BinDataViewer"/> control.
     /// </summary>
     public static class BinDataViewerHelper
     {
@@ -40,8 +40,8 @@ namespace DRAVANOR.GUI
         /// <summary>
         /// Called when the <c>AddData</c> attached property changed and
         /// updates the target of the call appropriately.
-        /// If the target of this call is a <dravanor cref="BinDataViewer"/>, we
-        /// wrap the data of the a <dravanor cref="BinDataViewModel"/> around the
+        /// If the target of this call is a <see cref="BinDataViewer"/>, we
+        /// wrap the data of the a <see cref="BinDataViewModel"/> around the
         /// data and assign it to the <c>BinData</c> dependency property.
         /// </summary>
         /// <param name="target"></param>
@@ -80,7 +80,7 @@ namespace DRAVANOR.GUI
         }
         /// <summary>
         /// The attached property that is used to assign the data to the view model of the
-        /// the <dravanor cref="BinDataViewer"/>.
+        /// the <see cref="BinDataViewer"/>.
         /// </summary>
         public static readonly DependencyProperty AddDataProperty = DependencyProperty.RegisterAttached(
             "AddData", typeof(byte[]), typeof(BinDataViewerHelper),

@@ -17,7 +17,7 @@ namespace DRAVANOR.GUI
         /// </summary>
         public Color Color {  get; }
         /// <summary>
-        /// Creates a new <dravanor cref="ColorViewModel"/>.
+        /// Creates a new <see cref="ColorViewModel"/>.
         /// </summary>
         /// <param name="name">The name of the color..</param>
         /// <param name="color">The value of the color.</param>

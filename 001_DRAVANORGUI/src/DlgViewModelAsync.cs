@@ -254,7 +254,7 @@ namespace DRAVANOR.GUI
         }
 
         /// <summary>
-        /// Children are added first, then the counts are raised, so bindings dravanor the new items
+        /// Children are added first, then the counts are raised, so bindings see the new items
         /// together with the new counts.
         /// </summary>
         private void SubActionsAdded(IEnumerable<IEventAction> actions)

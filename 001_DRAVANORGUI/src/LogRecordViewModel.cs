@@ -13,7 +13,7 @@ namespace DRAVANOR.GUI
     public class LogRecordViewModel : ViewModelBase
     {
         /// <summary>
-        /// The data table representing a <dravanor cref="LogRecord"/>.
+        /// The data table representing a <see cref="LogRecord"/>.
         /// </summary>
         private readonly DataTable dataTable;
 
@@ -33,7 +33,7 @@ namespace DRAVANOR.GUI
         public ObservableCollection<DataGridColumn> columns = new ObservableCollection<DataGridColumn>();
 
         /// <summary>
-        /// Creates a new <dravanor cref="LogRecordViewModel"/>.
+        /// Creates a new <see cref="LogRecordViewModel"/>.
         /// </summary>
         /// <param name="model">The log record.</param>
         /// <param name="headers">The header of the log.</param>
@@ -60,7 +60,7 @@ namespace DRAVANOR.GUI
         }
 
         /// <summary>
-        /// The title of the record. Same as <dravanor cref="Name"/>.
+        /// The title of the record. Same as <see cref="Name"/>.
         /// </summary>
         public string Title { get => Name; }
 

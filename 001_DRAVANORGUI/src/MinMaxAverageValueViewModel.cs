@@ -4,7 +4,7 @@ using DRAVANOR.Filter;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    ///   Implementation of <dravanor cref="ValueMinMaxViewModel"/> with AdaptiveMovingAverage 
+    ///   Implementation of <see cref="ValueMinMaxViewModel"/> with AdaptiveMovingAverage 
     /// </summary>
     public class MinMaxAverageValueViewModel : ValueMinMaxViewModel
     {

@@ -3,7 +3,7 @@ using System;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// The class of observable properties and their handler used in the <dravanor cref="Step"/>.
+    /// The class of observable properties and their handler used in the <see cref="Step"/>.
     /// </summary>
     /// <param name="Name">The name of the observable property.</param>
     /// <param name="Action">The action the observable properties makes with itself.</param>

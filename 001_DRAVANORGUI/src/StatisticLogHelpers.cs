@@ -7,7 +7,7 @@ namespace DRAVANOR.GUI
     using DRAVANOR.Device;
 
     /// <summary>
-    /// Helper class for converting a <dravanor cref="LogRecord"/> to a data table.
+    /// Helper class for converting a <see cref="LogRecord"/> to a data table.
     /// </summary>
     internal static class StatisticLogHelpers
     {

@@ -8,7 +8,7 @@ namespace DRAVANOR.GUI
     public partial class StepNavigationActionGroupStepView : UserControl
     {
         /// <summary>
-        /// Constructor for the <dravanor cref="StepNavigationActionGroupStepView"/>.
+        /// Constructor for the <see cref="StepNavigationActionGroupStepView"/>.
         /// </summary>
         public StepNavigationActionGroupStepView()
         {

@@ -6,7 +6,7 @@ namespace DRAVANOR.GUI
 {
     /// <summary>
     /// Base class of a step whose work reports to an action group; the view
-    /// <dravanor cref="StepNavigationActionGroupStepView"/> shows the group while the step runs.
+    /// <see cref="StepNavigationActionGroupStepView"/> shows the group while the step runs.
     /// </summary>
     public abstract class StepNavigationActionGroupStepViewModel : StepNavigationStepViewModel
     {

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// Base class of all view models of a step in a <dravanor cref="StepNavigationViewModel"/>
+    /// Base class of all view models of a step in a <see cref="StepNavigationViewModel"/>
     /// </summary>
     public abstract class StepNavigationStepViewModel : ViewModelBase
     {

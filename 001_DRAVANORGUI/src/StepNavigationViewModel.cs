@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// This ViewModel manages the navigation over an array of <dravanor cref="StepNavigationStepViewModel"/>.
+    /// This ViewModel manages the navigation over an array of <see cref="StepNavigationStepViewModel"/>.
     /// </summary>
     public sealed class StepNavigationViewModel : ViewModelBase
     {

@@ -7,8 +7,8 @@ using System.Windows.Data;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// Text box for a hexadecimal number: the text is bound to <dravanor cref="Value"/> and
-    /// checked by <dravanor cref="HexEditValidation"/> against BitCount, MinValue and MaxValue.
+    /// Text box for a hexadecimal number: the text is bound to <see cref="Value"/> and
+    /// checked by <see cref="HexEditValidation"/> against BitCount, MinValue and MaxValue.
     /// </summary>
     public partial class TextBoxHex : TextBox
     {

@@ -38,7 +38,7 @@ namespace DRAVANOR.GUI
         #endregion Properties and Fields
 
         /// <summary>
-        /// Constructor of <dravanor cref="ValueDescFactoryEditDialogViewModel"/>.
+        /// Constructor of <see cref="ValueDescFactoryEditDialogViewModel"/>.
         /// </summary>
         /// <param name="name">The start name to the new descriptor.</param>
         public ValueDescFactoryEditDialogViewModel(string name)
@@ -70,7 +70,7 @@ namespace DRAVANOR.GUI
 
         /// <summary>
         /// Shows a modal dialog to enter a value descriptor and a value editor factory. The user must select an item of
-        /// <dravanor cref="IValueFactory"/>. 
+        /// <see cref="IValueFactory"/>. 
         /// </summary>
         /// <returns>The descriptor with the entered name and the editor factory</returns>
         public static ValueDescrFactory ShowDialog()
@@ -81,7 +81,7 @@ namespace DRAVANOR.GUI
 
         /// <summary>
         /// Shows a modal dialog to enter a value descriptor and a value editor factory. The user must select an item of
-        /// <dravanor cref="IValueFactory"/>.         
+        /// <see cref="IValueFactory"/>.         
         /// </summary>
         /// <param name="name">The prefilled name</param>
         /// <returns>The descriptor with the entered name and the editor factory</returns>

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.GUI
 {
     /// <summary>
-    /// View Elements of a group of <dravanor cref="ValueDescrViewModel"/>
+    /// View Elements of a group of <see cref="ValueDescrViewModel"/>
     /// </summary>
     public partial class ValueDescrListView : UserControl
     {

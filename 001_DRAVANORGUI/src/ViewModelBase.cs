@@ -7,7 +7,7 @@ namespace DRAVANOR.GUI
 {
     /// <summary>
     /// Base of all view models: raises property changes for bindings and, as an
-    /// <dravanor cref="ICanExecuteChangedSource"/>, tells the commands built with it to requery.
+    /// <see cref="ICanExecuteChangedSource"/>, tells the commands built with it to requery.
     /// </summary>
     public abstract class ViewModelBase : INotifyPropertyChanged, ICanExecuteChangedSource
     {
@@ -82,7 +82,7 @@ namespace DRAVANOR.GUI
         }
 
         /// <summary>
-        /// SetProperty that also raises <dravanor cref="CanExecuteChanged"/> on a change.
+        /// SetProperty that also raises <see cref="CanExecuteChanged"/> on a change.
         /// </summary>
         protected bool SetExecuteProperty<T>(ref T field, T value, [CallerMemberName] string? name = null)
         {

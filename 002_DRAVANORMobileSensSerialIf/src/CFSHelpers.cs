@@ -49,14 +49,14 @@ public static class CFSHelpers {
     /// Parse a CFS memory information structure from a message.
     /// </summary>
     /// <param name="message">The incoming message from the sensor.</param>
-    /// <returns>The parsed CFS information as a <dravanor cref="CFSMemoryInfo"/> structure.</returns>
+    /// <returns>The parsed CFS information as a <see cref="CFSMemoryInfo"/> structure.</returns>
     public static CFSMemoryInfo ParseCFSMemoryInfo(Message message) => ParseCFSMemoryInfo(message.Payload);
 
     /// <summary>
     /// Parse a CFS memory information structure from a byte span.
     /// </summary>
     /// <param name="data">The byte span to parse the information from.</param>
-    /// <returns>The parsed CFS information as a <dravanor cref="CFSMemoryInfo"/> structure.</returns>
+    /// <returns>The parsed CFS information as a <see cref="CFSMemoryInfo"/> structure.</returns>
     public static CFSMemoryInfo ParseCFSMemoryInfo(Span<byte> data) {
         var indexSize = BitConverter.ToUInt32(data);
         var memSize = BitConverter.ToUInt32(data[4..]);

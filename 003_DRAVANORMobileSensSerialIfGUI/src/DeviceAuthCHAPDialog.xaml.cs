@@ -11,11 +11,11 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI;
 public partial class DeviceAuthCHAPDialog : DlgWindow
 {
     /// <summary>
-    /// Creates a new <dravanor cref="DeviceAuthCHAPDialog"/>.
+    /// Creates a new <see cref="DeviceAuthCHAPDialog"/>.
     /// </summary>
     public DeviceAuthCHAPDialog(DeviceAuthCHAPDialogViewModel vm, Window owner) : base(vm, owner)
     {
-        // The DataContext is set before InitializeComponent here, so bindings dravanor the view model
+        // The DataContext is set before InitializeComponent here, so bindings see the view model
         // while the XAML loads.
         DataContext = vm;
         InitializeComponent();

@@ -156,7 +156,7 @@ public class DeviceAuthCHAPDialogViewModel : DlgViewModel<XoRChallengeAuthentica
     }
 
     /// <summary>
-    /// Shows an instance of <dravanor cref="DeviceAuthCHAPDialog"/> with <paramref name="vm"/>.
+    /// Shows an instance of <see cref="DeviceAuthCHAPDialog"/> with <paramref name="vm"/>.
     /// </summary>
     /// <param name="vm">UI parent data context</param>
     /// <returns>The dialog result of <paramref name="vm"/>.</returns>
@@ -173,7 +173,7 @@ public class DeviceAuthCHAPDialogViewModel : DlgViewModel<XoRChallengeAuthentica
     /// </summary>
     /// <param name="device">device to interface with</param>
     /// <returns>
-    /// The <dravanor cref="XoRChallengeAuthenticator"/> built from the entered response, as the dialog result.
+    /// The <see cref="XoRChallengeAuthenticator"/> built from the entered response, as the dialog result.
     /// </returns>
     public static XoRChallengeAuthenticator GetAuth(MobileSens device)
     {

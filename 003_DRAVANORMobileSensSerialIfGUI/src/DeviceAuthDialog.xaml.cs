@@ -10,7 +10,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI;
 public partial class DeviceAuthDialog : DlgWindow
 {
     /// <summary>
-    /// Creates a new <dravanor cref="DeviceAuthDialog"/>.
+    /// Creates a new <see cref="DeviceAuthDialog"/>.
     /// </summary>
     public DeviceAuthDialog(DeviceAuthDialogViewModel vm, Window owner) : base(vm, owner)
     {

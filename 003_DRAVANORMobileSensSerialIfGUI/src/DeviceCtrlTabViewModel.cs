@@ -30,7 +30,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// </summary>
         public void Select()
         {
-            // IsSelected is set before OnSelect runs, so overrides already dravanor the new state.
+            // IsSelected is set before OnSelect runs, so overrides already see the new state.
             IsSelected = true;
             OnSelect();
         }
@@ -40,7 +40,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// </summary>
         public void Deselect()
         {
-            // IsSelected is cleared before OnDeselect runs, so overrides already dravanor the tab as
+            // IsSelected is cleared before OnDeselect runs, so overrides already see the tab as
             // inactive.
             IsSelected = false;
             OnDeselect();

@@ -12,13 +12,13 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
     /// A view model class for controls of a MobileSens device.<br/>
-    /// Is able to check the <dravanor cref="MobileSensViewModel"/> of a <dravanor cref="IMobileSensViewModelProvider"/>
+    /// Is able to check the <see cref="MobileSensViewModel"/> of a <see cref="IMobileSensViewModelProvider"/>
     /// for its state to provide interfaces to control the view based on the state of the device.
     /// </summary>
     public abstract class DeviceCtrlViewModel : ViewModelBase, ICanExecuteChangedSource, IDisposable, IMobileSensDeviceEventProvider, IMobileSensViewModelProvider
     {
         /// <inheritdoc cref="DeviceCtrlViewModel"/>
-        /// <param name="deviceVMProvider">The provider for the <dravanor cref="MobileSensViewModel"/>.</param>
+        /// <param name="deviceVMProvider">The provider for the <see cref="MobileSensViewModel"/>.</param>
         public DeviceCtrlViewModel(IMobileSensViewModelProvider deviceVMProvider)
         {
             // The provider must be assigned before subscribing, since the event accessors below
@@ -30,8 +30,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Raised when the <dravanor cref="MobileSensViewModel"/> of the <dravanor cref="DeviceVMProvider"/> Raises the
-        /// <dravanor cref="ISerialIfDeviceHandler.DeviceEvent"/>.
+        /// Raised when the <see cref="MobileSensViewModel"/> of the <see cref="DeviceVMProvider"/> Raises the
+        /// <see cref="ISerialIfDeviceHandler.DeviceEvent"/>.
         /// </summary>
         public event MobileSensDeviceEventHandler? DeviceEvent
         {
@@ -43,69 +43,69 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// The <dravanor cref="IMobileSensViewModelProvider"/> to provide the <dravanor cref="MobileSensViewModel"/>.
+        /// The <see cref="IMobileSensViewModelProvider"/> to provide the <see cref="MobileSensViewModel"/>.
         /// </summary>
         protected IMobileSensViewModelProvider DeviceVMProvider { get; }
 
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the the <dravanor cref="DeviceCtrlViewModel"/> is valid.
-        /// Otherwise it is <dravanor langword="false"/>.<br/>
+        /// Is <see langword="true"/> when the the <see cref="DeviceCtrlViewModel"/> is valid.
+        /// Otherwise it is <see langword="false"/>.<br/>
         /// Is the base only true when the ViewModel is not disposed.
         /// </summary>
         public bool IsValid => !IsDisposed;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the ViewModel has a <dravanor cref="DeviceVMProvider"/>.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the ViewModel has a <see cref="DeviceVMProvider"/>.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(DeviceVM), nameof(TaskHandler))]
         public bool HasDevice => IsValid && DeviceVMProvider.HasDevice;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when this ViewModel has a device and the device is connected.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when this ViewModel has a device and the device is connected.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(DeviceVM), nameof(TaskHandler))]
         public bool IsConnected => HasDevice && DeviceVM.IsConnected;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the device is connected and the device is opened. Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the device is connected and the device is opened. Otherwise it is <see langword="false"/>.
         /// </summary>
         /// <seealso cref="SerialIfOpenState.IsOpen"/>
         [MemberNotNullWhen(true, nameof(DeviceVM), nameof(TaskHandler))]
         public bool IsOpen => IsConnected && DeviceVM.IsOpen;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the device is connected and the device is opened as a service.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the device is connected and the device is opened as a service.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         /// <seealso cref="SerialIfOpenState.IsOpen"/>
         public bool IsOpenService => IsConnected && DeviceVM.IsOpen && DeviceVM.Mode == MobileSensMode.Service;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the device is connected and the device is opened as a bootloader.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the device is connected and the device is opened as a bootloader.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         /// <seealso cref="SerialIfOpenState.IsOpen"/>
         public bool IsOpenBoot => IsConnected && DeviceVM.IsOpen && DeviceVM.Mode == MobileSensMode.Boot;
 
         /// <summary>
-        /// A <dravanor cref="MobileSensViewModel"/> of the <dravanor cref="IMobileSensViewModelProvider"/>, which is managing the ViewModels.<br/>
-        /// Might be <dravanor langword="null"/>.
+        /// A <see cref="MobileSensViewModel"/> of the <see cref="IMobileSensViewModelProvider"/>, which is managing the ViewModels.<br/>
+        /// Might be <see langword="null"/>.
         /// </summary>
         public MobileSensViewModel? DeviceVM => DeviceVMProvider.DeviceVM;
 
         /// <summary>
-        /// The <dravanor cref="MobileSensMode"/> of the <dravanor cref="DeviceVM"/>, when <dravanor cref="IsConnected"/> is <dravanor langword="true"/>.
-        /// Otherwise it is <dravanor langword="null"/>.<br/>
+        /// The <see cref="MobileSensMode"/> of the <see cref="DeviceVM"/>, when <see cref="IsConnected"/> is <see langword="true"/>.
+        /// Otherwise it is <see langword="null"/>.<br/>
         /// <b>Warning:</b> Getting the mode for a connected device is a blocking operation.
         /// </summary>
         public MobileSensMode? Mode => IsConnected ? DeviceVM.Mode : null;
 
         /// <summary>
-        /// The <dravanor cref="IDeviceTaskHandler"/> of the ViewModel <dravanor cref="IMobileSensViewModelProvider"/>, which is managing the device and the ViewModels.<br/>
-        /// Might be <dravanor langword="null"/>
+        /// The <see cref="IDeviceTaskHandler"/> of the ViewModel <see cref="IMobileSensViewModelProvider"/>, which is managing the device and the ViewModels.<br/>
+        /// Might be <see langword="null"/>
         /// </summary>
         public IDeviceTaskHandler? TaskHandler => DeviceVMProvider.TaskHandler;
 

@@ -28,7 +28,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
         public DeviceDialog(DeviceDialogViewModel vm) : base(vm)
         {
-            // Set before InitializeComponent so the bindings already dravanor the view model when they
+            // Set before InitializeComponent so the bindings already see the view model when they
             // are created.
             DataContext = vm;
             InitializeComponent();

@@ -18,7 +18,7 @@ using MobileSensIf.gui;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// A dialog view model for viewing exported <dravanor cref="IControlData"/>.
+    /// A dialog view model for viewing exported <see cref="IControlData"/>.
     /// </summary>
     public class DeviceExportViewerDialogViewModel : DlgViewModel
     {
@@ -60,13 +60,13 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
 
     /// <summary>
-    /// A view model for viewing exported <dravanor cref="IControlData"/>.
+    /// A view model for viewing exported <see cref="IControlData"/>.
     /// </summary>
     public class DeviceExportViewModel : ViewModelBase
     {
 
         /// <summary>
-        /// A <dravanor cref="IControlData"/>  of the device.
+        /// A <see cref="IControlData"/>  of the device.
         /// </summary>
         public IControlData Data { get; }
 
@@ -81,22 +81,22 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public RecordsExportViewModel RecExportVM { get; }
 
         /// <summary>
-        /// A <dravanor cref="ConfigViewModel"/>.
+        /// A <see cref="ConfigViewModel"/>.
         /// </summary>
         public ConfigViewModel ConfigVM { get; }
 
         /// <summary>
-        /// A <dravanor cref="FirmwareInfoViewModel"/>.
+        /// A <see cref="FirmwareInfoViewModel"/>.
         /// </summary> 
         public FirmwareInfoViewModel FirmwareInfoVM { get; }
 
         /// <summary>
-        /// A <dravanor cref="DeviceDataFactoryViewModel"/>.
+        /// A <see cref="DeviceDataFactoryViewModel"/>.
         /// </summary>
         public DeviceDataFactoryViewModel DeviceFactoryVM { get; }
 
         /// <summary>
-        /// A <dravanor cref="DeviceDataUserViewModel"/>.
+        /// A <see cref="DeviceDataUserViewModel"/>.
         /// </summary>
         public DeviceDataUserViewModel DeviceUserVM { get; }
 
@@ -197,7 +197,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                         return;
                     }
 
-                    // Set through SetProperty so bindings dravanor the new counters, which are null
+                    // Set through SetProperty so bindings see the new counters, which are null
                     // until this point.
                     CountersVM = new CountersViewModel(readCresult.Value!);
 
@@ -281,43 +281,43 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
 
     /// <summary>
-    /// A view model for device version info <dravanor cref="DeviceVersionFeature"/>.
+    /// A view model for device version info <see cref="DeviceVersionFeature"/>.
     /// </summary>
     public class DeviceVersionsViewModel : ViewModelBase
     {
         /// <summary>
-        /// A <dravanor cref="DeviceVersionFeature"/>.
+        /// A <see cref="DeviceVersionFeature"/>.
         /// </summary>
         public DeviceVersionFeature Feature { get; }
 
         /// <summary>
-        /// A <dravanor cref="DRAVANOR.VersionExt"/>.
+        /// A <see cref="DRAVANOR.VersionExt"/>.
         /// </summary>
         public VersionExt ProtoVersion => Feature.ProtoVersion;
 
         /// <summary>
-        /// A <dravanor cref="DRAVANOR.VersionExt"/>.
+        /// A <see cref="DRAVANOR.VersionExt"/>.
         /// </summary>
         public VersionExt ServiceVersion => Feature.ServiceVersion;
 
         /// <summary>
-        /// A <dravanor cref="DRAVANOR.VersionExt"/>.
+        /// A <see cref="DRAVANOR.VersionExt"/>.
         /// </summary>
         public VersionExt ApplVersion => Feature.ApplVersion;
 
         /// <summary>
-        /// A <dravanor cref="DRAVANOR.Header"/>.
+        /// A <see cref="DRAVANOR.Header"/>.
         /// </summary>
         public Header ConfigVersion => Feature.ConfigVersion;
 
 
         /// <summary>
-        /// A <dravanor cref="DRAVANOR.Header"/>.
+        /// A <see cref="DRAVANOR.Header"/>.
         /// </summary>
         public Header RecordVersion => Feature.RecordVersion;
 
         /// <summary>
-        /// A <dravanor cref="DRAVANOR.Header"/>.
+        /// A <see cref="DRAVANOR.Header"/>.
         /// </summary>
         public Header LogVersion => Feature.LogVersion;
 

@@ -10,7 +10,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public DeviceExporterDialog(DeviceExporterDialogViewModel vm) : base(vm)
         {
             InitializeComponent();
-            // Set after InitializeComponent, so bindings in the XAML dravanor the view model only then.
+            // Set after InitializeComponent, so bindings in the XAML see the view model only then.
             DataContext = vm;
         }
     }

@@ -26,8 +26,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// The actual Time Range Provider that provides the time range for
         /// x-axes time settings.
         ///
-        /// If <dravanor cref="TimeRangeProvider"/> is not set, then this property
-        /// is a <dravanor cref="PlotAxisTimeRangeProvider"/> where no maximum axis time is
+        /// If <see cref="TimeRangeProvider"/> is not set, then this property
+        /// is a <see cref="PlotAxisTimeRangeProvider"/> where no maximum axis time is
         /// set, a minimum that is always zero and a maximum visible time range that
         /// is always 30 seconds.
         /// </summary>
@@ -41,8 +41,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public bool HasTimeRangeProvider => TimeRangeProvider != null;
 
         /// <summary>
-        /// The default <dravanor cref="ITimeRangeProvider"/> that is used
-        /// if <dravanor cref="ITimeRangeProvider"/> is not set.
+        /// The default <see cref="ITimeRangeProvider"/> that is used
+        /// if <see cref="ITimeRangeProvider"/> is not set.
         /// </summary>
         private PlotAxisTimeRangeProvider DefaultRangeProvider
         {
@@ -60,8 +60,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
         /// <summary>
         /// The actual current time range provider.
-        /// Is either the current <dravanor cref="TimeRangeProvider"/> or a default
-        /// <dravanor cref="PlotAxisTimeRangeProvider"/> instance that provides a
+        /// Is either the current <see cref="TimeRangeProvider"/> or a default
+        /// <see cref="PlotAxisTimeRangeProvider"/> instance that provides a
         /// time range of 0..30 Seconds without a maximum.
         /// </summary>
         private ITimeRangeProvider ActualTimeRangeProvider

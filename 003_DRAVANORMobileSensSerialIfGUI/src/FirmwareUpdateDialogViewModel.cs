@@ -16,7 +16,7 @@ using DRAVANOR.SerialIf;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// View Model vor <dravanor cref="FirmwareUpdateDialog"/>.
+    /// View Model vor <see cref="FirmwareUpdateDialog"/>.
     /// </summary>
     public class FirmwareUpdateDialogViewModel : DeviceCtrlAsyncDialogViewModel
     {

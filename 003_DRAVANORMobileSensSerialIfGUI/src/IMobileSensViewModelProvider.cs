@@ -4,7 +4,7 @@ using DRAVANOR.MobileSens.SerialIf.GUI.Tasks;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// Interface that provides a <dravanor cref="MobileSensViewModel"/>
+    /// Interface that provides a <see cref="MobileSensViewModel"/>
     /// </summary>
     public interface IMobileSensViewModelProvider : IMobileSensDeviceEventProvider, IDeviceTaskHandlerProvider, ICanExecuteChangedSource
     {

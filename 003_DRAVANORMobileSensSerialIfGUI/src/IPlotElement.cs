@@ -22,13 +22,13 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Adds <dravanor cref="Series"/> to <paramref name="plotVM"/>.
+        /// Adds <see cref="Series"/> to <paramref name="plotVM"/>.
         /// </summary>
         /// <param name="plotVM">Destination main plot.</param>
         public void Add(TimePlotViewModel plotVM);
 
         /// <summary>
-        /// Removes <dravanor cref="Series"/> from <paramref name="plotVM"/>.
+        /// Removes <see cref="Series"/> from <paramref name="plotVM"/>.
         /// </summary>
         /// <param name="plotVM">Destination main plot.</param>
         public void Remove(TimePlotViewModel plotVM);

@@ -7,7 +7,7 @@ using DRAVANOR.Plot.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// A <dravanor cref="ISensor"/> as sensor that can be represented by a plot
+    /// A <see cref="ISensor"/> as sensor that can be represented by a plot
     /// </summary>
     public interface IPlotSensor : IPlotElement
     {

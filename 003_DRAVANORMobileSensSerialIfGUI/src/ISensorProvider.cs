@@ -7,7 +7,7 @@ using DRAVANOR.Plot.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// Interface that provides an <dravanor cref="ISensor"/>
+    /// Interface that provides an <see cref="ISensor"/>
     /// </summary>
     public interface ISensorProvider
     {

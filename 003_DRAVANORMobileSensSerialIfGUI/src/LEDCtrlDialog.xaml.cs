@@ -10,7 +10,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI;
 public partial class LEDCtrlDialog : DlgWindow
 {
     /// <summary>
-    /// Creates a new instance of the <dravanor cref="LEDCtrlDialog"/> dialog window.
+    /// Creates a new instance of the <see cref="LEDCtrlDialog"/> dialog window.
     /// </summary>
     /// <param name="vm">view model of the dialog</param>
     public LEDCtrlDialog(LEDCtrlDialogViewModel vm) : base(vm)

@@ -25,7 +25,7 @@ public class LEDCtrlDialogViewModel : DeviceCtrlAsyncDialogViewModel
     }
     
     /// <summary>
-    /// Create a new <dravanor cref="LEDCtrlDialogViewModel"/> viewmodel instance and shows a <dravanor cref="LEDCtrlDialog"/> dialog window.
+    /// Create a new <see cref="LEDCtrlDialogViewModel"/> viewmodel instance and shows a <see cref="LEDCtrlDialog"/> dialog window.
     /// </summary>
     public static void ShowDialog(IMobileSensViewModelProvider vmProvider)
     {

@@ -9,7 +9,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI;
 public sealed class LEDCtrlViewModel : DeviceTaskViewModel
 {
     /// <summary>
-    /// Creates a new instance of <dravanor cref="LEDCtrlViewModel"/>.
+    /// Creates a new instance of <see cref="LEDCtrlViewModel"/>.
     /// </summary>
     /// <param name="deviceTaskProvider">device task handler provider</param>
     public LEDCtrlViewModel(IDeviceTaskHandlerProvider deviceTaskProvider) : base(deviceTaskProvider)

@@ -35,7 +35,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         private const uint DefaultTickIntervallMS = 20;
 
         /// <summary>
-        /// Timer that ticks every <dravanor cref="TicksIntervallMS"/> when the
+        /// Timer that ticks every <see cref="TicksIntervallMS"/> when the
         /// control is started and triggers an live view update.
         /// </summary>
         private readonly DispatcherTimer Timer;
@@ -114,7 +114,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
         /// <summary>
         /// The PlotCursorControl ViewModel. Can be used to bind a
-        /// <dravanor cref="DRAVANOR.Plot.GUI.PlotCursorControlView"/>.
+        /// <see cref="DRAVANOR.Plot.GUI.PlotCursorControlView"/>.
         /// </summary>
         public PlotCursorControlViewModel PlotCursorControlVM
         {
@@ -129,7 +129,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         protected StreamPlotHandler? CurStreamHandler;
 
         /// <summary>
-        /// True if a <dravanor cref="CurStreamHandler"/> is set.
+        /// True if a <see cref="CurStreamHandler"/> is set.
         /// </summary>
         [MemberNotNullWhen(true, nameof(CurStreamHandler))]
         protected bool HasHandler => CurStreamHandler != null;
@@ -137,7 +137,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         /// <summary>
         /// The time provider.
         /// 
-        /// Is always <dravanor cref="CurStreamHandler"/>.
+        /// Is always <see cref="CurStreamHandler"/>.
         /// </summary>
         protected override ITimeRangeProvider? TimeRangeProvider => CurStreamHandler;
 
@@ -294,7 +294,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Resets the <dravanor cref="CurStreamHandler"/> if its set.
+        /// Resets the <see cref="CurStreamHandler"/> if its set.
         /// </summary>
         private void CurStreamReset()
         {
@@ -306,7 +306,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Intended for creating the <dravanor cref="CurStreamHandler"/>.
+        /// Intended for creating the <see cref="CurStreamHandler"/>.
         /// Is currently invoked if a config stream is received and if a
         /// stream is loaded from file.
         /// </summary>

@@ -10,7 +10,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI;
 public partial class MemoryAccessDialog : DlgWindow
 {
     /// <summary>
-    /// Creates a new instance of the <dravanor cref="MemoryAccessDialog"/> dialog window.
+    /// Creates a new instance of the <see cref="MemoryAccessDialog"/> dialog window.
     /// </summary>
     /// <param name="vm">view model of the dialog</param>
     public MemoryAccessDialog(MemoryAccessDialogViewModel vm) : base(vm)

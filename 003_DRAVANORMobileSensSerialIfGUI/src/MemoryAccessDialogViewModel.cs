@@ -39,7 +39,7 @@ public class MemoryAccessDialogViewModel : DeviceCtrlDialogViewModel
     }
 
     /// <summary>
-    /// Gui string version of <dravanor cref="Address"/>.
+    /// Gui string version of <see cref="Address"/>.
     /// </summary>
     public string AddrString
     {
@@ -78,7 +78,7 @@ public class MemoryAccessDialogViewModel : DeviceCtrlDialogViewModel
     }
 
     /// <summary>
-    /// Gui string version of <dravanor cref="Size"/>.
+    /// Gui string version of <see cref="Size"/>.
     /// </summary>
     public string SizeString
     {
@@ -236,7 +236,7 @@ public class MemoryAccessDialogViewModel : DeviceCtrlDialogViewModel
     }
 
     /// <summary>
-    /// <dravanor href="https://stackoverflow.com/questions/23279712/what-is-the-meaning-of-the-memberisnotnullwhen-attribute-in-c-sharp-8"/>
+    /// <see href="https://stackoverflow.com/questions/23279712/what-is-the-meaning-of-the-memberisnotnullwhen-attribute-in-c-sharp-8"/>
     /// </summary>
     [MemberNotNullWhen(true, nameof(Data), nameof(DataVM))]
     public bool HasData => this.Data is not null && this.DataVM is not null && this.Size != 0;
@@ -266,7 +266,7 @@ public class MemoryAccessDialogViewModel : DeviceCtrlDialogViewModel
     }
 
     /// <summary>
-    /// Create a new <dravanor cref="MemoryAccessDialogViewModel"/> viewmodel instance and shows a <dravanor cref="MemoryAccessDialog"/> dialog window.
+    /// Create a new <see cref="MemoryAccessDialogViewModel"/> viewmodel instance and shows a <see cref="MemoryAccessDialog"/> dialog window.
     /// </summary>
     public static void ShowDialog(IMobileSensViewModelProvider deviceVMProvider)
     {

@@ -16,14 +16,14 @@ using DRAVANOR.SerialIf.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// The base class for ViewModels, which modify a selected <dravanor cref="MobileSensViewModel"/>.<br/>
-    /// The Class provides an <dravanor cref="MobileSensCollectorViewModel"/>, which collects and manages the <dravanor cref="MobileSensViewModel"/>
-    /// and a <dravanor cref="DeviceVM">SelectedDevice</dravanor>.
+    /// The base class for ViewModels, which modify a selected <see cref="MobileSensViewModel"/>.<br/>
+    /// The Class provides an <see cref="MobileSensCollectorViewModel"/>, which collects and manages the <see cref="MobileSensViewModel"/>
+    /// and a <see cref="DeviceVM">SelectedDevice</see>.
     /// </summary>
     public abstract class MobileSensCollectionHandlerViewModel : ViewModelBase, IDisposable, ICanExecuteChangedSource, IDeviceTaskHandlerProvider, IMobileSensViewModelProvider, IMobileSensDeviceEventProvider
     {
         /// <summary>
-        /// Is called when the <dravanor cref="SelectedDevice"/> changes.
+        /// Is called when the <see cref="SelectedDevice"/> changes.
         /// </summary>
         protected abstract void SelectedDeviceChanged();
 
@@ -31,24 +31,24 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         protected readonly IMobileSensOpenCloseHandler OpenCloseHandler;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the ViewModel has a <dravanor cref="DeviceViewModel.DeviceVM">SelectedDevice</dravanor>.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the ViewModel has a <see cref="DeviceViewModel.DeviceVM">SelectedDevice</see>.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(DeviceVM), nameof(TaskHandler))]
         public bool HasDevice => DeviceVM is not null;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the ViewModel is valid and has a <dravanor cref="DeviceViewModel.DeviceVM">SelectedDevice</dravanor>
-        /// and the device is <dravanor cref="MobileSensViewModel.IsConnected">SerialIfDevice.IsConnected</dravanor>.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the ViewModel is valid and has a <see cref="DeviceViewModel.DeviceVM">SelectedDevice</see>
+        /// and the device is <see cref="MobileSensViewModel.IsConnected">SerialIfDevice.IsConnected</see>.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(DeviceVM), nameof(TaskHandler))]
         public bool IsConnected => HasDevice && DeviceVM.IsConnected;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the ViewModel is valid and has a <dravanor cref="DeviceViewModel.DeviceVM">SelectedDevice</dravanor>
-        /// and the device is <dravanor cref="MobileSensViewModel.IsOpen">SerialIfDevice.IsOpen</dravanor>.<br/>
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the ViewModel is valid and has a <see cref="DeviceViewModel.DeviceVM">SelectedDevice</see>
+        /// and the device is <see cref="MobileSensViewModel.IsOpen">SerialIfDevice.IsOpen</see>.<br/>
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(DeviceVM), nameof(TaskHandler))]
         public bool IsOpen => HasDevice && DeviceVM.IsOpen;
@@ -88,23 +88,23 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public IDeviceTaskHandler? TaskHandler => DeviceVM?.TaskHandler;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the ViewModel is valid.
-        /// Otherwise it is <dravanor langword="false"/>
+        /// Is <see langword="true"/> when the ViewModel is valid.
+        /// Otherwise it is <see langword="false"/>
         /// </summary>
         [MemberNotNullWhen(true, nameof(Collector), nameof(Devices))]
         public bool IsValid => Collector is not null;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the <dravanor cref="Collector"/> has a device and the device is not open.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the <see cref="Collector"/> has a device and the device is not open.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         /// <seealso cref="MobileSensViewModel.IsOpen">SerialIfDevice.IsOpen</seealso>
         public bool IsSelectable => Collector?.HasDevice is true && !IsOpen;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the ViewModel <dravanor cref="IsSelectable"/>
-        /// and contains at least two ViewModels of <dravanor cref="Devices"/>.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the ViewModel <see cref="IsSelectable"/>
+        /// and contains at least two ViewModels of <see cref="Devices"/>.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         public bool HasMoreThanOneDeviceSelectable => IsSelectable && Devices?.Count > 1;
 
@@ -112,33 +112,33 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public ObservableCollection<MobileSensViewModel>? Devices => Collector?.Devices;
 
         /// <summary>
-        /// A collection of all connected <dravanor cref="MobileSensDevice"/>.
+        /// A collection of all connected <see cref="MobileSensDevice"/>.
         /// </summary>
         public MobileSensCollectorViewModel? Collector { get; private set; }
 
         /// <summary>
-        /// Raised when the <dravanor cref="MobileSensViewModel"/>(<dravanor cref="DeviceVM"/>) Raises the
-        /// <dravanor cref="ISerialIfDeviceHandler.DeviceEvent"/>.
+        /// Raised when the <see cref="MobileSensViewModel"/>(<see cref="DeviceVM"/>) Raises the
+        /// <see cref="ISerialIfDeviceHandler.DeviceEvent"/>.
         /// </summary>
         public event MobileSensDeviceEventHandler? DeviceEvent;
 
         /// <inheritdoc cref="MobileSensCollectionHandlerViewModel"/>
-        /// <param name="collector">The <dravanor cref="MobileSensCollectorViewModel"/> to collect and manage all <dravanor cref="MobileSensViewModel"/>s.</param>
-        /// <param name="openCloseHandler">A <dravanor cref="IMobileSensOpenCloseHandler"/> to customize the open and close methods of the <dravanor cref="DeviceVM"/></param>
+        /// <param name="collector">The <see cref="MobileSensCollectorViewModel"/> to collect and manage all <see cref="MobileSensViewModel"/>s.</param>
+        /// <param name="openCloseHandler">A <see cref="IMobileSensOpenCloseHandler"/> to customize the open and close methods of the <see cref="DeviceVM"/></param>
         public MobileSensCollectionHandlerViewModel(MobileSensCollectorViewModel collector, IMobileSensOpenCloseHandler openCloseHandler)
         {
-            // The handler is stored before the collector event is attached, so callbacks never dravanor
+            // The handler is stored before the collector event is attached, so callbacks never see
             // it unset.
             OpenCloseHandler = openCloseHandler;
             Collector = collector;
             Collector.CollectionChanged += Collector_CollectionChanged;
         }
         /// <inheritdoc cref="MobileSensCollectionHandlerViewModel(MobileSensCollectorViewModel, IMobileSensOpenCloseHandler)"/>
-        /// <remarks>the <dravanor cref="MobileSensOpenCloseHandler.Default"/> is used.</remarks>
+        /// <remarks>the <see cref="MobileSensOpenCloseHandler.Default"/> is used.</remarks>
         public MobileSensCollectionHandlerViewModel(MobileSensCollectorViewModel collector) : this(collector, MobileSensOpenCloseHandler.Default) { }
 
         /// <summary>
-        /// Starts the <dravanor cref="MobileSensCollectorViewModel"/>.
+        /// Starts the <see cref="MobileSensCollectorViewModel"/>.
         /// </summary>
         /// <seealso cref="MobileSensCollectorViewModel.Start"/>
         public void Start()
@@ -147,7 +147,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Stops the <dravanor cref="MobileSensCollectorViewModel"/>.
+        /// Stops the <see cref="MobileSensCollectorViewModel"/>.
         /// </summary>
         /// <seealso cref="MobileSensCollectorViewModel.Stop"/>
         public void Stop()
@@ -181,10 +181,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// An <dravanor langword="async"/> delegate, which opens the <dravanor cref="DeviceVM">SelectedDevice</dravanor>.
+        /// An <see langword="async"/> delegate, which opens the <see cref="DeviceVM">SelectedDevice</see>.
         /// </summary>
-        /// <returns>A <dravanor cref="Task"/> to handle the operation, which resolves to
-        /// a <dravanor cref="Result{TError}"/><dravanor cref="SerialIfError"/>, which describes the result of the operation.</returns>
+        /// <returns>A <see cref="Task"/> to handle the operation, which resolves to
+        /// a <see cref="Result{TError}"/><see cref="SerialIfError"/>, which describes the result of the operation.</returns>
         protected virtual async Task<Result<SerialIfError>> OpenDeviceAsync()
         {
             if (!IsConnected)

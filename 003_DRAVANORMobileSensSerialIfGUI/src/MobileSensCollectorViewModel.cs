@@ -11,14 +11,14 @@ using DRAVANOR.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// A ViewModel for <dravanor cref="MobileSensDeviceCollector"/>s, which creates ViewModels for each device of the collector.<br/>
-    /// <dravanor cref="Devices"/> contains all ViewModels for the collected devices.
+    /// A ViewModel for <see cref="MobileSensDeviceCollector"/>s, which creates ViewModels for each device of the collector.<br/>
+    /// <see cref="Devices"/> contains all ViewModels for the collected devices.
     /// </summary>
     public class MobileSensCollectorViewModel : ViewModelBase, IDisposable
     {
         /// <summary>
-        /// The <dravanor cref="MobileSensDeviceCollector"/>, which is binded to this ViewModel.<br/>
-        /// <dravanor langword="null:"/> This ViewModel was not initialized, or is Disposed.
+        /// The <see cref="MobileSensDeviceCollector"/>, which is binded to this ViewModel.<br/>
+        /// <see langword="null:"/> This ViewModel was not initialized, or is Disposed.
         /// </summary>
         private MobileSensDeviceCollector? Collector { get; set; }
 
@@ -26,23 +26,23 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public event DeviceViewModelCollectionChanged? CollectionChanged;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the <dravanor cref="Collector"/> is not <dravanor langword="null"/>.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the <see cref="Collector"/> is not <see langword="null"/>.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(Collector))]
         public bool IsValid => Collector is not null;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the <dravanor cref="IsValid"/> is <dravanor langword="true"/>
-        /// and the <dravanor cref="MobileSensDeviceCollector.IsActive"/> is <dravanor langword="true"/>.
-        /// Otherwise it <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the <see cref="IsValid"/> is <see langword="true"/>
+        /// and the <see cref="MobileSensDeviceCollector.IsActive"/> is <see langword="true"/>.
+        /// Otherwise it <see langword="false"/>.
         /// </summary>
         [MemberNotNullWhen(true, nameof(Collector))]
         public bool IsActive => IsValid && Collector.IsActive;
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the <dravanor cref="Devices"/> contains at least one device.
-        /// Otherwise it is <dravanor langword="false"/>
+        /// Is <see langword="true"/> when the <see cref="Devices"/> contains at least one device.
+        /// Otherwise it is <see langword="false"/>
         /// </summary>
         public bool HasDevice => Devices.Count > 0;
 
@@ -53,7 +53,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         private readonly ObservableCollection<MobileSensViewModel> devices = new ObservableCollection<MobileSensViewModel>();
 
         /// <inheritdoc cref="MobileSensCollectorViewModel"/>
-        /// <param name="collector">The <dravanor cref="MobileSensDeviceCollector"/> to manage and create ViewModels for its devices.</param>
+        /// <param name="collector">The <see cref="MobileSensDeviceCollector"/> to manage and create ViewModels for its devices.</param>
         public MobileSensCollectorViewModel(MobileSensDeviceCollector collector)
         {
             Collector = collector;
@@ -61,8 +61,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Creates or removes <dravanor cref="MobileSensViewModel"/>s based on <paramref name="added"/> and <paramref name="removed"/>.<br/>
-        /// The parameters are handled, like the function parameters of the <dravanor cref="MobileSensDeviceCollectionChanged"/>.
+        /// Creates or removes <see cref="MobileSensViewModel"/>s based on <paramref name="added"/> and <paramref name="removed"/>.<br/>
+        /// The parameters are handled, like the function parameters of the <see cref="MobileSensDeviceCollectionChanged"/>.
         /// </summary>
         /// <seealso cref="MobileSensDeviceCollectionChanged"/>
         private void Collector_CollectionChanged(IEnumerable<MobileSens> added, IEnumerable<MobileSens> removed)

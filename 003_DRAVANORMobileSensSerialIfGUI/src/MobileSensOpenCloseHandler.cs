@@ -9,7 +9,7 @@ using DRAVANOR.SerialIf;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// A singleton class for default open and close mechanism of a <dravanor cref="MobileSens"/> device.
+    /// A singleton class for default open and close mechanism of a <see cref="MobileSens"/> device.
     /// </summary>
     public sealed class MobileSensOpenCloseHandler : IMobileSensOpenCloseHandler
     {
@@ -24,7 +24,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public static MobileSensOpenCloseHandler Default = _Instance.Value;
 
         /// <summary>
-        /// The <dravanor cref="Authenticator"/> to use,
+        /// The <see cref="Authenticator"/> to use,
         /// when the device is in application mode and the open mechanism requires authentication.
         /// </summary>
         public Cryptography.IAuthenticator Authenticator { get; init; }

@@ -9,7 +9,7 @@ using DRAVANOR.SerialIf;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// A singleton class for an open and close mechanism of a <dravanor cref="MobileSens"/> device,
+    /// A singleton class for an open and close mechanism of a <see cref="MobileSens"/> device,
     /// which requires authentication, when the device is not in bootloader mode.
     /// </summary>
     public sealed class MobileSensOpenCloseHandlerAuth : IMobileSensOpenCloseHandler

@@ -8,8 +8,8 @@ using DRAVANOR.SerialIf;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// A ViewModel, which provides a <dravanor cref="MobileSensCollectorViewModel"/> to select
-    /// and control a <dravanor cref="MobileSensViewModel">SelectedDevice</dravanor>.
+    /// A ViewModel, which provides a <see cref="MobileSensCollectorViewModel"/> to select
+    /// and control a <see cref="MobileSensViewModel">SelectedDevice</see>.
     /// </summary>
     public class MobileSensSelectorViewModel : MobileSensCollectionHandlerViewModel
     {
@@ -17,15 +17,15 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public bool HasMoreThanOneDeviceSelectable2 => Devices?.Count > 1;
 
         /// <summary>
-        /// The <dravanor cref="AsyncRelayCommand"/> to toggle the connection (<dravanor cref="IMobileSensViewModelProvider.IsOpen"/>) to the <dravanor cref="IMobileSensViewModelProvider.DeviceVM">SelectedDevice</dravanor>.<br/>
-        /// Is valid when <dravanor cref="IMobileSensViewModelProvider.HasDevice"/> is <dravanor langword="true"/>.
+        /// The <see cref="AsyncRelayCommand"/> to toggle the connection (<see cref="IMobileSensViewModelProvider.IsOpen"/>) to the <see cref="IMobileSensViewModelProvider.DeviceVM">SelectedDevice</see>.<br/>
+        /// Is valid when <see cref="IMobileSensViewModelProvider.HasDevice"/> is <see langword="true"/>.
         /// </summary>
         /// <seealso cref="AsyncRelayCommand"/>
         public AsyncRelayCommand CmdToggleConnection { get; }
 
         /// <summary>
-        /// Is <dravanor langword="true"/> when the ViewModel should try to open the <dravanor cref="DeviceVM">SelectedDevice</dravanor> on change.
-        /// Otherwise it is <dravanor langword="false"/>.
+        /// Is <see langword="true"/> when the ViewModel should try to open the <see cref="DeviceVM">SelectedDevice</see> on change.
+        /// Otherwise it is <see langword="false"/>.
         /// </summary>
         public bool AutoConnect
         {
@@ -35,8 +35,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         private bool _AutoConnect = true;
 
         /// <inheritdoc cref="MobileSensSelectorViewModel"/>
-        /// <param name="collector">The <dravanor cref="MobileSensCollectorViewModel"/> to create and provide ViewModels for all 
-        /// connected <dravanor cref="MobileSens"/>devices through its <dravanor cref="MobileSensCollectorViewModel.Devices"/> Collection.</param>
+        /// <param name="collector">The <see cref="MobileSensCollectorViewModel"/> to create and provide ViewModels for all 
+        /// connected <see cref="MobileSens"/>devices through its <see cref="MobileSensCollectorViewModel.Devices"/> Collection.</param>
         public MobileSensSelectorViewModel(MobileSensCollectorViewModel collector) : base(collector)
         {
             // CanExecute depends only on whether a device is selected, not on its open state.
@@ -44,7 +44,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <inheritdoc cref="MobileSensSelectorViewModel(MobileSensCollectorViewModel)"/>
-        /// <param name="openCloseHandler">A <dravanor cref="IMobileSensOpenCloseHandler"/> to customize the open and close methods of the <dravanor cref="MobileSensViewModel.DeviceVM">SelectedDevice</dravanor></param>
+        /// <param name="openCloseHandler">A <see cref="IMobileSensOpenCloseHandler"/> to customize the open and close methods of the <see cref="MobileSensViewModel.DeviceVM">SelectedDevice</see></param>
         public MobileSensSelectorViewModel(MobileSensCollectorViewModel collector, IMobileSensOpenCloseHandler openCloseHandler) : base(collector, openCloseHandler)
         {
             // Passing this ties the command to CanExecuteChanged raised by this view model.
@@ -52,10 +52,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// An <dravanor langword="async"/> delegate, which closes the <dravanor cref="DeviceVM">SelectedDevice</dravanor>.
+        /// An <see langword="async"/> delegate, which closes the <see cref="DeviceVM">SelectedDevice</see>.
         /// </summary>
-        /// <returns>A <dravanor cref="Task"/> to handle the operation, which resolves to
-        /// a <dravanor cref="Result{TError}"/><dravanor cref="SerialIfError"/>, which describes the result of the operation.</returns>
+        /// <returns>A <see cref="Task"/> to handle the operation, which resolves to
+        /// a <see cref="Result{TError}"/><see cref="SerialIfError"/>, which describes the result of the operation.</returns>
         protected async Task<Result<SerialIfError>> CloseDeviceAsync()
         {
             if (!HasDevice)
@@ -67,10 +67,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// An <dravanor langword="async"/> delegate, which toggles the connection of the <dravanor cref="DeviceVM">SelectedDevice</dravanor> between open and close.
+        /// An <see langword="async"/> delegate, which toggles the connection of the <see cref="DeviceVM">SelectedDevice</see> between open and close.
         /// </summary>
-        /// <returns>A <dravanor cref="Task"/> to handle the operation, which resolves to
-        /// a <dravanor cref="Result{TError}"/><dravanor cref="SerialIfError"/>, which describes the result of the operation.</returns>
+        /// <returns>A <see cref="Task"/> to handle the operation, which resolves to
+        /// a <see cref="Result{TError}"/><see cref="SerialIfError"/>, which describes the result of the operation.</returns>
         public async Task<Result<SerialIfError>> ToggleConnectionAsync()
         {
             if (!HasDevice)
@@ -89,7 +89,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <inheritdoc/>
-        /// <remarks>Automatically opens the <dravanor cref="MobileSensViewModel.DeviceVM">SelectedDevice</dravanor>, if <dravanor cref="AutoConnect"/> is <dravanor langword="true"/>.</remarks>
+        /// <remarks>Automatically opens the <see cref="MobileSensViewModel.DeviceVM">SelectedDevice</see>, if <see cref="AutoConnect"/> is <see langword="true"/>.</remarks>
         protected override void SelectedDeviceChanged()
         {
             // The command states follow every new selection; without auto connect, a selection or

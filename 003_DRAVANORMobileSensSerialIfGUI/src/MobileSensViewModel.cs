@@ -12,7 +12,7 @@ using DRAVANOR.SerialIf.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// Implements the <dravanor cref="ViewModelBase"/> for <dravanor cref="MobileSens"/>.
+    /// Implements the <see cref="ViewModelBase"/> for <see cref="MobileSens"/>.
     /// </summary>
     public class MobileSensViewModel
         : ViewModelBase
@@ -96,7 +96,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Creates a new view-model for a <dravanor cref="MobileSens"/> Device.
+        /// Creates a new view-model for a <see cref="MobileSens"/> Device.
         /// </summary>
         /// <param name="model">The model.</param>
         /// <exception cref="ArgumentException">

@@ -6,8 +6,8 @@ using DRAVANOR.Plot.GUI.oxy;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// Base class of <dravanor cref="IStaticPlotSensor"/>, <dravanor cref="ITruePlotSensor"/>,
-    /// <dravanor cref="ITrackerPlotSensor"/> and <dravanor cref="IMicArrayPlotSensor"/>.
+    /// Base class of <see cref="IStaticPlotSensor"/>, <see cref="ITruePlotSensor"/>,
+    /// <see cref="ITrackerPlotSensor"/> and <see cref="IMicArrayPlotSensor"/>.
     /// Provides basic functionalities.
     /// </summary>
     public abstract class PlotElement : IPlotElement

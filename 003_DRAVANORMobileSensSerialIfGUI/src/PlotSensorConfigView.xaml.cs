@@ -32,7 +32,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Backing field of <dravanor cref="SensorConfigs"/>.
+        /// Backing field of <see cref="SensorConfigs"/>.
         /// </summary>
         private System.Collections.ObjectModel.ObservableCollection<object> sensorConfigs = new();
 
@@ -57,7 +57,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Is called when sensors have changed. Fills <dravanor cref="SensorConfigs"/> with new sensor configs.
+        /// Is called when sensors have changed. Fills <see cref="SensorConfigs"/> with new sensor configs.
         /// </summary>
         private void OnSensorsChanged()
         {

@@ -8,7 +8,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
     public partial class RecordsHistoryViewer : UserControl
     {
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="RecordsHistoryViewer"/> class.
+        /// Initializes a new instance of the <see cref="RecordsHistoryViewer"/> class.
         /// </summary>
         public RecordsHistoryViewer()
         {

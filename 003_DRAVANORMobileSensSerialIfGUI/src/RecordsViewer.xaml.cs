@@ -8,7 +8,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
     public partial class RecordsViewer : UserControl
     {
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="RecordsViewer"/> class.
+        /// Initializes a new instance of the <see cref="RecordsViewer"/> class.
         /// </summary>
         public RecordsViewer()
         {

@@ -3,7 +3,7 @@ using DRAVANOR.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// ViewModel of <dravanor cref="ISensor"/>.
+    /// ViewModel of <see cref="ISensor"/>.
     /// </summary>
     public class SensorViewModel : ViewModelBase<ISensor>
     {

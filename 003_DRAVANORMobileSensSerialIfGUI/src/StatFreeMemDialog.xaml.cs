@@ -9,7 +9,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
     public partial class StatFreeMemDialog : DlgWindow
     {
         /// <summary>
-        /// WindowsView is created using <dravanor cref="StatFreeMemDialogViewModel"/> and calls InitializeComponent() method.
+        /// WindowsView is created using <see cref="StatFreeMemDialogViewModel"/> and calls InitializeComponent() method.
         /// </summary>
         ///
         /// <param name="vm">Window model which holds all the information needed for the window to display.</param>

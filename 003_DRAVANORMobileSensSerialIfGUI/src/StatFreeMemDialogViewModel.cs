@@ -99,7 +99,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Prompts the dialog <dravanor cref="StatFreeMemDialog"/>.
+        /// Prompts the dialog <see cref="StatFreeMemDialog"/>.
         /// </summary>
         /// <param name="deviceVM">MobileSens devices for which to show to prompt.</param>
         /// <param name="freeCounters">Flag if counters should be freed.</param>
@@ -111,7 +111,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Prompts the dialog <dravanor cref="StatFreeMemDialog"/>.
+        /// Prompts the dialog <see cref="StatFreeMemDialog"/>.
         /// </summary>
         /// <param name="vm">MobileSens view model for which to show to prompt.</param>
         public static void ShowDialog(StatFreeMemDialogViewModel vm)

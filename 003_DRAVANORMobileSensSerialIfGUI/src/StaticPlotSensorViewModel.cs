@@ -3,7 +3,7 @@ using OxyPlot.Series;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// ViewModel of <dravanor cref="IStaticPlotSensor"/>.
+    /// ViewModel of <see cref="IStaticPlotSensor"/>.
     /// </summary>
     public class StaticPlotSensorViewModel : PlotSensorViewModel
     {

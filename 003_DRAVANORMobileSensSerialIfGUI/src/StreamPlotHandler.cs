@@ -9,7 +9,7 @@ using DRAVANOR.Plot.GUI.oxy;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// Live counterpart of <dravanor cref="RecordPlotHandler"/>: builds the live plot sensors from a
+    /// Live counterpart of <see cref="RecordPlotHandler"/>: builds the live plot sensors from a
     /// sensor-stream config, feeds them the sample sets of the stream and keeps config and samples
     /// so the stream can be saved (config followed by the sample sets, as a .MobSensePlot file).
     /// A sample set holds, per sensor in descriptor order, one tag byte and the sensor's DataSize

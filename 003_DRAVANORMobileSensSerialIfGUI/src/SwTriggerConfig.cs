@@ -26,12 +26,12 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public double Lvl1 { get; set; }
 
         /// <summary>
-        /// The measurement window duration after which noise below <dravanor cref="Lvl2"/> should be filtered.
+        /// The measurement window duration after which noise below <see cref="Lvl2"/> should be filtered.
         /// </summary>
         public uint Lvl2WindowMS { get; set; }
 
         /// <summary>
-        /// Indicates whether to filter that is the cut-off when the measurement value exceeds <dravanor cref="Lvl2"/>.
+        /// Indicates whether to filter that is the cut-off when the measurement value exceeds <see cref="Lvl2"/>.
         /// </summary>
         public bool FilterLvl2 { get; set; }
 

@@ -10,7 +10,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
     public class SwTriggerConfigViewModel: ViewModelBase
     {
         /// <summary>
-        /// Command that will call the <dravanor cref="Update"/> method.
+        /// Command that will call the <see cref="Update"/> method.
         /// </summary>
         public RelayCommand CmdUpdate { get; }
 
@@ -105,7 +105,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Indicates whether noise below <dravanor cref="Lvl1"/> should be filtered.
+        /// Indicates whether noise below <see cref="Lvl1"/> should be filtered.
         /// </summary>
         public bool FilterLvl1
         {
@@ -160,7 +160,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// The measurement window duration after which noise below <dravanor cref="Lvl2"/> should be filtered.
+        /// The measurement window duration after which noise below <see cref="Lvl2"/> should be filtered.
         /// </summary>
         public uint Lvl2WindowMS
         {
@@ -179,7 +179,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// The measurement window duration after which noise below <dravanor cref="Lvl2"/> should be filtered in string format.
+        /// The measurement window duration after which noise below <see cref="Lvl2"/> should be filtered in string format.
         /// </summary>
         public string Lvl2WindowMSS
         {
@@ -194,7 +194,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         }
 
         /// <summary>
-        /// Indicates whether noise below <dravanor cref="Lvl2"/> should be filtered.
+        /// Indicates whether noise below <see cref="Lvl2"/> should be filtered.
         /// </summary>
         public bool FilterLvl2
         {
@@ -248,7 +248,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
         /// <summary>
         /// Handles the update triggered by the change in configuration properties;
-        /// invokes the configured callback <dravanor cref="Updated"/>.
+        /// invokes the configured callback <see cref="Updated"/>.
         /// </summary>
         private void OnUpdate()
         {

@@ -39,7 +39,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
 
         /// <summary>
         /// Source of data which is to be used by the series. It is empty if the
-        /// series was not yet added to a plot. <dravanor cref="Acc"/>s vector sum
+        /// series was not yet added to a plot. <see cref="Acc"/>s vector sum
         /// will be in Item1. The software trigger raw data will be in Item2 and
         /// the filtered data is going to be in Item3.
         /// </summary>

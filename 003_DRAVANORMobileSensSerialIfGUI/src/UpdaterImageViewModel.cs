@@ -6,7 +6,7 @@ using DRAVANOR.MobileSens.SerialIf.Application;
 namespace DRAVANOR.MobileSens.SerialIf.GUI
 {
     /// <summary>
-    /// View Model vor <dravanor cref="UpdaterImage"/>
+    /// View Model vor <see cref="UpdaterImage"/>
     /// </summary>
     public class UpdaterImageViewModel : ViewModelBase
     {
@@ -14,7 +14,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         public UpdaterImage Image { get; }
 
         /// <summary>
-        /// Create <dravanor cref="UpdaterImageViewModel"/>.
+        /// Create <see cref="UpdaterImageViewModel"/>.
         /// </summary>
         /// <param name="image">source image</param>
         public UpdaterImageViewModel(UpdaterImage image)

@@ -18,7 +18,7 @@ namespace DRAVANOR.Plot.GUI
         /// Creates a new AlignedXCursor with a compatible proxy to remove the annotation
         /// and a data series.
         /// </summary>
-        /// <param name="proxy">the object to remove the annotation, usually a <dravanor cref="Plot"/></param>
+        /// <param name="proxy">the object to remove the annotation, usually a <see cref="Plot"/></param>
         /// <param name="series">the <code>LineSeries</code> the cursor follows</param>
         /// <param name="title">custom title field, if you want to tag the cursor on the plot.</param>
         public AlignedXCursor(IPlotAnnotationCleanUpProxy proxy, LineSeries series, string? title = null)

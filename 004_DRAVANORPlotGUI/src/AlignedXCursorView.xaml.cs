@@ -4,7 +4,7 @@ namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
     /// This UserControl, <c>AlignedXCursorView</c>, is a visual representation for
-    /// <dravanor cref="AlignedXCursor"/>.
+    /// <see cref="AlignedXCursor"/>.
     ///
     /// This class is the logic behind the <c>AlignedXCursorView.xaml</c>, which
     /// contains visual options for the user. These options include setting the opacity

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// This UserControl, <c>ColorEventView</c>, is a visual representation for <dravanor cref="ColorEvent"/>.
+    /// This UserControl, <c>ColorEventView</c>, is a visual representation for <see cref="ColorEvent"/>.
     ///
     /// This class is the logic behind the <c>ColorEventView.xaml</c>, which contains
     /// visual options for the user. These options include setting the lineWidth,

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// This UserControl, <c>ColorRangeEventColorView</c>, is a visual representation for <dravanor cref="EventColor"/>.
+    /// This UserControl, <c>ColorRangeEventColorView</c>, is a visual representation for <see cref="EventColor"/>.
     ///
     /// This class is the logic behind the <c>ColorRangeEventColorView.xaml</c>, which contains
     /// visual options for the user. These options include setting the lineWidth,

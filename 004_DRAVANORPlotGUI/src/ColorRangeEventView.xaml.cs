@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// This UserControl, <c>ColorRangeEventView</c>, is a visual representation for <dravanor cref="ColorRangeEvent"/>.
+    /// This UserControl, <c>ColorRangeEventView</c>, is a visual representation for <see cref="ColorRangeEvent"/>.
     ///
     /// This class is the logic behind the <c>ColorRangeEventView.xaml</c>, which contains
     /// visual options for the user. These options include setting the lineWidth,

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// View of a <dravanor cref="CursorViewModel"/>: title and location.
+    /// View of a <see cref="CursorViewModel"/>: title and location.
     /// </summary>
     public partial class CursorView : UserControl
     {

@@ -7,21 +7,21 @@ namespace DRAVANOR.Plot.GUI
     using OxyPlot;
 
     /// <summary>
-    /// Stores a <dravanor cref="DataPoint"/> with its <dravanor cref="X"/> and <dravanor cref="Y"/> values.
-    /// Uses an <dravanor cref="IDataPointFormatter"/> to get the values as string.
+    /// Stores a <see cref="DataPoint"/> with its <see cref="X"/> and <see cref="Y"/> values.
+    /// Uses an <see cref="IDataPointFormatter"/> to get the values as string.
     /// </summary>
     public class DataPointViewModel : ViewModelBase
     {
         /// <summary>
-        /// The formatter for the <dravanor cref="DataPoint"/> to get the <dravanor cref="X"/> and the <dravanor cref="Y"/> value.
+        /// The formatter for the <see cref="DataPoint"/> to get the <see cref="X"/> and the <see cref="Y"/> value.
         /// </summary>
         private readonly IDataPointFormatter Formatter;
         /// <summary>
-        /// A <dravanor cref="DataPoint"/>. Its values will be accesed as string via <dravanor cref="X"/> and <dravanor cref="Y"/>.
+        /// A <see cref="DataPoint"/>. Its values will be accesed as string via <see cref="X"/> and <see cref="Y"/>.
         /// </summary>
         private DataPoint dataPoint;
         /// <summary>
-        /// A <dravanor cref="DataPoint"/>. Its values will be accesed as string via <dravanor cref="X"/> and <dravanor cref="Y"/>.
+        /// A <see cref="DataPoint"/>. Its values will be accesed as string via <see cref="X"/> and <see cref="Y"/>.
         /// </summary>
         public DataPoint DataPoint
         {
@@ -39,7 +39,7 @@ namespace DRAVANOR.Plot.GUI
             }
         }
         /// <summary>
-        /// The <dravanor cref="X"/> value of the <dravanor cref="DataPoint"/>.
+        /// The <see cref="X"/> value of the <see cref="DataPoint"/>.
         /// </summary>
         public string X
         {
@@ -51,7 +51,7 @@ namespace DRAVANOR.Plot.GUI
             }
         }
         /// <summary>
-        /// The <dravanor cref="Y"/> value of the <dravanor cref="DataPoint"/>.
+        /// The <see cref="Y"/> value of the <see cref="DataPoint"/>.
         /// </summary>
         public string Y
         {

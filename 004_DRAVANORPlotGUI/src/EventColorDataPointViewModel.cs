@@ -4,7 +4,7 @@ using OxyPlot.Wpf;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// Class EventColorDataPointViewModel represents the view model for a data point that occured during an <dravanor cref="EventModel"/>.
+    /// Class EventColorDataPointViewModel represents the view model for a data point that occured during an <see cref="EventModel"/>.
     /// </summary>
     public class EventColorDataPointViewModel : EventDataPointViewModel
     {
@@ -18,7 +18,7 @@ namespace DRAVANOR.Plot.GUI
         public IColorAxis ColorAxis { get; }
 
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="EventColorDataPointViewModel"/> class.
+        /// Initializes a new instance of the <see cref="EventColorDataPointViewModel"/> class.
         /// </summary>
         /// <param name="model">The underlying color data point model.</param>
         /// <param name="cAxis">The color axis associated with the data point.</param>

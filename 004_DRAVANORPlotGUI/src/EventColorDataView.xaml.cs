@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// This UserControl, <c>EventColorDataView</c>, is a visual representation for <dravanor cref="EventColor"/>.
+    /// This UserControl, <c>EventColorDataView</c>, is a visual representation for <see cref="EventColor"/>.
     /// This class is the logic behind the <c>EventColorDataView.xaml</c>, which contains
     /// visual options for the user. These options include setting an new color
     /// and an ID for a color.

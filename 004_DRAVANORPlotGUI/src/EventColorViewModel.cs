@@ -41,7 +41,7 @@ namespace DRAVANOR.Plot.GUI
         public override Color Color => Model.Color;
 
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="EventColorViewModel"/> class.
+        /// Initializes a new instance of the <see cref="EventColorViewModel"/> class.
         /// </summary>
         /// <param name="model">The color model associated with this view model.</param>
         public EventColorViewModel(EventColor model)

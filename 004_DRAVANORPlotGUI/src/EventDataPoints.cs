@@ -41,7 +41,7 @@ namespace DRAVANOR.Plot.GUI
     }
 
     /// <summary>
-    /// Represents an <dravanor cref="EventDataPoint"/> that associates a color to said event.
+    /// Represents an <see cref="EventDataPoint"/> that associates a color to said event.
     /// </summary>
     public class EventColorDataPoint : EventDataPoint
     {

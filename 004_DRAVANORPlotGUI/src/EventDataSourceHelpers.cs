@@ -75,7 +75,7 @@ namespace DRAVANOR.Plot.GUI
         }
         public static void Sort(this EventDataPoint[] data)
         {
-            // Sorts in place by time, so callers dravanor the array reordered.
+            // Sorts in place by time, so callers see the array reordered.
             System.Array.Sort(data, (a, b) => a.DateTime.CompareTo(b.DateTime));
         }
     }

@@ -25,9 +25,9 @@ namespace DRAVANOR.Plot.GUI
         /// </summary>
         public static readonly TimeSpan DefaultRadius = new(24, 0, 0);
 
-        /// <returns>A timestamp that is <dravanor cref="DefaultRadius"/> back from now.</returns>
+        /// <returns>A timestamp that is <see cref="DefaultRadius"/> back from now.</returns>
         public static DateTime DefaultFirst => DateTime.Now.Subtract(DefaultRadius);
-        /// <returns>A timestamp that is <dravanor cref="DefaultRadius"/> forward from now.</returns>
+        /// <returns>A timestamp that is <see cref="DefaultRadius"/> forward from now.</returns>
         public static DateTime DefaultLast => DateTime.Now.Add(DefaultRadius);
         /// <returns>A value that will be used as legacy min, if no data is provided.</returns>
         public static double DefaultMin => 0;
@@ -67,7 +67,7 @@ namespace DRAVANOR.Plot.GUI
             }
         }
         /// <summary>
-        /// The lowest <dravanor cref="EventDataPoint.Value"/> in the data.
+        /// The lowest <see cref="EventDataPoint.Value"/> in the data.
         /// </summary>
         public double Min
         {
@@ -90,7 +90,7 @@ namespace DRAVANOR.Plot.GUI
             }
         }
         /// <summary>
-        /// Finds or resets <dravanor cref="min" />.
+        /// Finds or resets <see cref="min" />.
         /// </summary>
         [MemberNotNull(nameof(min))]
         private void FindMin()
@@ -100,7 +100,7 @@ namespace DRAVANOR.Plot.GUI
             min = Math.Min(0, Points.Min(point => point.Value));
         }
         /// <summary>
-        /// The highest <dravanor cref="EventDataPoint.Value"/> in the data.
+        /// The highest <see cref="EventDataPoint.Value"/> in the data.
         /// </summary>
         public double Max
         {
@@ -120,7 +120,7 @@ namespace DRAVANOR.Plot.GUI
             }
         }
         /// <summary>
-        /// Finds or resets <dravanor cref="max" />.
+        /// Finds or resets <see cref="max" />.
         /// </summary>
         [MemberNotNull(nameof(max))]
         private void FindMax()
@@ -136,7 +136,7 @@ namespace DRAVANOR.Plot.GUI
         public string? Title { get; }
 
         /// <summary>
-        /// Creates a data source with a <dravanor cref="Title"/> and allows only implicit intialization of data points.
+        /// Creates a data source with a <see cref="Title"/> and allows only implicit intialization of data points.
         /// </summary>
         /// <param name="title">Optional title for the plot.</param>
         public EventDataSourceBase(string? title)
@@ -145,11 +145,11 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Smallest value in <dravanor cref="EventDataPoint.Value" />.
+        /// Smallest value in <see cref="EventDataPoint.Value" />.
         /// </summary>
         private double? min;
         /// <summary>
-        /// Largest value in <dravanor cref="EventDataPoint.Value" />.
+        /// Largest value in <see cref="EventDataPoint.Value" />.
         /// </summary>
         private double? max;
 
@@ -157,7 +157,7 @@ namespace DRAVANOR.Plot.GUI
         public int Count => Points.Length;
 
         /// <param name="index">The position of the stored points.</param>
-        /// <returns>The <dravanor cref="EventDataPoint"/> on that position.</returns>
+        /// <returns>The <see cref="EventDataPoint"/> on that position.</returns>
         public IDataPointProvider this[int index] => Points[index];
 
         /// <returns>An iterator for the stored points.</returns>
@@ -203,7 +203,7 @@ namespace DRAVANOR.Plot.GUI
         public override EventDataPoint[] Points => EventPoints;
 
         /// <summary>
-        /// Points stored as <dravanor cref="EventDataPoint"/>.
+        /// Points stored as <see cref="EventDataPoint"/>.
         /// </summary>
         public EventDataPoint[] EventPoints { get; private set; }
 
@@ -211,7 +211,7 @@ namespace DRAVANOR.Plot.GUI
         /// The point at the <paramref name="i"/>th index.
         /// </summary>
         /// <param name="i">The index of the point.</param>
-        /// <returns>The <dravanor cref="EventDataPoint"/> at index <paramref name="i"/>.</returns>
+        /// <returns>The <see cref="EventDataPoint"/> at index <paramref name="i"/>.</returns>
         public EventDataPoint this[int i]
         {
             // This hides the base indexer, which returns IDataPointProvider, so callers get the
@@ -220,7 +220,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Creates a data source with a <dravanor cref="Title"/> and instantiates <dravanor cref="Points"/> with <paramref name="points"/>.
+        /// Creates a data source with a <see cref="Title"/> and instantiates <see cref="Points"/> with <paramref name="points"/>.
         /// </summary>
         /// <param name="title">Optional title for the plot.</param>
         /// <param name="points">The points stored here.</param>
@@ -230,7 +230,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Creates a data source with a <dravanor cref="Title"/> and instantiates <dravanor cref="Points"/> as an empty array.
+        /// Creates a data source with a <see cref="Title"/> and instantiates <see cref="Points"/> as an empty array.
         /// </summary>
         /// <param name="title">Optional title for the plot.</param>
         public EventDataSource(string? title) : base(title)
@@ -239,9 +239,9 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Sets the <dravanor cref="Points"/> to this new collection.
+        /// Sets the <see cref="Points"/> to this new collection.
         /// </summary>
-        /// <param name="points">The replacement for <dravanor cref="Points"/>.</param>
+        /// <param name="points">The replacement for <see cref="Points"/>.</param>
         public void SetData(EventDataPoint[] points)
         {
             // The cache is cleared before the swap, so the next Min or Max uses the new points.
@@ -251,15 +251,15 @@ namespace DRAVANOR.Plot.GUI
     }
 
     /// <summary>
-    /// An abstract event data source that holds <dravanor cref="EventColorDataPoint"/>.
+    /// An abstract event data source that holds <see cref="EventColorDataPoint"/>.
     /// </summary>
     public abstract class ColorEventDataSourceBase : EventDataSourceBase
     {
         /// <summary>
         /// Creates a new immutable source of points, that holds colors as well.
         /// </summary>
-        /// <param name="title">A title that is appended before the legends labels in this manner "<paramref name="title"/>: <dravanor cref="EventDataPoint.Value"/>".</param>
-        /// <param name="points">The points themselves represented as a collection of <dravanor cref="EventColorDataPoint"/>.</param>
+        /// <param name="title">A title that is appended before the legends labels in this manner "<paramref name="title"/>: <see cref="EventDataPoint.Value"/>".</param>
+        /// <param name="points">The points themselves represented as a collection of <see cref="EventColorDataPoint"/>.</param>
         public ColorEventDataSourceBase(string? title, EventColorDataPoint[] points) : base(title)
         {
             // The array is stored, not copied, so outside changes to its elements are seen but do
@@ -270,16 +270,16 @@ namespace DRAVANOR.Plot.GUI
         /// <summary>
         /// Creates a new immutable source of points, that holds colors as well. Initializes the point collection with an empty array.
         /// </summary>
-        /// <param name="title">A title that is appended before the legends labels in this manner "<paramref name="title"/>: <dravanor cref="EventDataPoint.Value"/>".</param>
+        /// <param name="title">A title that is appended before the legends labels in this manner "<paramref name="title"/>: <see cref="EventDataPoint.Value"/>".</param>
         public ColorEventDataSourceBase(string? title) : base(title)
         {
             ColorPoints = Array.Empty<EventColorDataPoint>();
         }
 
         /// <summary>
-        /// Sets the <dravanor cref="ColorPoints"/> to this new collection.
+        /// Sets the <see cref="ColorPoints"/> to this new collection.
         /// </summary>
-        /// <param name="points">The replacement for the <dravanor cref="ColorPoints"/>.</param>
+        /// <param name="points">The replacement for the <see cref="ColorPoints"/>.</param>
         public void SetData(EventColorDataPoint[] points)
         {
             ResetData();
@@ -305,8 +305,8 @@ namespace DRAVANOR.Plot.GUI
         /// <summary>
         /// Indexer for convenience.
         /// </summary>
-        /// <param name="i">The position of the <dravanor cref="EventColorDataPoint"/>.</param>
-        /// <returns>The <dravanor cref="EventColorDataPoint"/> on position <paramref name="i"/> in the collection.</returns>
+        /// <param name="i">The position of the <see cref="EventColorDataPoint"/>.</param>
+        /// <returns>The <see cref="EventColorDataPoint"/> on position <paramref name="i"/> in the collection.</returns>
         public EventColorDataPoint this[int i]
         {
             get { return ColorPoints[i]; }
@@ -316,7 +316,7 @@ namespace DRAVANOR.Plot.GUI
     /// <summary>
     /// An immutable source of points and their colors.
     /// </summary>
-    /// Dravanor <dravanor cref="ColorEventDataSourceBase"/>
+    /// Dravanor <see cref="ColorEventDataSourceBase"/>
     public class ColorEventDataSource : ColorEventDataSourceBase
     {
         /// <summary>

@@ -56,8 +56,8 @@ namespace DRAVANOR.Plot.GUI
         /// <summary>
         /// Finds and returns a data point as a view model.
         /// </summary>
-        /// <param name="hit">A hit of a <dravanor cref="SeriesTracker"/></param>
-        /// <returns>Null, if <paramref name="hit"/> is null or its item is not of type <dravanor cref="DataPoint"/></returns>
+        /// <param name="hit">A hit of a <see cref="SeriesTracker"/></param>
+        /// <returns>Null, if <paramref name="hit"/> is null or its item is not of type <see cref="DataPoint"/></returns>
         public EventDataPointViewModel GetDataVM(TrackerHitResult hit)
         {
             // Matching is by reference against the model points, so a hit from a point that was
@@ -140,7 +140,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="EventViewModelBase"/> class.
+        /// Initializes a new instance of the <see cref="EventViewModelBase"/> class.
         /// </summary>
         public EventViewModelBase()
         {
@@ -150,10 +150,10 @@ namespace DRAVANOR.Plot.GUI
     }
 
     /// <summary>
-    /// Class EventViewModel represents the view model for an <dravanor cref="EventModel"/> that does not use colors.
+    /// Class EventViewModel represents the view model for an <see cref="EventModel"/> that does not use colors.
     /// </summary>
     /// <remarks>
-    /// <dravanor cref="EventViewModel"/> provides basic time event functionality with standard data points.
+    /// <see cref="EventViewModel"/> provides basic time event functionality with standard data points.
     /// </remarks>
     public class EventViewModel : EventViewModelBase
     {
@@ -163,7 +163,7 @@ namespace DRAVANOR.Plot.GUI
         public override EventModelBase ModelBase => Model;
 
         /// <summary>
-        /// Gets the <dravanor cref="EventModel"/> associated with this view model.
+        /// Gets the <see cref="EventModel"/> associated with this view model.
         /// </summary>
         public EventModel Model { get; }
 
@@ -178,7 +178,7 @@ namespace DRAVANOR.Plot.GUI
         public EventDataPointViewModel[] DataVMs { get; private set; }
 
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="EventViewModel"/> class.
+        /// Initializes a new instance of the <see cref="EventViewModel"/> class.
         /// </summary>
         /// <param name="model">The event model associated with this view model.</param>
         public EventViewModel(EventModel model)
@@ -231,7 +231,7 @@ namespace DRAVANOR.Plot.GUI
         }
     }
     /// <summary>
-    /// Abstract class ColorEventBaseViewModel represents the base view model for events in a time series plot that use color values by default in <dravanor cref="EventColorDataPointViewModel"/>.
+    /// Abstract class ColorEventBaseViewModel represents the base view model for events in a time series plot that use color values by default in <see cref="EventColorDataPointViewModel"/>.
     /// It provides common functionality for managing event series and color event points for color events.
     /// </summary>
     /// <seealso cref="EventColorDataSourceBase"/>
@@ -248,7 +248,7 @@ namespace DRAVANOR.Plot.GUI
         public ColorEventModelBase ColorModelBase { get; }
 
         /// <summary>
-        ///  Gets the array of data point view models in the corresponding <dravanor cref="EventColorDataSourceBase"/>, which is <dravanor cref="EventColorDataPointViewModel"/>.
+        ///  Gets the array of data point view models in the corresponding <see cref="EventColorDataSourceBase"/>, which is <see cref="EventColorDataPointViewModel"/>.
         /// </summary>
         protected override EventDataPointViewModel[] dataBaseVMs => DataVMs;
 
@@ -258,7 +258,7 @@ namespace DRAVANOR.Plot.GUI
         public EventColorDataPointViewModel[] DataVMs { get; private set; }
 
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="ColorEventBaseViewModel"/> class with a specified model.
+        /// Initializes a new instance of the <see cref="ColorEventBaseViewModel"/> class with a specified model.
         /// </summary>
         /// <param name="model">The color event model base associated with this view model.</param>
         public ColorEventBaseViewModel(ColorEventModelBase model)

@@ -15,7 +15,7 @@ namespace DRAVANOR.Plot.GUI
     public class FilterControlViewModel : ViewModelBase, IDisposable
     {
         /// <summary>
-        /// A field used for storing the <dravanor cref="SelectedSeries"/> property.
+        /// A field used for storing the <see cref="SelectedSeries"/> property.
         /// </summary>
         private LineSeriesViewModel _selectedSeries = null;
         /// <summary>
@@ -40,7 +40,7 @@ namespace DRAVANOR.Plot.GUI
         /// </summary>
         public RelayCommand CmdFilter { get; }
         /// <summary>
-        /// The command to add filtered <dravanor cref="Series"/> for any selected series.
+        /// The command to add filtered <see cref="Series"/> for any selected series.
         /// </summary>
         public RelayCommand CmdFilterAll { get; }
         /// <summary>
@@ -93,7 +93,7 @@ namespace DRAVANOR.Plot.GUI
         /// <summary>
         /// Callback, to be called if the plot will clear.
         /// </summary>
-        /// <param name="e"><dravanor cref="PlotSeriesEventArgs"/> with the <dravanor cref="PlotSeriesEvent"/>.</param>
+        /// <param name="e"><see cref="PlotSeriesEventArgs"/> with the <see cref="PlotSeriesEvent"/>.</param>
         private void SeriesEventHandler_SeriesChanged(PlotSeriesEventArgs e)
         {
             // A cleared plot has already lost its series, so the filtered list is emptied to
@@ -108,7 +108,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// A field used for storing the <dravanor cref="CutOffFrequency"/> property.
+        /// A field used for storing the <see cref="CutOffFrequency"/> property.
         /// </summary>
         private double cutOffFrequency = 10d;
         /// <summary>
@@ -134,23 +134,23 @@ namespace DRAVANOR.Plot.GUI
         public LineSeries Model => SelectedSeries?.Model;
 
         /// <summary>
-        /// Returns a list of all <dravanor cref="LineSeries"/> contiaining at least one datapoint .
+        /// Returns a list of all <see cref="LineSeries"/> contiaining at least one datapoint .
         /// </summary>
         public ObservableCollection<LineSeriesViewModel> AvailableSeries =>
             new ObservableCollection<LineSeriesViewModel>(_plotVM.Series.GetLineSeriesVMsWithData());
 
         /// <summary>
-        /// Checks if a selectable <dravanor cref="Series"/> is currently selected.
+        /// Checks if a selectable <see cref="Series"/> is currently selected.
         /// </summary>
         [MemberNotNullWhen(true, "SelectedSeries")]
         public bool IsSelectedValid => Model is not null;
         /// <summary>
-        /// Check if a selectable <dravanor cref="Series"/> is not filtered already.
+        /// Check if a selectable <see cref="Series"/> is not filtered already.
         /// </summary>
         [MemberNotNullWhen(true, "SelectedSeries")]
         public bool IsFilterable => IsSelectedValid && !FilteredSeries.Contains(SelectedSeries);
         /// <summary>
-        /// Checks if the selectable <dravanor cref="Series"/> is already filtered.
+        /// Checks if the selectable <see cref="Series"/> is already filtered.
         /// </summary>
         [MemberNotNullWhen(true, "SelectedSeries")]
         public bool IsRemoveable => IsSelectedValid && FilteredSeries.Contains(SelectedSeries);
@@ -161,7 +161,7 @@ namespace DRAVANOR.Plot.GUI
         private readonly ITimePlotViewModel _plotVM;
 
         /// <summary>
-        /// Creates a new instance of class <dravanor cref="FilterControlViewModel"/>.
+        /// Creates a new instance of class <see cref="FilterControlViewModel"/>.
         /// </summary>
         /// <param name="plotVM"> A viewmodel for a plot.</param>
         public FilterControlViewModel(ITimePlotViewModel plotVM)
@@ -179,7 +179,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Filters a give <dravanor cref="LineSeries"/> if it is not already filtered and has enough data.
+        /// Filters a give <see cref="LineSeries"/> if it is not already filtered and has enough data.
         /// </summary>
         /// <param name="series">The series which is going to be filtered.</param>
         private void Filter(LineSeries series)
@@ -227,7 +227,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Filters the <dravanor cref="SelectedSeries"/> on the plot.
+        /// Filters the <see cref="SelectedSeries"/> on the plot.
         /// </summary>
         private void OnFilter()
         {
@@ -245,7 +245,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Filters all <dravanor cref="Series"/> of the plot.
+        /// Filters all <see cref="Series"/> of the plot.
         /// </summary>
         private void OnFilterAll()
         {
@@ -268,7 +268,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Deletes the <dravanor cref="SelectedSeries"/> on the plot.
+        /// Deletes the <see cref="SelectedSeries"/> on the plot.
         /// </summary>
         private void OnDeleteSelected()
         {
@@ -282,7 +282,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Deletes all filtered <dravanor cref="Series"/> from the plot.
+        /// Deletes all filtered <see cref="Series"/> from the plot.
         /// </summary>
         private void OnDeleteAllFiltered()
         {
@@ -311,7 +311,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Disposes the underlying <dravanor cref="IPlotSeriesEventHandler"/>, if it acrive.
+        /// Disposes the underlying <see cref="IPlotSeriesEventHandler"/>, if it acrive.
         /// </summary>
         public void Dispose()
         {

@@ -29,13 +29,13 @@ namespace DRAVANOR.Plot.GUI
 
         /// <summary>
         /// First <code>MeasureCursor</code> of the pair. May be null if the pair is not valid,
-        /// dravanor <code>IsValid</code>, for example after Remove() or Dispose() was called.
+        /// see <code>IsValid</code>, for example after Remove() or Dispose() was called.
         /// </summary>
         public MeasureCursor CursorA { get; private set; }
 
         /// <summary>
         /// Second <code>MeasureCursor</code> of the pair. May be null if the pair is not valid,
-        /// dravanor <code>IsValid</code>, for example after Remove() or Dispose() was called.
+        /// see <code>IsValid</code>, for example after Remove() or Dispose() was called.
         /// </summary>
         public MeasureCursor CursorB { get; private set; }
 
@@ -97,7 +97,7 @@ namespace DRAVANOR.Plot.GUI
         /// Creates a new <code>MeasureCursorPair</code> with <code>MeasureCursor</code>s
         /// A and B for the data <code>series</code>.
         /// </summary>
-        /// <param name="proxy">an object that cleans up the annotation (usually a <dravanor cref="Plot"/>)</param>
+        /// <param name="proxy">an object that cleans up the annotation (usually a <see cref="Plot"/>)</param>
         /// <param name="series">the data series on which shall be measured</param>
         /// <param name="title">title at the series</param>
         /// <param name="subtitle">subtitle shown in the labels and legend</param>

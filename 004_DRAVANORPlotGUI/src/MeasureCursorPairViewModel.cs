@@ -20,7 +20,7 @@ namespace DRAVANOR.Plot.GUI
         public MeasurementViewModel[] Measurements { get; }
 
         /// <summary>
-        /// The <dravanor cref="MeasureCursorPair"/> represented by this <dravanor cref="MeasureCursorPairViewModel"/>.
+        /// The <see cref="MeasureCursorPair"/> represented by this <see cref="MeasureCursorPairViewModel"/>.
         /// </summary>
         public MeasureCursorPair CursorPair { get; }
 

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// This UserControl, <c>MeasureCursorView</c>, is a visual representation for <dravanor cref="MeasureCursor"/>.
+    /// This UserControl, <c>MeasureCursorView</c>, is a visual representation for <see cref="MeasureCursor"/>.
     ///
     /// This class is the logic behind the <c>MeasureCursorView.xaml</c>, which contains
     /// visual options for the user. These options include setting the opacity of a cursor, its color,

@@ -6,7 +6,7 @@ using System.Diagnostics.CodeAnalysis;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// Provides a class to create a pie from a base model of type <dravanor cref="Pie"/>.
+    /// Provides a class to create a pie from a base model of type <see cref="Pie"/>.
     /// </summary>
     public class Pie
     {
@@ -22,7 +22,7 @@ namespace DRAVANOR.Plot.GUI
         public PlotModel PlotModel { get; } 
 
         /// <summary>
-        /// Specifies the operations for a <dravanor cref="PlotModel"/>'s <dravanor cref="Series"/> as well as pie slices and the appearance of the plot.
+        /// Specifies the operations for a <see cref="PlotModel"/>'s <see cref="Series"/> as well as pie slices and the appearance of the plot.
         /// </summary>
         public PlotController Controller { get; }
 
@@ -43,14 +43,14 @@ namespace DRAVANOR.Plot.GUI
         private PieSeries Series;
 
         /// <summary>
-        /// Check if the <dravanor cref="Pie"/> has set its properties.
+        /// Check if the <see cref="Pie"/> has set its properties.
         /// </summary>
         [MemberNotNullWhen(true, "Series")]
         public bool IsValid => Series != null;
 
 
         /// <summary>
-        /// Creates a new instance of class <dravanor cref="Pie"/>.
+        /// Creates a new instance of class <see cref="Pie"/>.
         /// </summary>
         /// <param name="title">Specifies the titel of the plot.</param>
         public Pie(IString title)
@@ -65,7 +65,7 @@ namespace DRAVANOR.Plot.GUI
 
         /// <summary>
         /// Setups the initialization for a pie as well as for its series. <br/>
-        /// It is recommended to be executed once before frequent usage of <dravanor cref="SetData"/>.
+        /// It is recommended to be executed once before frequent usage of <see cref="SetData"/>.
         /// </summary>
         public void Setup()
         {
@@ -85,10 +85,10 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Provides an alternative method to custom the <dravanor cref="PieSeries"/>. <br/>
-        /// It is recommended to be executed once before frequent usage of <dravanor cref="SetData"/>.
+        /// Provides an alternative method to custom the <see cref="PieSeries"/>. <br/>
+        /// It is recommended to be executed once before frequent usage of <see cref="SetData"/>.
         /// </summary>
-        /// <param name="NewSeries">Used as it is for the <dravanor cref="Series"/> property.</param>
+        /// <param name="NewSeries">Used as it is for the <see cref="Series"/> property.</param>
         public void Setup(PieSeries NewSeries)
         {
             // Passing null leaves IsValid false, so SetData and Clear do nothing.
@@ -98,8 +98,8 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Adds a range of pie slices in the <dravanor cref="Series"/>. <br/>
-        /// To clear the existing data use the method <dravanor cref="Clear"/>. 
+        /// Adds a range of pie slices in the <see cref="Series"/>. <br/>
+        /// To clear the existing data use the method <see cref="Clear"/>. 
         /// </summary>
         /// <param name="slices"></param>
         public void SetData(PieSlice[] slices)
@@ -118,7 +118,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Clears all pie slices of the <dravanor cref="Series"/>.
+        /// Clears all pie slices of the <see cref="Series"/>.
         /// </summary>
         public void Clear()
         {
@@ -130,8 +130,8 @@ namespace DRAVANOR.Plot.GUI
     }
 
     /// <summary>
-    /// Provides a class for a viewmodel to create a pie chart from a base viewmodel of type <dravanor cref="Pie"/>. <br/>
-    /// <dravanor cref="PieViewModel"/> provides all properties of the base model.
+    /// Provides a class for a viewmodel to create a pie chart from a base viewmodel of type <see cref="Pie"/>. <br/>
+    /// <see cref="PieViewModel"/> provides all properties of the base model.
     /// </summary>
     public class PieViewModel : ViewModelBase<Pie>
     {
@@ -152,13 +152,13 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Specifies the operations for a <dravanor cref="PlotModel"/>'s <dravanor cref="Series"/> as well as pie slices and the appearance of the plot.
+        /// Specifies the operations for a <see cref="PlotModel"/>'s <see cref="Series"/> as well as pie slices and the appearance of the plot.
         /// </summary>
         public PlotController Controller => Model.Controller;
 
 
         /// <summary>
-        /// Creates a new instance of class <dravanor cref="PieViewModel"/>.
+        /// Creates a new instance of class <see cref="PieViewModel"/>.
         /// </summary>
         /// <param name="model">A plot model used to create a viewmodel.</param>
         public PieViewModel(Pie model) : base(model) { }
@@ -166,7 +166,7 @@ namespace DRAVANOR.Plot.GUI
 
         /// <summary>
         /// Adds a range of pie slices in the pie series. <br/>
-        /// To clear the existing data use the method <dravanor cref="Clear"/>. 
+        /// To clear the existing data use the method <see cref="Clear"/>. 
         /// </summary>
         public void SetData(PieSlice[] slices)
         {

@@ -3,8 +3,8 @@ namespace DRAVANOR.Plot.GUI
     using DRAVANOR.GUI;
 
     /// <summary>
-    /// The view model of <dravanor cref="PlotControl"/>. Provides means to determine
-    /// which of the available options of <dravanor cref="PlotView"/> are enabled or not.
+    /// The view model of <see cref="PlotControl"/>. Provides means to determine
+    /// which of the available options of <see cref="PlotView"/> are enabled or not.
     /// Will be bound to the PlotControl.
     /// </summary>
     public class PlotControlViewModel : ViewModelBase
@@ -136,7 +136,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Checks the <dravanor cref="PlotSeriesEvent"/> of the given <dravanor cref="PlotSeriesEventArgs"/>, <paramref name="e"/> and executes respective action.
+        /// Checks the <see cref="PlotSeriesEvent"/> of the given <see cref="PlotSeriesEventArgs"/>, <paramref name="e"/> and executes respective action.
         /// </summary>
         /// <param name="e">The plot series event args</param>
         private void SeriesEventHandler_SeriesChanged(PlotSeriesEventArgs e)

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.Plot.GUI
 {
     /// <summary>
-    /// View of a <dravanor cref="PlotCursorControlViewModel"/>: buttons to add and remove cursors
+    /// View of a <see cref="PlotCursorControlViewModel"/>: buttons to add and remove cursors
     /// and the list of cursors.
     /// </summary>
     public partial class PlotCursorControlView : UserControl

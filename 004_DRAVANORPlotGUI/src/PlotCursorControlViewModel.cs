@@ -10,7 +10,7 @@ namespace DRAVANOR.Plot.GUI
     /// Cursors of a time plot: adds plain, aligned and measure cursors and delta/average cursor
     /// pairs, removes them, and rebuilds them on the current series when series were created.
     /// It is the clean-up proxy of its cursors: a plot clean-up takes them off the plot, and the
-    /// next <dravanor cref="SeriesCreated"/> puts them back at their locations.
+    /// next <see cref="SeriesCreated"/> puts them back at their locations.
     /// </summary>
     public class PlotCursorControlViewModel : ViewModelBase, IPlotAnnotationCleanUpProxy
     {
@@ -28,7 +28,7 @@ namespace DRAVANOR.Plot.GUI
         public ObservableCollection<CursorBaseViewModel> Cursors { get; } = new();
 
         /// <summary>
-        /// The cursor chosen in the list, the one <dravanor cref="CmdRemoveCursor"/> removes.
+        /// The cursor chosen in the list, the one <see cref="CmdRemoveCursor"/> removes.
         /// </summary>
         public CursorBaseViewModel? SelectedCursor
         {
@@ -188,7 +188,7 @@ namespace DRAVANOR.Plot.GUI
 
         /// <summary>
         /// Takes the cursor that owns <paramref name="annotation"/> off the plot; it stays in
-        /// <dravanor cref="Cursors"/> to be rebuilt by <dravanor cref="SeriesCreated"/>.
+        /// <see cref="Cursors"/> to be rebuilt by <see cref="SeriesCreated"/>.
         /// </summary>
         public void CleanUp(IPlotAnnotation annotation)
         {

@@ -68,7 +68,7 @@ namespace DRAVANOR.Plot.GUI
         } 
 
         /// <summary>
-        /// <dravanor cref="Model.Title"/>
+        /// <see cref="Model.Title"/>
         /// </summary>
         public string Title 
         {

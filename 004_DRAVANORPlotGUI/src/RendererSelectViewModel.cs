@@ -16,7 +16,7 @@ namespace DRAVANOR.Plot.GUI
         private static readonly string[] _Renderer = new string[] { RendererHelper.ToString(Renderer.Skia), RendererHelper.ToString(Renderer.Canvas) };
 
         /// <summary>
-        /// Base view model for <dravanor cref="PlotView"/>.
+        /// Base view model for <see cref="PlotView"/>.
         /// Information about the graph will be stored here.
         /// </summary>
         public IPlotViewModel Model { get; private set; }
@@ -58,7 +58,7 @@ namespace DRAVANOR.Plot.GUI
         public IEnumerable<string> Renderers => _Renderer;
 
         /// <summary>
-        /// Initializes the <dravanor cref="RendererSelectViewModel"/> class.
+        /// Initializes the <see cref="RendererSelectViewModel"/> class.
         /// </summary>
         /// <param name="model">The model of the graph.</param>
         public RendererSelectViewModel(IPlotViewModel model)
@@ -68,7 +68,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Updates renderers if property changed was called in the <dravanor cref="Model"/>.
+        /// Updates renderers if property changed was called in the <see cref="Model"/>.
         /// </summary>
         private void Model_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {

@@ -106,7 +106,7 @@ namespace DRAVANOR.Plot.GUI
         public ITimeRangeProvider TimeRangeProvider { get; }
 
         /// <summary>
-        /// True if a <dravanor cref="DateTimeOffsetAxis"/> with unix epochs as labels should be default
+        /// True if a <see cref="DateTimeOffsetAxis"/> with unix epochs as labels should be default
         /// </summary>
         public bool DefaultDateTimeAxis { get; set; }
 
@@ -117,7 +117,7 @@ namespace DRAVANOR.Plot.GUI
         public LinearAxis xAxisTime { get; private set; }
 
         /// <summary>
-        /// Whether time axis is a <dravanor cref="DateTimeAxis"/> instead of a <dravanor cref="LinearAxis"/>
+        /// Whether time axis is a <see cref="DateTimeAxis"/> instead of a <see cref="LinearAxis"/>
         /// </summary>
         public bool IsDateTimeAxis => xAxisTime is DateTimeOffsetAxis;
 
@@ -170,7 +170,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Create a <dravanor cref="LinearAxis"/> with unit in seconds starting at 0 seconds
+        /// Create a <see cref="LinearAxis"/> with unit in seconds starting at 0 seconds
         /// </summary>
         [MemberNotNull(nameof(xAxisTime))]
         private void CreateLinearTimeAxis()
@@ -184,7 +184,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <summary>
-        /// Create a <dravanor cref="DateTimeOffsetAxis"/> with the default time of 20 seconds centered around
+        /// Create a <see cref="DateTimeOffsetAxis"/> with the default time of 20 seconds centered around
         /// the current date and time 
         /// </summary>
         [MemberNotNull(nameof(xAxisTime))]

@@ -27,7 +27,7 @@ namespace DRAVANOR.Plot.GUI
         public System.Windows.Visibility Visibility => IsVisible ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
 
         /// <remarks>
-        /// Enabled means that the user wants to (currently) dravanor this series in the <dravanor cref="PlotControlViewModel"/>
+        /// Enabled means that the user wants to (currently) see this series in the <see cref="PlotControlViewModel"/>
         /// </remarks>
         public bool IsEnabled
         {
@@ -42,7 +42,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <remarks>
-        /// Visible means that the user can currently dravanor this series in the <dravanor cref="PlotControlViewModel"/>
+        /// Visible means that the user can currently see this series in the <see cref="PlotControlViewModel"/>
         /// </remarks>
         public bool IsVisible
         {
@@ -76,7 +76,7 @@ namespace DRAVANOR.Plot.GUI
         }
 
         /// <remarks>
-        /// Active means that this series is IS being rendered in the <dravanor cref="PlotControlViewModel"/>
+        /// Active means that this series is IS being rendered in the <see cref="PlotControlViewModel"/>
         /// </remarks>
         public bool IsActive => IsEnabled && IsVisible;
         public string Title => Model.Title;

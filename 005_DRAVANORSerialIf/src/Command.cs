@@ -3,8 +3,8 @@ using System;
 namespace DRAVANOR.SerialIf
 {
     /// <summary>
-    /// Representation of a command on the Microcontroller as sum of <dravanor cref="Group"/>, <dravanor cref="Sub"/> and <dravanor cref="Param"/>.
-    /// Combined in a 32-bit unsigned integer as [<dravanor cref="Param"/>, <dravanor cref="Sub"/>, <dravanor cref="Group"/>].
+    /// Representation of a command on the Microcontroller as sum of <see cref="Group"/>, <see cref="Sub"/> and <see cref="Param"/>.
+    /// Combined in a 32-bit unsigned integer as [<see cref="Param"/>, <see cref="Sub"/>, <see cref="Group"/>].
     /// </summary>
     /// <param name="Cmd">The full integer command</param>
     public record struct Command(uint Cmd)

@@ -11,8 +11,8 @@ namespace DRAVANOR.SerialIf
         /// <summary>
         /// Retrieves the error text from the specified message.
         /// </summary>
-        /// <param name="msg">The message to inspect for an error text. Can be <dravanor langword="null"/>.</param>
-        /// <returns>A <dravanor cref="IString"/> containing the error text if the message is missing or an error is
+        /// <param name="msg">The message to inspect for an error text. Can be <see langword="null"/>.</param>
+        /// <returns>A <see cref="IString"/> containing the error text if the message is missing or an error is
         /// found; otherwise, an empty string.</returns>
         public static IString GetError(this Message? msg)
         {

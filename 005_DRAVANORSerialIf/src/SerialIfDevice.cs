@@ -503,7 +503,7 @@ namespace DRAVANOR.SerialIf
             }
 
 
-            // Clearing Mode raises ModeChanged before Closed, so listeners dravanor the mode drop
+            // Clearing Mode raises ModeChanged before Closed, so listeners see the mode drop
             // first.
             Mode = Maybe<SerialIfMode>.Nothing;
             OnDeviceStateChanged(DeviceStateEvent.ModeChanged);

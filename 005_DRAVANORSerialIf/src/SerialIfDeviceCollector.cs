@@ -138,7 +138,7 @@ namespace DRAVANOR.SerialIf
                 SerialIfDevice? dev = Devices.Find(dev => dev.Equals(handle));
                 if (dev != null)
                 {
-                    // Close and Disconnected run before listeners are told, so they dravanor removed
+                    // Close and Disconnected run before listeners are told, so they see removed
                     // devices already closed.
                     dev.Close();
                     dev.Disconnected();
@@ -171,7 +171,7 @@ namespace DRAVANOR.SerialIf
         }
 
         /// <summary>
-        /// Runs only once; later calls dravanor IsValid as false and return.
+        /// Runs only once; later calls see IsValid as false and return.
         /// </summary>
         public void Dispose()
         {

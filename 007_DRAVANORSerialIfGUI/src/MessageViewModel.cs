@@ -6,7 +6,7 @@ using DRAVANOR.GUI;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// View model for <dravanor cref="SerialIf.Message"/>.
+    /// View model for <see cref="SerialIf.Message"/>.
     /// </summary>
     public sealed class MessageViewModel
         : ViewModelBase
@@ -18,7 +18,7 @@ namespace DRAVANOR.SerialIf.GUI
         }
 
         /// <summary>
-        /// The <dravanor cref="SerialIf.Message"/> to be displayed.
+        /// The <see cref="SerialIf.Message"/> to be displayed.
         /// </summary>
         public Message Message { get; }
 
@@ -56,13 +56,13 @@ namespace DRAVANOR.SerialIf.GUI
         public ReadOnlySpan<byte> Payload => Message.Payload;
 
         /// <summary>
-        /// <c>true,</c> if the <dravanor cref="Message"/> has a payload.
+        /// <c>true,</c> if the <see cref="Message"/> has a payload.
         /// </summary>
         [MemberNotNullWhen(true, nameof(PayloadVM))]
         public bool HasPayload => SizePayload > 0;
 
         /// <summary>
-        /// The corresponding <dravanor cref="BinDataViewModel"/>.
+        /// The corresponding <see cref="BinDataViewModel"/>.
         /// </summary>
         public BinDataViewModel MessageDataVM { get; private set; }
 
@@ -87,7 +87,7 @@ namespace DRAVANOR.SerialIf.GUI
         }
 
         /// <summary>
-        /// Updates all properties because the underlying <dravanor cref="Message"/>
+        /// Updates all properties because the underlying <see cref="Message"/>
         /// has changed. The events for all property changes are triggered.
         /// </summary>
         [MemberNotNull(nameof(MessageDataVM))]

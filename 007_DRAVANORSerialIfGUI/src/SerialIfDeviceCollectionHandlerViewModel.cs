@@ -12,7 +12,7 @@ namespace DRAVANOR.SerialIf.GUI
     /// <summary>
     /// This class provides a view model for collection changed events
     /// i.e. add and remove operations that will be reproduced in the
-    /// <dravanor cref="ObservableCollection{T}"/> of <dravanor cref="DeviceVM"/>.
+    /// <see cref="ObservableCollection{T}"/> of <see cref="DeviceVM"/>.
     /// </summary>
     /// <remarks>
     /// The primary application for this class is the automatic connection
@@ -98,7 +98,7 @@ namespace DRAVANOR.SerialIf.GUI
         /// The device or <c>null</c> if no device is selected.
         /// <para>
         /// The returned device is guaranted to be <c>non-null</c> and
-        /// the device is connected or was connected when <dravanor cref="HasDevice"/>
+        /// the device is connected or was connected when <see cref="HasDevice"/>
         /// returns <c>true</c>.
         /// </para>
         /// </summary>
@@ -142,7 +142,7 @@ namespace DRAVANOR.SerialIf.GUI
 
         /// <summary>
         /// Implements the change of the current selected device. It will be
-        /// invoked from the setter of <dravanor cref="DeviceVM"/> whenever a value
+        /// invoked from the setter of <see cref="DeviceVM"/> whenever a value
         /// is assigned. If the new device is null it means, that no device
         /// is selected.
         /// </summary>
@@ -180,26 +180,26 @@ namespace DRAVANOR.SerialIf.GUI
         public bool HasMoreThanOneDeviceSelectable => IsSelectable && Devices?.Count > 1;
 
         /// <summary>
-        /// The <dravanor cref="ObservableCollection{T}"/> with the available
-        /// <dravanor cref="SerialIfDeviceViewModel"/> instances.
+        /// The <see cref="ObservableCollection{T}"/> with the available
+        /// <see cref="SerialIfDeviceViewModel"/> instances.
         /// </summary>
         public ObservableCollection<SerialIfDeviceViewModel> Devices
             => IsValid ? Collector.Devices : null;
 
         /// <summary>
-        /// The managed <dravanor cref="SerialIfDeviceCollectorViewModel"/> instance.
+        /// The managed <see cref="SerialIfDeviceCollectorViewModel"/> instance.
         /// </summary>
         public SerialIfDeviceCollectorViewModel Collector { get; private set; }
 
         /// <summary>
-        /// Starts the managed collector, dravanor
-        /// <dravanor cref="SerialIfDeviceCollectorViewModel.Start"/>.
+        /// Starts the managed collector, see
+        /// <see cref="SerialIfDeviceCollectorViewModel.Start"/>.
         /// </summary>
         public void Start() => Collector?.Start();
 
         /// <summary>
-        /// Stops the managed collector, dravanor
-        /// <dravanor cref="SerialIfDeviceCollectorViewModel.Stop"/>.
+        /// Stops the managed collector, see
+        /// <see cref="SerialIfDeviceCollectorViewModel.Stop"/>.
         /// </summary>
         public void Stop() => Collector?.Stop();
 
@@ -208,7 +208,7 @@ namespace DRAVANOR.SerialIf.GUI
         #region Device Open/Close
 
         /// <summary>
-        /// Closes the selected <dravanor cref="Device"/> asynchronously.
+        /// Closes the selected <see cref="Device"/> asynchronously.
         /// </summary>
         /// <returns><inheritdoc cref="SerialIfDevice.CloseAsync" path="/returns"/>
         /// </returns>
@@ -220,18 +220,18 @@ namespace DRAVANOR.SerialIf.GUI
         }
 
         /// <summary>
-        /// The target mode for the next <dravanor cref="OpenDeviceAsync"/> operation.<br></br>
-        /// The recommended default value is <dravanor cref="SerialIfProtocol.BootMode"/>.
+        /// The target mode for the next <see cref="OpenDeviceAsync"/> operation.<br></br>
+        /// The recommended default value is <see cref="SerialIfProtocol.BootMode"/>.
         /// </summary>
         public SerialIfMode TargetMode { get; set; } = SerialIfProtocol.BootMode;
 
         /// <summary>
-        /// Opens the selected <dravanor cref="Device"/> asynchronously and sets the
-        /// requested operation mode <dravanor cref="TargetMode"/>.
+        /// Opens the selected <see cref="Device"/> asynchronously and sets the
+        /// requested operation mode <see cref="TargetMode"/>.
         /// </summary>
         /// <returns>
-        /// a  <dravanor cref="Task{TResult}"/> representing the asynchronous operation
-        /// with <c>TResult = <dravanor cref="Result{T}"/></c> of <dravanor cref="SerialIfError"/>
+        /// a  <see cref="Task{TResult}"/> representing the asynchronous operation
+        /// with <c>TResult = <see cref="Result{T}"/></c> of <see cref="SerialIfError"/>
         /// </returns>
         protected async virtual Task<Result<SerialIfError>> OpenDeviceAsync()
         {
@@ -277,8 +277,8 @@ namespace DRAVANOR.SerialIf.GUI
         public event SerialIfDeviceEventHandler DeviceEvent = null;
 
         /// <summary>
-        /// The entry point for the <dravanor cref="DeviceEvent"/>. This member will
-        /// be triggered if <dravanor cref="Device"/> is valid and triggers an event.
+        /// The entry point for the <see cref="DeviceEvent"/>. This member will
+        /// be triggered if <see cref="Device"/> is valid and triggers an event.
         /// </summary>
         /// <param name="event"></param>
         private void OnSelectedDevice_Event(ISerialIfDeviceEvent @event)
@@ -292,8 +292,8 @@ namespace DRAVANOR.SerialIf.GUI
         }
 
         /// <summary>
-        /// The method that is registered to the <dravanor cref="SerialIfDevice.DeviceEvent"/>
-        /// of the current selected <dravanor cref="Device"/>.
+        /// The method that is registered to the <see cref="SerialIfDevice.DeviceEvent"/>
+        /// of the current selected <see cref="Device"/>.
         /// </summary>
         /// <param name="device">the device that triggered the event</param>
         /// <param name="event">the triggered event</param>

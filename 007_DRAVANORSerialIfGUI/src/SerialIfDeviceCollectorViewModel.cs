@@ -8,11 +8,11 @@ using DRAVANOR.GUI;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// This class is a wrapper for <dravanor cref="SerialIfDeviceCollector"/>,
-    /// that provides an <dravanor cref="ObservableCollection{T}"/>
-    /// for devices. Whenever the collection <dravanor cref="Devices"/> changes, i.e.
+    /// This class is a wrapper for <see cref="SerialIfDeviceCollector"/>,
+    /// that provides an <see cref="ObservableCollection{T}"/>
+    /// for devices. Whenever the collection <see cref="Devices"/> changes, i.e.
     /// new devices have been found, or connected devices ore no longer visible
-    /// the collcection <dravanor cref="Devices"/> is updated accordingly.
+    /// the collcection <see cref="Devices"/> is updated accordingly.
     /// </summary>
     public sealed class SerialIfDeviceCollectorViewModel
         : ViewModelBase
@@ -38,13 +38,13 @@ namespace DRAVANOR.SerialIf.GUI
 
         /// <summary>
         /// <c>true</c>, if the collection is running (i.e. if it is accepting
-        /// new <dravanor cref="SerialIfDevice">device</dravanor>).
+        /// new <see cref="SerialIfDevice">device</see>).
         /// </summary>
         [MemberNotNullWhen(true, nameof(Collector))]
         public bool IsActive => IsValid && Collector.IsActive;
 
         /// <summary>
-        /// <c>true</c> if <dravanor cref="Devices"/> has at least one device.
+        /// <c>true</c> if <see cref="Devices"/> has at least one device.
         /// </summary>
         public bool HasDevice => Devices.Count > 0;
 
@@ -148,7 +148,7 @@ namespace DRAVANOR.SerialIf.GUI
         }
 
         /// <summary>
-        /// Invokes <dravanor cref="CollectionChanged"/>.
+        /// Invokes <see cref="CollectionChanged"/>.
         /// </summary>
         /// <param name="added">the added devices</param>
         /// <param name="removed">the removed devices</param>

@@ -3,12 +3,12 @@ using System.Windows.Controls;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// XAML view for <dravanor cref="SerialIfDeviceConnectorViewModel"/>.
+    /// XAML view for <see cref="SerialIfDeviceConnectorViewModel"/>.
     /// </summary>
     public partial class SerialIfDeviceConnectorView : UserControl
     {
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="SerialIfDeviceConnectorView"/> class.
+        /// Initializes a new instance of the <see cref="SerialIfDeviceConnectorView"/> class.
         /// </summary>
         public SerialIfDeviceConnectorView()
         {

@@ -3,12 +3,12 @@ using System.Windows.Controls;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// XAML view for <dravanor cref="SerialIfDeviceSelectorViewModel"/>.
+    /// XAML view for <see cref="SerialIfDeviceSelectorViewModel"/>.
     /// </summary>
     public partial class SerialIfDeviceSelectorView : UserControl
     {
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="SerialIfDeviceSelectorView"/> class.
+        /// Initializes a new instance of the <see cref="SerialIfDeviceSelectorView"/> class.
         /// </summary>
         public SerialIfDeviceSelectorView()
         {

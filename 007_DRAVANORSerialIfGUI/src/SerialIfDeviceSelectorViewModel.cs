@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// The view model that is a in interface to a <dravanor cref="SerialIfSelector"/>.
-    /// It allows to select a device from the <dravanor cref="SerialIfDeviceCollection"/>.
+    /// The view model that is a in interface to a <see cref="SerialIfSelector"/>.
+    /// It allows to select a device from the <see cref="SerialIfDeviceCollection"/>.
     /// </summary>
     public sealed class SerialIfDeviceSelectorViewModel : SerialIfDeviceCollectionHandlerViewModel, IDisposable
     {
@@ -29,7 +29,7 @@ namespace DRAVANOR.SerialIf.GUI
         }
 
         /// <summary>
-        /// Toggles the <dravanor cref="IsOpen"/> state.
+        /// Toggles the <see cref="IsOpen"/> state.
         /// </summary>
         /// <returns>the error code from openening or closing the device</returns>
         private async Task<Result<SerialIfError>> ToggleConnectionAsync()

@@ -3,12 +3,12 @@ using System.Windows.Controls;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// XAML view for <dravanor cref="SerialIfDeviceViewModel"/>.
+    /// XAML view for <see cref="SerialIfDeviceViewModel"/>.
     /// </summary>
     public partial class SerialIfDeviceView : UserControl
     {
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="SerialIfDeviceView"/> class.
+        /// Initializes a new instance of the <see cref="SerialIfDeviceView"/> class.
         /// </summary>
         public SerialIfDeviceView()
         {

@@ -10,7 +10,7 @@ namespace DRAVANOR.SerialIf.GUI
     public sealed class SerialIfDeviceViewModel : ViewModelBase, IDisposable
     {
         /// <summary>
-        /// Indicates whether this instance has been disposed, i.e., <dravanor cref="Dispose"/> has been called.
+        /// Indicates whether this instance has been disposed, i.e., <see cref="Dispose"/> has been called.
         /// </summary>
         private bool IsDisposed = false;
 

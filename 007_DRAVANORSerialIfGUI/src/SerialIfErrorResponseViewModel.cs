@@ -4,13 +4,13 @@ using DRAVANOR.GUI;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// View model for <dravanor cref="SerialIfErrorResponse"/>.
+    /// View model for <see cref="SerialIfErrorResponse"/>.
     /// </summary>
     public sealed class SerialIfErrorResponseViewModel
         : ViewModelBase
     {
         /// <summary>
-        /// The <dravanor cref="SerialIfErrorResponse"/> to be displayed.
+        /// The <see cref="SerialIfErrorResponse"/> to be displayed.
         /// </summary>
         public SerialIfErrorResponse Response { get; }
 
@@ -27,13 +27,13 @@ namespace DRAVANOR.SerialIf.GUI
         public Message Message => Response.Message;
 
         /// <summary>
-        /// The corresponding <dravanor cref="MessageViewModel"/>.
+        /// The corresponding <see cref="MessageViewModel"/>.
         /// </summary>
         public MessageViewModel MessageVM { get; }
 
         /// <summary>
-        /// The error message for <dravanor cref="SerialIfError"/>, obtained
-        /// through <dravanor cref="Errors"/>.
+        /// The error message for <see cref="SerialIfError"/>, obtained
+        /// through <see cref="Errors"/>.
         /// </summary>
         public DRAVANOR.IString Error => Errors.GetErrorMessage(SerialIfError);
 

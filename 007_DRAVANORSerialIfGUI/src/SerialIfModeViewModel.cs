@@ -3,13 +3,13 @@ using DRAVANOR.GUI;
 namespace DRAVANOR.SerialIf.GUI
 {
     /// <summary>
-    /// View model for <dravanor cref="SerialIfMode"/>.
+    /// View model for <see cref="SerialIfMode"/>.
     /// </summary>
     public class SerialIfModeViewModel
         : ViewModelBase
     {
         /// <summary>
-        /// The <dravanor cref="SerialIfMode"/> to be displayed.
+        /// The <see cref="SerialIfMode"/> to be displayed.
         /// </summary>
         public SerialIfMode SerialIfMode { get; }
 

@@ -3,8 +3,8 @@ using System;
 namespace DRAVANOR.GUI.Error
 {
     /// <summary>
-    /// Holds the check of one value: writing <dravanor cref="Value"/> stores it through the
-    /// setter and runs the verification, whose error text is then <dravanor cref="Error"/>.
+    /// Holds the check of one value: writing <see cref="Value"/> stores it through the
+    /// setter and runs the verification, whose error text is then <see cref="Error"/>.
     /// </summary>
     public class ErrorHandlerViewModel<T> : ViewModelBase, IErrorHandler
     {

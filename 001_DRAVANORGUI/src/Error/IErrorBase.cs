@@ -6,8 +6,8 @@ namespace DRAVANOR.GUI.Error
     /// Common error interface.
     /// </summary>
     /// <remarks>
-    /// This interface extends <dravanor cref="INotifyPropertyChanged"/>. All properties
-    /// must fire their respective <dravanor cref="INotifyPropertyChanged.PropertyChanged"/>
+    /// This interface extends <see cref="INotifyPropertyChanged"/>. All properties
+    /// must fire their respective <see cref="INotifyPropertyChanged.PropertyChanged"/>
     /// event when changing it's value.
     /// </remarks>
     public interface IErrorBase : INotifyPropertyChanged

@@ -6,7 +6,7 @@ namespace DRAVANOR.Progress
 {
     /// <summary>
     /// A step made of steps added while the job runs. A change of a step is raised as a change of
-    /// the group; each added step is announced through <dravanor cref="SubActionsAddedEv"/>.
+    /// the group; each added step is announced through <see cref="SubActionsAddedEv"/>.
     /// </summary>
     public class ActionGroup : EventAction, IActionGroupHandler
     {
@@ -59,7 +59,7 @@ namespace DRAVANOR.Progress
         }
 
         /// <summary>
-        /// Number (from 1) of <dravanor cref="CurrentAction"/>; 0 while the group has no step.
+        /// Number (from 1) of <see cref="CurrentAction"/>; 0 while the group has no step.
         /// </summary>
         public uint CurrentActionNum
         {

@@ -5,7 +5,7 @@ using System.Threading;
 namespace DRAVANOR.Progress
 {
     /// <summary>
-    /// A step that counts (bytes, items): each <dravanor cref="Report"/> adds to <dravanor cref="Current"/>.
+    /// A step that counts (bytes, items): each <see cref="Report"/> adds to <see cref="Current"/>.
     /// </summary>
     public class CountAction : EventAction, ICountActionHandler, ICountAction
     {

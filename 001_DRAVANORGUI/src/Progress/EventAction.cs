@@ -5,7 +5,7 @@ namespace DRAVANOR.Progress
 {
     /// <summary>
     /// A step of a job as shown in the progress dialog: name, run time, and once complete its
-    /// success and message. Every change raises <dravanor cref="ActionUpdated"/>.
+    /// success and message. Every change raises <see cref="ActionUpdated"/>.
     /// </summary>
     public class EventAction : IActionHandler
     {
@@ -41,7 +41,7 @@ namespace DRAVANOR.Progress
 
         /// <summary>
         /// The first completion counts: a step that is already complete (e.g. failed by
-        /// SetError and then disposed) keeps its result until <dravanor cref="Restart"/>.
+        /// SetError and then disposed) keeps its result until <see cref="Restart"/>.
         /// </summary>
         public void Complete(bool success)
         {

@@ -61,7 +61,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Tasks
             if (!this.IsRunning)
             {
                 // The non-generic overload faults with DeviceClosedException, while the generic
-                // one returns a cancelled task; callers dravanor different outcomes for the same state.
+                // one returns a cancelled task; callers see different outcomes for the same state.
                 return Task.FromException(new DeviceClosedException());
             }
             var t = new DeviceTask(task, CreateTaskCancelToken(token));

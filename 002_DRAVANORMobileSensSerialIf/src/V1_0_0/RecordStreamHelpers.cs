@@ -6,7 +6,7 @@ namespace DRAVANOR.MobileSens.SerialIf.V1_0_0
 {
     /// <summary>
     /// Helper functions for parsing a MobileSens Record Stream
-    /// In contrast to <dravanor cref="RecordFactory"/> this class offers not sensor specif parsing, but general parsing of the parameters of the record stream.
+    /// In contrast to <see cref="RecordFactory"/> this class offers not sensor specif parsing, but general parsing of the parameters of the record stream.
     /// </summary>
     public static class RecordStreamHelpers
     {

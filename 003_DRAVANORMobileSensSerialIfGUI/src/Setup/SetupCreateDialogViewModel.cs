@@ -14,7 +14,7 @@ using DRAVANOR.MobileSens.SerialIf.Tasks;
 namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
 {
     /// <summary>
-    /// View Model for <dravanor cref="SetupCreateDialog"/>.
+    /// View Model for <see cref="SetupCreateDialog"/>.
     /// </summary>
     public sealed class SetupCreateDialogViewModel : DlgViewModelAsync
     {
@@ -28,7 +28,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         public SetupEditorViewModel Editor { get; }
 
         /// <summary>
-        /// Create <dravanor cref="SetupCreateDialogViewModel"/>.
+        /// Create <see cref="SetupCreateDialogViewModel"/>.
         /// </summary>
         /// <param name="taskHandler">task handler to communicate with device</param>
         public SetupCreateDialogViewModel([NotNull] IDeviceTaskHandler taskHandler, [NotNull] SectorCollectionOptions options)

@@ -26,10 +26,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         public override bool WaitNext => false;
 
         /// <summary>
-        /// Create <dravanor cref="SetupCreateLoadStepViewModel"/>.
+        /// Create <see cref="SetupCreateLoadStepViewModel"/>.
         /// </summary>
-        /// <param name="control"><dravanor cref="MobileSenseControl"/> for device communication</param>
-        /// <param name="setupData"><dravanor cref="SetupEditorSetupDataViewModel"/></param>
+        /// <param name="control"><see cref="MobileSenseControl"/> for device communication</param>
+        /// <param name="setupData"><see cref="SetupEditorSetupDataViewModel"/></param>
         public SetupCreateLoadStepViewModel(IMobileSensControl control, SetupEditorSetupDataViewModel setupData)
             : base(FixedStringHelpers.ToFixedString("Gather Device Data"))
         {

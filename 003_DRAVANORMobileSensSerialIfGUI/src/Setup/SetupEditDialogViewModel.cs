@@ -141,7 +141,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         }
 
         /// <summary>
-        /// Create <dravanor cref="SetupEditDataViewModel"/>.
+        /// Create <see cref="SetupEditDataViewModel"/>.
         /// </summary>
         /// <param name="setupData">cache for editing package data</param>
         /// <param name="path">path to setup pacakge</param>
@@ -153,7 +153,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
     }
 
     /// <summary>
-    /// View Model for <dravanor cref="SetupEditDialogViewModel"/>
+    /// View Model for <see cref="SetupEditDialogViewModel"/>
     /// </summary>
     public sealed class SetupEditDialogViewModel : DlgViewModelAsync, IDisposable
     {
@@ -166,7 +166,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         public SetupEditorViewModel Editor { get; }
 
         /// <summary>
-        /// Create <dravanor cref="SetupEditDialogViewModel"/>.
+        /// Create <see cref="SetupEditDialogViewModel"/>.
         /// </summary>
         /// <param name="path">path to setup file</param>
         /// <param name="options">sector collection options</param>

@@ -27,7 +27,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Setup
         public override bool WaitNext => false;
 
         /// <summary>
-        /// Create <dravanor cref="SetupEditLoadStepViewModel"/>.
+        /// Create <see cref="SetupEditLoadStepViewModel"/>.
         /// </summary>
         /// <param name="setupData">cache for editing package data</param>
         public SetupEditLoadStepViewModel(SetupEditDataViewModel setupData)

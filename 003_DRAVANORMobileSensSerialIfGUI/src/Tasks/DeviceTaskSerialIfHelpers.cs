@@ -28,7 +28,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
     public static class DeviceTaskSerialIfHelpers
     {
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="SerialIfProtocol"/> of the device, if the device is open.
+        /// Execute the given <paramref name="task"/> with the <see cref="SerialIfProtocol"/> of the device, if the device is open.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="task">The task.</param>
@@ -49,7 +49,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="SerialIfProtocol"/> of the device, if the device is open.
+        /// Execute the given <paramref name="task"/> with the <see cref="SerialIfProtocol"/> of the device, if the device is open.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="task">The task.</param>
@@ -86,7 +86,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="SerialIfProtocol"/> of the device, if the device is open.
+        /// Execute the given <paramref name="task"/> with the <see cref="SerialIfProtocol"/> of the device, if the device is open.
         /// </summary>
         /// <typeparam name="T">Type of task result</typeparam>
         /// <param name="handler">The task handler.</param>
@@ -118,7 +118,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="SerialIfProtocol"/> of the device, if the device is open.
+        /// Execute the given <paramref name="task"/> with the <see cref="SerialIfProtocol"/> of the device, if the device is open.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="task">The task.</param>
@@ -141,7 +141,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="SerialIfProtocol"/> of the device, if the device is open.
+        /// Execute the given <paramref name="task"/> with the <see cref="SerialIfProtocol"/> of the device, if the device is open.
         /// </summary>
         /// <typeparam name="T">Type of task result</typeparam>
         /// <param name="handler">The task handler.</param>
@@ -161,7 +161,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="SerialIfProtocol"/> of the device, if the device is open.
+        /// Execute the given <paramref name="task"/> with the <see cref="SerialIfProtocol"/> of the device, if the device is open.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="title">The title that will be shown in the task.</param>
@@ -183,7 +183,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="SerialIfProtocol"/> of the device, if the device is open.
+        /// Execute the given <paramref name="task"/> with the <see cref="SerialIfProtocol"/> of the device, if the device is open.
         /// </summary>
         /// <typeparam name="T">Type of task result</typeparam>
         /// <param name="handler">The task handler.</param>

@@ -27,7 +27,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
     public static class DeviceTaskUpdaterHelpers
     {
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="UpdaterProtocol"/> of the device, if the device is an updater.
+        /// Execute the given <paramref name="task"/> with the <see cref="UpdaterProtocol"/> of the device, if the device is an updater.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="task">The task.</param>
@@ -46,7 +46,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="UpdaterProtocol"/> of the device, if the device is an updater.
+        /// Execute the given <paramref name="task"/> with the <see cref="UpdaterProtocol"/> of the device, if the device is an updater.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="task">The task.</param>
@@ -83,7 +83,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
             }, token);
         }
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="UpdaterProtocol"/> of the device, if the device is an updater.
+        /// Execute the given <paramref name="task"/> with the <see cref="UpdaterProtocol"/> of the device, if the device is an updater.
         /// </summary>
         /// <typeparam name="T">Type of task result</typeparam>
         /// <param name="handler">The task handler.</param>
@@ -115,7 +115,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="UpdaterProtocol"/> of the device, if the device is an updater.
+        /// Execute the given <paramref name="task"/> with the <see cref="UpdaterProtocol"/> of the device, if the device is an updater.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="task">The task.</param>
@@ -139,7 +139,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="UpdaterProtocol"/> of the device, if the device is an updater.
+        /// Execute the given <paramref name="task"/> with the <see cref="UpdaterProtocol"/> of the device, if the device is an updater.
         /// </summary>
         /// <typeparam name="T">Type of task result</typeparam>
         /// <param name="handler">The task handler.</param>
@@ -160,7 +160,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="UpdaterProtocol"/> of the device, if the device is an updater.
+        /// Execute the given <paramref name="task"/> with the <see cref="UpdaterProtocol"/> of the device, if the device is an updater.
         /// </summary>
         /// <param name="handler">The task handler.</param>
         /// <param name="title">The title that will be shown in the task.</param>
@@ -183,7 +183,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         }
 
         /// <summary>
-        /// Execute the given <paramref name="task"/> with the <dravanor cref="UpdaterProtocol"/> of the device, if the device is an updater.
+        /// Execute the given <paramref name="task"/> with the <see cref="UpdaterProtocol"/> of the device, if the device is an updater.
         /// </summary>
         /// <typeparam name="T">Type of task result</typeparam>
         /// <param name="handler">The task handler.</param>

@@ -15,7 +15,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.Tasks
         [MemberNotNullWhen(true, nameof(TaskHandler))]
         bool HasDevice {  get; }
         /// <summary>
-        /// Access to the task handler <dravanor cref="IDeviceTaskHandler"/>
+        /// Access to the task handler <see cref="IDeviceTaskHandler"/>
         /// </summary>
         IDeviceTaskHandler? TaskHandler { get; }
     }

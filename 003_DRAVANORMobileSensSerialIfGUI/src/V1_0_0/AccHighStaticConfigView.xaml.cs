@@ -1,7 +1,7 @@
 namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0;
 
 /// <summary>
-/// Interaction logic for <dravanor cref="AccHighStaticConfigView"/>.
+/// Interaction logic for <see cref="AccHighStaticConfigView"/>.
 /// </summary>
 public partial class AccHighStaticConfigView
 {

@@ -21,10 +21,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         /// <summary>
         /// Container for the x-, y- and z-data series
         ///
-        /// Only visible to the <dravanor cref="AccLiveSensor"/> since it has no data at
+        /// Only visible to the <see cref="AccLiveSensor"/> since it has no data at
         /// creation-time, which causes a exception.
         ///
-        /// An equivalent to <dravanor cref="DataSource"/>.
+        /// An equivalent to <see cref="DataSource"/>.
         /// </summary>
         private (TimeDataList, TimeDataList, TimeDataList) Data;
 
@@ -47,16 +47,16 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         }
 
         /// <summary>
-        /// Config of <dravanor cref="AccLiveSensor"/>
+        /// Config of <see cref="AccLiveSensor"/>
         ///
-        /// Start value: <dravanor cref="AccPlotSensorConfig.Default"/>
+        /// Start value: <see cref="AccPlotSensorConfig.Default"/>
         /// </summary>
         public AccPlotSensorConfig SensConfig { get; set; } = AccPlotSensorConfig.Default.Clone();
 
         /// <summary>
-        /// Creates a new instance of <dravanor cref="AccLiveSensor"/> for the given <paramref name="sensor"/>.
+        /// Creates a new instance of <see cref="AccLiveSensor"/> for the given <paramref name="sensor"/>.
         ///
-        /// It creates the containers <dravanor cref="Data"/>.
+        /// It creates the containers <see cref="Data"/>.
         /// </summary>
         public AccLiveSensor(ITimeSource timeSource, AccSensor sensor) : base(timeSource, sensor)
         {
@@ -67,7 +67,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         #region Filter
 
         /// <summary>
-        /// The filter data for incoming data in <dravanor
+        /// The filter data for incoming data in <see
         /// cref="AccLiveSensor.UpdateData(uint, double, double, double)"/>.
         /// </summary>
         private (FilterData, FilterData, FilterData)? HPF;
@@ -76,7 +76,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         public IPlotTickSensor? TickSensor { get; set; }
 
         /// <summary>
-        /// The sampling frequency that <dravanor cref="TickSensor"/> should be 
+        /// The sampling frequency that <see cref="TickSensor"/> should be 
         /// sampled with.
         ///
         /// Required for high-pass data precessing.
@@ -84,7 +84,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         public double? SampleFreq { get; set; }
 
         /// <summary>
-        /// Throws a <dravanor cref="InvalidOperationException"/> when <dravanor
+        /// Throws a <see cref="InvalidOperationException"/> when <see
         /// cref="TickSensor"/> or <seealso cref="SampleFreq"/> not set.
         /// </summary>
         [MemberNotNull(nameof(TickSensor), nameof(SampleFreq))]
@@ -251,7 +251,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         /// <summary>
         /// <inheritdoc cref="ILivePlotSensor.UpdateData(BinaryReader)" path="/summary/node()"/>
         ///
-        /// Adds the data at the tick <dravanor cref="TickSensor"/> sets.
+        /// Adds the data at the tick <see cref="TickSensor"/> sets.
         /// </summary>
         public void UpdateData(BinaryReader reader)
         {
@@ -266,7 +266,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         /// <summary>
         /// <inheritdoc cref="ILivePlotSensor.UpdateData(BinaryReader)" path="/summary/node()"/>
         ///
-        /// Adds the data at the tick <dravanor cref="TickSensor"/> sets.
+        /// Adds the data at the tick <see cref="TickSensor"/> sets.
         /// </summary>
         public void UpdateData(Span<byte> data)
         {

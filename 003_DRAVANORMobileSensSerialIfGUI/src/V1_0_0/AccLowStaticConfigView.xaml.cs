@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0;
 
 /// <summary>
-/// Interaction logic for <dravanor cref="AccLowStaticConfigView"/>.
+/// Interaction logic for <see cref="AccLowStaticConfigView"/>.
 /// </summary>
 public partial class AccLowStaticConfigView
 {

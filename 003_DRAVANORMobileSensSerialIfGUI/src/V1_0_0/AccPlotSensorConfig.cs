@@ -10,7 +10,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
     {
         /// <summary>
         /// Checks if the <paramref name="config"/> has changed in a way, that requires FVM backup.
-        /// <dravanor cref="HasToBackupData"/>
+        /// <see cref="HasToBackupData"/>
         /// </summary>
         /// <param name="config"></param>
         /// <param name="other"></param>
@@ -23,7 +23,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
 
         /// <summary>
         /// Checks if the <paramref name="config"/> has changed in a way, that requires HP backup.
-        /// <dravanor cref="HasToBackupData"/>
+        /// <see cref="HasToBackupData"/>
         /// </summary>
         /// <param name="config"></param>
         /// <param name="other"></param>
@@ -36,8 +36,8 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
 
         /// <summary>
         /// Checks if the <paramref name="config"/> has changed in a way, that requires backup.
-        /// <dravanor cref="UpdateHP"/>
-        /// <dravanor cref="UpdateFVM"/>
+        /// <see cref="UpdateHP"/>
+        /// <see cref="UpdateFVM"/>
         /// </summary>
         /// <param name="config"></param>
         /// <param name="other"></param>

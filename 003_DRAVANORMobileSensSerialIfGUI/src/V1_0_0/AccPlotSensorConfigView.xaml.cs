@@ -76,7 +76,7 @@ public class AccPlotSensorConfig : ICloneable<AccPlotSensorConfig>, IEquatable<A
 }
 
 /// <summary>
-/// Interaction logic for <dravanor cref="AccPlotSensorConfigView"/>.
+/// Interaction logic for <see cref="AccPlotSensorConfigView"/>.
 /// </summary>
 public partial class AccPlotSensorConfigView : UserControl
 {

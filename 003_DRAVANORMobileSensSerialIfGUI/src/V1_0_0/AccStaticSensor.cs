@@ -22,7 +22,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         /// <summary>
         /// Container for the x-, y- and z-data series
         ///
-        /// An equivalent to <dravanor cref="DataSource"/>.
+        /// An equivalent to <see cref="DataSource"/>.
         /// </summary>
         public (TimeDataArray, TimeDataArray, TimeDataArray) Data;
 
@@ -77,20 +77,20 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         }
 
         /// <summary>
-        /// Config of <dravanor cref="AccStaticSensor"/>
+        /// Config of <see cref="AccStaticSensor"/>
         /// </summary>
         public AccPlotSensorConfig SensConfig { get; private set; } = AccPlotSensorConfig.Default.Clone();
 
         /// <summary>
-        /// Whether to scale <dravanor cref="AccLinearSensor.Axis"/> if <dravanor
+        /// Whether to scale <see cref="AccLinearSensor.Axis"/> if <see
         /// cref="FVMSeries"/> is not set.
         /// </summary>
         public bool ScaleAxisToFVM { get; set; }
 
         /// <summary>
-        /// Creates a new instance of <dravanor cref="AccStaticSensor"/> for the given <paramref name="sensor"/>.
+        /// Creates a new instance of <see cref="AccStaticSensor"/> for the given <paramref name="sensor"/>.
         ///
-        /// It creates the containers <dravanor cref="Data"/>.
+        /// It creates the containers <see cref="Data"/>.
         /// </summary>
         public AccStaticSensor(ITimeSource timeSource, AccSensor sensor) : base(timeSource, sensor)
         {
@@ -103,7 +103,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         /// <summary>
         /// Sets new data points.
         ///
-        /// Requires that <dravanor cref="AccSensor.IsConfigured"/> is set.
+        /// Requires that <see cref="AccSensor.IsConfigured"/> is set.
         ///
         /// Sets the FVM data, if set.
         /// </summary>
@@ -261,10 +261,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
         }
 
         /// <summary>
-        /// Sets the FVM data, if <dravanor cref="HasFVM"/>.
+        /// Sets the FVM data, if <see cref="HasFVM"/>.
         ///
-        /// Calculates the <dravanor cref="CalculateFVMValue"/> for the currently
-        /// stored data in <dravanor cref="Data"/>.
+        /// Calculates the <see cref="CalculateFVMValue"/> for the currently
+        /// stored data in <see cref="Data"/>.
         /// </summary>
         private void SetFVMData()
         {

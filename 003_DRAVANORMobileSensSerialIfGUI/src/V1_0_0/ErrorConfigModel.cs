@@ -9,7 +9,7 @@ using DravanorMSIf1_0_0=DRAVANOR.MobileSens.SerialIf.V1_0_0;
 namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0;
 
 /// <summary>
-/// Wraps the <dravanor cref="DravanorMSIf1_0_0.AccHighConfig"/> model.
+/// Wraps the <see cref="DravanorMSIf1_0_0.AccHighConfig"/> model.
 /// Also offer implementation of lists of all possible values.
 /// </summary>
 public class AccHighConfigViewModel : DravanorGUI.ViewModelBase
@@ -61,7 +61,7 @@ public class AccHighConfigViewModel : DravanorGUI.ViewModelBase
     #region Constructor
 
     /// <summary>
-    /// Initializes a new instance of the <dravanor cref="AccHighConfigViewModel"/> class.
+    /// Initializes a new instance of the <see cref="AccHighConfigViewModel"/> class.
     /// </summary>
     /// <param name="model">Model to wrap.</param>
     public AccHighConfigViewModel(DravanorMSIf1_0_0.AccHighConfig model)
@@ -273,7 +273,7 @@ public class AccHighConfigViewModel : DravanorGUI.ViewModelBase
 
 
 /// <summary>
-/// Wraps the <dravanor cref="DravanorMSIf1_0_0.AccLowConfig"/> model.
+/// Wraps the <see cref="DravanorMSIf1_0_0.AccLowConfig"/> model.
 /// Also offer implementation of lists of all possible values.
 /// </summary>
 public class AccLowConfigViewModel : DravanorGUI.ViewModelBase
@@ -333,7 +333,7 @@ public class AccLowConfigViewModel : DravanorGUI.ViewModelBase
     #region Constructor
 
     /// <summary>
-    /// Initializes a new instance of the <dravanor cref="AccLowConfigViewModel"/> class.
+    /// Initializes a new instance of the <see cref="AccLowConfigViewModel"/> class.
     /// </summary>
     /// <param name="model">Model to wrap.</param>
     public AccLowConfigViewModel(DravanorMSIf1_0_0.AccLowConfig model)

@@ -7,7 +7,7 @@ using DRAVANOR.Plot.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
 {
     /// <summary>
-    /// Extension methods for the <dravanor cref="Record"/> class.
+    /// Extension methods for the <see cref="Record"/> class.
     /// </summary>
     public static class RecordHelpers
     {

@@ -4,7 +4,7 @@ using DRAVANOR.GUI;
 namespace DRAVANOR.MobileSens.SerialIf.GUI.V1_0_0
 {
     /// <summary>
-    /// ViewModel for a <dravanor cref="Record"/>.
+    /// ViewModel for a <see cref="Record"/>.
     /// </summary>
     public class RecordViewModel : ViewModelBase
     {

@@ -5,7 +5,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI.settings
 {
     /// <summary>
     /// Per-axis colours of the acceleration series, applied after the shared line settings of
-    /// <dravanor cref="DRAVANOR.Plot.GUI.settings.LineSeriesSettingsExtensions"/>.
+    /// <see cref="DRAVANOR.Plot.GUI.settings.LineSeriesSettingsExtensions"/>.
     /// </summary>
     public static class AccSeriesSettingsExtensions
     {

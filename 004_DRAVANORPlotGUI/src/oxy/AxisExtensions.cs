@@ -9,7 +9,7 @@ using DRAVANOR.Plot.GUI.settings;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Helper methods for <dravanor cref="Axis"/>.
+  /// Helper methods for <see cref="Axis"/>.
   /// </summary>
   public static class AxisExtensions
   {
@@ -112,7 +112,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     /// The range covered by the <paramref name="axis"/>.
     /// </summary>
     /// <param name="axis">The axis to check.</param>
-    /// <returns>The distance between <dravanor cref="Axis.ActualMinimum"/> and <dravanor cref="Axis.ActualMaximum"/> of the <paramref name="axis"/>.</returns>
+    /// <returns>The distance between <see cref="Axis.ActualMinimum"/> and <see cref="Axis.ActualMaximum"/> of the <paramref name="axis"/>.</returns>
     public static double ActualRange(this Axis axis)
     {
       return axis.ActualMaximum - axis.ActualMinimum;
@@ -170,12 +170,12 @@ namespace DRAVANOR.Plot.GUI.oxy
       return delta;
     }
     /// <summary>
-    /// Gets a value range that is exactly <paramref name="scale"/> between <dravanor cref="Axis.ActualMinimum"/> and <dravanor cref="Axis.ActualMaximum"/> of <paramref name="axis"/> exactly in the middle of possibly current range.
+    /// Gets a value range that is exactly <paramref name="scale"/> between <see cref="Axis.ActualMinimum"/> and <see cref="Axis.ActualMaximum"/> of <paramref name="axis"/> exactly in the middle of possibly current range.
     /// For example, if the current range covers [5,7) and <paramref name="scale"/> is half, the returned range is [5.5, 6.5).
     /// </summary>
     /// <param name="axis">The axis to get the range from.</param>
     /// <param name="scale">The relative new range.</param>
-    /// <returns>Tuple of <dravanor cref="Axis.ActualMinimum"/> and <dravanor cref="Axis.ActualMaximum"/>.</returns>
+    /// <returns>Tuple of <see cref="Axis.ActualMinimum"/> and <see cref="Axis.ActualMaximum"/>.</returns>
     public static (double, double) GetCenteredRange(this Axis axis, double scale = .5)
     {
       (double min, double max) = axis.GetViewRange();
@@ -184,7 +184,7 @@ namespace DRAVANOR.Plot.GUI.oxy
       return DoubleHelper.GetCenteredRange(min, max, scale);
     }
     /// <summary>
-    /// Gets a value range that is exactly <paramref name="scale"/> between <dravanor cref="Axis.ActualMinimum"/> and <dravanor cref="Axis.ActualMaximum"/> of <paramref name="axis"/> with the middle at <paramref name="center"/>.
+    /// Gets a value range that is exactly <paramref name="scale"/> between <see cref="Axis.ActualMinimum"/> and <see cref="Axis.ActualMaximum"/> of <paramref name="axis"/> with the middle at <paramref name="center"/>.
     /// For example, if the current range covers [5,7], <paramref name="center"/> is 10 and <paramref name="scale"/> is half, the returned range is [9.5, 10.5).
     /// </summary>
     /// <param name="axis">The axis to get the range from.</param>
@@ -203,7 +203,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
     /// <summary>
     /// Provides the range defined by <paramref name="x"/> and <paramref name="y"/> with edges scaled by <paramref name="scale"/> such that the resulting range is centered with this range.
-    /// This specialization for rectangles uses from <dravanor cref="GetCenteredRectangle(Axis,Axis,double)"/>.
+    /// This specialization for rectangles uses from <see cref="GetCenteredRectangle(Axis,Axis,double)"/>.
     /// </summary>
     /// <param name="x">Horizontal axis.</param>
     /// <param name="y">Vertical axis.</param>
@@ -363,8 +363,8 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
     /// <summary>
     /// <inheritdoc cref="Zoom(Axis,double,double)" path="/summary"/>
-    /// Except, zooms on a matched range using <dravanor cref="DoubleHelper.GetMatchedRange(double,double,double)"/>.
-    /// This also takes care to keep the <c>mod</c> times the <dravanor cref="Axis.MinorStep"/> 
+    /// Except, zooms on a matched range using <see cref="DoubleHelper.GetMatchedRange(double,double,double)"/>.
+    /// This also takes care to keep the <c>mod</c> times the <see cref="Axis.MinorStep"/> 
     /// distance apart for each tick on the axis form the above or below.
     /// </summary>
     /// <param name="axis">The axis to zoom on.</param>
@@ -383,8 +383,8 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
     /// <summary>
     /// <inheritdoc cref="Zoom(Axis,double,double)" path="/summary"/>
-    /// Except, zooms on a matched range using <dravanor cref="DoubleHelper.GetMatchedRange(double,double,double)"/>.
-    /// This also takes care to keep the <c>mod</c> times the <dravanor cref="Axis.MinorStep"/> 
+    /// Except, zooms on a matched range using <see cref="DoubleHelper.GetMatchedRange(double,double,double)"/>.
+    /// This also takes care to keep the <c>mod</c> times the <see cref="Axis.MinorStep"/> 
     /// distance apart for each tick on the axis form the below.
     /// </summary>
     /// <param name="axis">The axis to zoom on.</param>

@@ -5,12 +5,12 @@ using OxyPlot.Axes;
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Factory class for <dravanor cref="ITimeSource"/>
+    /// Factory class for <see cref="ITimeSource"/>
     /// </summary>
     public static class AxisTimeSourceFactory
     {
         /// <summary>
-        /// Convert <paramref name="internalTs"/> to an <dravanor cref="ITimeSource"/> based on the type of <paramref name="axis"/>
+        /// Convert <paramref name="internalTs"/> to an <see cref="ITimeSource"/> based on the type of <paramref name="axis"/>
         /// </summary>
         /// <param name="axis">The Axis to base on</param>
         /// <param name="internalTs">The underlying time source to use and adapt</param>
@@ -27,7 +27,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
 
     /// <summary>
-    /// Time Source which takes the datatype and thereby the x-axis zero from a given <dravanor cref="LinearAxis"/>"/>
+    /// Time Source which takes the datatype and thereby the x-axis zero from a given <see cref="LinearAxis"/>"/>
     /// </summary>
     public class AxisTimeSource : ITimeSource
     {

@@ -9,10 +9,10 @@ namespace DRAVANOR.Plot.GUI.oxy
   public static class ColorExtensions
   {
     /// <summary>
-    /// Converts an <paramref name="color"/> into a <dravanor cref="SolidColorBrush"/>.
+    /// Converts an <paramref name="color"/> into a <see cref="SolidColorBrush"/>.
     /// </summary>
     /// <param name="color">The color to convert.</param>
-    /// <returns>A new <dravanor cref="SolidColorBrush"/> having the color of the <paramref name="color"/>.</returns>
+    /// <returns>A new <see cref="SolidColorBrush"/> having the color of the <paramref name="color"/>.</returns>
     public static SolidColorBrush ToSolidColorBrush(this OxyColor color)
     {
       // Converts through the OxyPlot WPF color, keeping alpha, then wraps it in a new brush each

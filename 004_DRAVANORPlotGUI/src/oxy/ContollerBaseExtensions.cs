@@ -7,13 +7,13 @@ using System;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Class providing extension methods for <dravanor cref="OxyPlot.ControllerBase"/> that are not provided by the library OxyPlot.
+  /// Class providing extension methods for <see cref="OxyPlot.ControllerBase"/> that are not provided by the library OxyPlot.
   /// </summary>
   public static class ContollerBaseExtensions
   {
     /// <summary>
     /// Searches for <paramref name="gesture"/> in <paramref name="controller"/>'s binding collection,
-    /// and returns this bindings <dravanor cref="InputCommandBinding"/>.
+    /// and returns this bindings <see cref="InputCommandBinding"/>.
     /// </summary>
     /// <typeparam name="T">Type of gesture.</typeparam>
     /// <param name="controller">Controller to check for gesture.</param>

@@ -6,7 +6,7 @@ using System.IO;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Helper methods for <dravanor cref="DataPoint"/>.
+  /// Helper methods for <see cref="DataPoint"/>.
   /// </summary>
   public static class DataPointExtensions
   {

@@ -6,8 +6,8 @@ using System;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Class providing helper values for <dravanor cref="DateTimeAxis"/>.
-  /// Also provides constants to speed up calculations of general <dravanor cref="DateTimeAxis"/> usage, as calculating them on multiple
+  /// Class providing helper values for <see cref="DateTimeAxis"/>.
+  /// Also provides constants to speed up calculations of general <see cref="DateTimeAxis"/> usage, as calculating them on multiple
   /// occations slows down substantially. The rather long calculation chain led to issues with precsision, although they are mathematically evident.
   /// Therefore we outsourced to constants to avoid the chain calculations.
   /// </summary>
@@ -15,7 +15,7 @@ namespace DRAVANOR.Plot.GUI.oxy
   {
     
     /// <summary>
-    /// The <dravanor cref="OxyPlot.Axes.DateTimeAxis"/> measures X-axis entries in day related deltas.
+    /// The <see cref="OxyPlot.Axes.DateTimeAxis"/> measures X-axis entries in day related deltas.
     /// This is one minute expressed in days.
     /// </summary>
     public static readonly double MinuteDays = (new TimeSpan(0, 1, 0)).TotalDays;

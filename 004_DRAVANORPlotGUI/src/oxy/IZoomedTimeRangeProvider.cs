@@ -3,7 +3,7 @@ using OxyPlot.Axes;
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Extends <dravanor cref="ITimeRangeProvider"/> to support zooming into selected timestamp ranges.
+    /// Extends <see cref="ITimeRangeProvider"/> to support zooming into selected timestamp ranges.
     /// Provides methods to query the current zoomed time interval.
     /// </summary>
     public interface IZoomedTimeRangeProvider : ITimeRangeProvider, ITimeSource

@@ -4,7 +4,7 @@ using OxyPlot.Axes;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Class providing methods to align <dravanor cref="DataPoint"/>'s to x and y axes.
+  /// Class providing methods to align <see cref="DataPoint"/>'s to x and y axes.
   /// </summary>
   public static class LivePlotViewModelExtensions
   {
@@ -14,7 +14,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     /// <param name="vm">Contains x axis to align with <paramref name="dp"/>.</param>
     /// <param name="Y">y axis to align with <paramref name="dp"/>.</param>
     /// <param name="dp">The data point to align.</param>
-    /// <returns>A new <dravanor cref="DataPoint"/> with truncated x and y value.</returns>
+    /// <returns>A new <see cref="DataPoint"/> with truncated x and y value.</returns>
     public static DataPoint Align(this LivePlotViewModel vm, Axis Y, DataPoint dp)
     {
       // Aligns to the view model's time axis step on x and to Y's minor step on y.

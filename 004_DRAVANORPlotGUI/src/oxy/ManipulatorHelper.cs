@@ -3,7 +3,7 @@ using OxyPlot;
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Static Class which provides extension functions for the controller <dravanor cref="IController"/>
+    /// Static Class which provides extension functions for the controller <see cref="IController"/>
     /// </summary>
     public static class ManipulatorHelper
     {

@@ -1,7 +1,7 @@
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Mouse based cusor annotation for the measurement cursor <dravanor cref="MeasureCursor"/>
+    /// Mouse based cusor annotation for the measurement cursor <see cref="MeasureCursor"/>
     /// </summary>
     public class MeasureCursorMoveManipulator : CursorMoveManipulator
     {

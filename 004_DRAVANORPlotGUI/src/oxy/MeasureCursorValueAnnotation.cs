@@ -3,7 +3,7 @@ using System.Text;
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Cursor value annotation specific to the <dravanor cref="MeasureCursor"/>
+    /// Cursor value annotation specific to the <see cref="MeasureCursor"/>
     /// Adds the associated annotations values in the Reference-plot order
     /// </summary>
     public class MeasureCursorValueAnnotation : CursorValueAnnotation

@@ -4,13 +4,13 @@ using OxyPlot.Annotations;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Class providing extension methods for <dravanor cref="OxyRect"/> that are not provided by the library OxyPlot.
+  /// Class providing extension methods for <see cref="OxyRect"/> that are not provided by the library OxyPlot.
   /// </summary>
   public static class OxyRectHelpers
   {
     /// <summary>
     /// Border binding effect on <paramref name="point"/> to be not allowed leaving <paramref name="rect"/>.
-    /// Useful for <dravanor cref="RectangleAnnotation"/>'s.
+    /// Useful for <see cref="RectangleAnnotation"/>'s.
     /// </summary>
     /// <param name="rect">The rectangle to box in.</param>
     /// <param name="point">The point to stay in rectangle.</param>
@@ -22,7 +22,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
     /// <summary>
     /// Border binding effect on <paramref name="x"/> and <paramref name="y"/> to be not allowed leaving <paramref name="rect"/>.
-    /// Useful for <dravanor cref="RectangleAnnotation"/>'s.
+    /// Useful for <see cref="RectangleAnnotation"/>'s.
     /// </summary>
     /// <param name="rect">The rectangle to box in.</param>
     /// <param name="x">x value to be allowed to stay in rectangle.</param>

@@ -5,7 +5,7 @@ using OxyPlot.Axes;
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Implementation of <dravanor cref="ITimeSource"/> which takes its time source from a specified Plot
+    /// Implementation of <see cref="ITimeSource"/> which takes its time source from a specified Plot
     /// </summary>
     public class PlotAxisTimeSource : ITimeSource
     {
@@ -34,7 +34,7 @@ namespace DRAVANOR.Plot.GUI.oxy
         }
 
         /// <summary>
-        /// Creates a new <dravanor cref="PlotAxisTimeSource"/> based on PlotViewModel
+        /// Creates a new <see cref="PlotAxisTimeSource"/> based on PlotViewModel
         /// </summary>
         /// <param name="plotVM">The plot to base the time source on</param>
         /// <param name="baseTimeSource">The time source which is passed through by the returned time source</param>
@@ -94,14 +94,14 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
 
     /// <summary>
-    /// Implementation of <dravanor cref="ITimeRangeProvider"/> based on the visible range of the *x*-axis of a plot
+    /// Implementation of <see cref="ITimeRangeProvider"/> based on the visible range of the *x*-axis of a plot
     /// </summary>
     public class PlotAxisTimeRangeProvider : ITimeRangeProvider
     {
         private readonly PlotAxisTimeSource plotTimeSource;
 
         /// <summary>
-        /// Creates a new  <dravanor cref="PlotAxisTimeRangeProvider"/> based on <paramref name="plotVM"/>
+        /// Creates a new  <see cref="PlotAxisTimeRangeProvider"/> based on <paramref name="plotVM"/>
         /// and the underlying Time Source <paramref name="baseTimeSource"/> 
         /// </summary>
         /// <param name="plotVM">The plot on to take the range from</param>

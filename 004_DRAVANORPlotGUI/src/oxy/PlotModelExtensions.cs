@@ -8,13 +8,13 @@ using System;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Class providing extension methods for <dravanor cref="OxyPlot.PlotModel"/> that are not provided by the library OxyPlot.
+  /// Class providing extension methods for <see cref="OxyPlot.PlotModel"/> that are not provided by the library OxyPlot.
   /// </summary>
   public static class PlotModelExtensions
   {
     /// <summary>
     /// Calculates the middle of the default axis of <paramref name="model"/>,
-    /// dravanor <seealso cref="AxisExtensions.ActualMiddle(Axis)"/>.
+    /// see <seealso cref="AxisExtensions.ActualMiddle(Axis)"/>.
     /// </summary>
     /// <param name="model">The plot model to get the middle from.</param>
     /// <returns>The middle in default axis, as returned by <seealso cref="AxisExtensions.ActualMiddle(Axis)"/>.</returns>
@@ -28,8 +28,8 @@ namespace DRAVANOR.Plot.GUI.oxy
     /// <summary>
     /// Returns data point of the <paramref name="screenPoint"/> by converting it using the default axis of the <paramref name="model"/>.
     /// </summary>
-    /// <param name="model">The model to convert <dravanor cref="PlotModel"/> with their default axis.</param>
-    /// <param name="screenPoint">The <dravanor cref="ScreenPoint"/> to convert with the default axis of <paramref name="model"/>.</param>
+    /// <param name="model">The model to convert <see cref="PlotModel"/> with their default axis.</param>
+    /// <param name="screenPoint">The <see cref="ScreenPoint"/> to convert with the default axis of <paramref name="model"/>.</param>
     /// <returns>The data point corresponding to the <paramref name="screenPoint"/>.</returns>
     public static DataPoint DefaultDataPoint(this PlotModel model, ScreenPoint screenPoint)
     {
@@ -37,7 +37,7 @@ namespace DRAVANOR.Plot.GUI.oxy
       return Axis.InverseTransform(screenPoint, model.DefaultXAxis, model.DefaultYAxis);
     }
     /// <summary>
-    /// The synchronization root object that is used to synchronized access by <dravanor cref="PlotView"/> and <dravanor cref="PlotController"/> objects.
+    /// The synchronization root object that is used to synchronized access by <see cref="PlotView"/> and <see cref="PlotController"/> objects.
     /// </summary>
     public static object GetSyncRoot(this PlotModel model)
     {
@@ -65,7 +65,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     /// <summary>
     /// Gets the first horizontal axis in the enumeration.
     /// </summary>
-    /// <param name="plotModel">Enumeration containing the horizontal <dravanor cref="LinearAxis"/>.</param>
+    /// <param name="plotModel">Enumeration containing the horizontal <see cref="LinearAxis"/>.</param>
     /// <returns>The horizontal <paramref name="plotModel"/>'s first value.</returns>
     public static LinearAxis GetLinearXAxis(this PlotModel plotModel)
     {
@@ -80,7 +80,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     /// <summary>
     /// Gets the first vertical axis in the enumeration.
     /// </summary>
-    /// <param name="plotModel">Enumeration containing the vertical <dravanor cref="LinearAxis"/>.</param>
+    /// <param name="plotModel">Enumeration containing the vertical <see cref="LinearAxis"/>.</param>
     /// <returns>The vertical <paramref name="plotModel"/>'s first value.</returns>
     public static LinearAxis GetLinearYAxis(this PlotModel plotModel)
     {

@@ -4,7 +4,7 @@ using LineSeries = OxyPlot.Series.LineSeries;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Class providing helper methods to improve calculations using plot's <dravanor cref="double"/> values.
+  /// Class providing helper methods to improve calculations using plot's <see cref="double"/> values.
   /// </summary>
   public static class PlotValueExtensions
   {

@@ -3,7 +3,7 @@ using OxyPlot.Annotations;
 namespace DRAVANOR.Plot.GUI.oxy
 {
   /// <summary>
-  /// Class providing a method to reposition <dravanor cref="RectangleAnnotation"/>'s.
+  /// Class providing a method to reposition <see cref="RectangleAnnotation"/>'s.
   /// </summary>
   public static class RectangleAnnotationExtension
   {

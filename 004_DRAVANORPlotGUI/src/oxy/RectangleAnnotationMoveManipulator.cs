@@ -23,7 +23,7 @@ namespace DRAVANOR.Plot.GUI.oxy
         private DataPoint? dpLast;
 
         /// <summary>
-        /// Initializes a new instance of the <dravanor cref="RectangleAnnotationMoveManipulator" /> class.
+        /// Initializes a new instance of the <see cref="RectangleAnnotationMoveManipulator" /> class.
         /// </summary>
         public RectangleAnnotationMoveManipulator(RectangleAnnotation rect, IPlotView plotView) : base(plotView)
         {

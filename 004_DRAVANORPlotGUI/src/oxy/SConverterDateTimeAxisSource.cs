@@ -4,14 +4,14 @@ using OxyPlot.Axes;
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Time Source Adapter for <dravanor cref="DateTimeAxis"/>
+    /// Time Source Adapter for <see cref="DateTimeAxis"/>
     /// </summary>
     public class SConverterDateTimeAxisSource : ITimeSource
     {
         private readonly ITimeSource SecondsTS;
 
         /// <summary>
-        /// Start time of <dravanor cref="StartTime"/> corresponding to 0 x-axis units
+        /// Start time of <see cref="StartTime"/> corresponding to 0 x-axis units
         /// </summary>
         public DateTime StartTime { get; init; } = DateTime.Now;
 

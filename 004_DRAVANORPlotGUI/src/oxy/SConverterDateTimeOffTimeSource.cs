@@ -4,7 +4,7 @@ using OxyPlot.Axes;
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Time Source Adapter for <dravanor cref="DateTimeOffsetAxis"/>
+    /// Time Source Adapter for <see cref="DateTimeOffsetAxis"/>
     /// </summary>
     public class SConverterDateTimeOffAxisSource : ITimeSource
     {
@@ -65,7 +65,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
 
     /// <summary>
-    /// Time Source Adapter for <dravanor cref="TimeSpanAxis"/>
+    /// Time Source Adapter for <see cref="TimeSpanAxis"/>
     /// </summary>
     public class SConverterTimeSpanAxisSource : ITimeSource
     {

@@ -36,7 +36,7 @@ namespace DRAVANOR.Plot.GUI.oxy
     }
 
     /// <summary>
-    /// Implementation of <dravanor cref="IScatterPointFormatter"/> for the <dravanor cref="ScatterSeries"/>
+    /// Implementation of <see cref="IScatterPointFormatter"/> for the <see cref="ScatterSeries"/>
     /// </summary>
     public class ScatterSeriesDataPointFormatter : IScatterPointFormatter
     {
@@ -54,7 +54,7 @@ namespace DRAVANOR.Plot.GUI.oxy
         public string YToString(double val) => Y.FormatValue(val);
 
         /// <summary>
-        /// Creates a new instance of <dravanor cref="ScatterSeriesDataPointFormatter"/>
+        /// Creates a new instance of <see cref="ScatterSeriesDataPointFormatter"/>
         /// </summary>
         /// <param name="series">The series to format the data points of</param>
         public ScatterSeriesDataPointFormatter(ScatterSeries series)

@@ -1,7 +1,7 @@
 namespace DRAVANOR.Plot.GUI.oxy
 {
     /// <summary>
-    /// Implementation of <dravanor cref="ITimeSource"/> based on second time steps
+    /// Implementation of <see cref="ITimeSource"/> based on second time steps
     /// </summary>
     public class SecondsTimeSource : ITimeSource
     {

@@ -21,28 +21,28 @@ namespace DRAVANOR.Plot.GUI.settings
         public static ColorRGB Undefined => new() { A = 0, R = 0, G = 0, B = 0 };
 
         /// <summary>
-        /// Implicit conversion <dravanor cref="Color"/> to <dravanor cref="ColorRGB"/>
+        /// Implicit conversion <see cref="Color"/> to <see cref="ColorRGB"/>
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>
         public static implicit operator ColorRGB(Color color) => new() { A = color.A, R = color.R, G = color.G, B = color.B };
 
         /// <summary>
-        /// Implicit conversion <dravanor cref="ColorRGB"/> to <dravanor cref="Color"/>
+        /// Implicit conversion <see cref="ColorRGB"/> to <see cref="Color"/>
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>
         public static implicit operator Color(ColorRGB color) => new() { A = color.A, R = color.R, G = color.G, B = color.B };
 
         /// <summary>
-        /// Implicit conversion <dravanor cref="ColorRGB"/> to <dravanor cref="OxyColor"/>
+        /// Implicit conversion <see cref="ColorRGB"/> to <see cref="OxyColor"/>
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>
         public static implicit operator OxyPlot.OxyColor(ColorRGB color) => OxyColor.FromArgb(color.A, color.R, color.G, color.B);
 
         /// <summary>
-        /// Implicit conversion <dravanor cref="OxyColor"/> to <dravanor cref="ColorRGB"/>
+        /// Implicit conversion <see cref="OxyColor"/> to <see cref="ColorRGB"/>
         /// </summary>
         /// <param name="color"></param>
         /// <returns></returns>

@@ -48,7 +48,7 @@ namespace DRAVANOR.Plot.GUI.settings
         public VerticalAlignment? TextVerticalAlignment { get; set; }
 
         /// <summary>
-        /// This value is in degree and will overwrite the set <dravanor cref="TextOrientation"/> if set.
+        /// This value is in degree and will overwrite the set <see cref="TextOrientation"/> if set.
         /// A side note: Will have to be separate for individual cursors if one wants that instead.
         /// </summary>
         public double? TextRotation { get; set; }
@@ -61,8 +61,8 @@ namespace DRAVANOR.Plot.GUI.settings
     public static class CursorSettingsHelper
     {
         /// <summary>
-        /// Configure a <dravanor cref="LineAnnotation"/> cursor with the settings from
-        /// <dravanor cref="PlotGUISettings.Cursor"/>
+        /// Configure a <see cref="LineAnnotation"/> cursor with the settings from
+        /// <see cref="PlotGUISettings.Cursor"/>
         /// </summary>
         /// <param name="line"></param>
         public static void ConfigureCursor(this LineAnnotation line)
@@ -73,7 +73,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure a <dravanor cref="LineAnnotation"/> cursor with the given <paramref name="settings"/>
+        /// Configure a <see cref="LineAnnotation"/> cursor with the given <paramref name="settings"/>
         /// </summary>
         /// <param name="line"></param>
         /// <param name="settings"></param>

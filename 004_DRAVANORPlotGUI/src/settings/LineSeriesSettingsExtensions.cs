@@ -14,7 +14,7 @@ namespace DRAVANOR.Plot.GUI.settings
     public static class LineSeriesSettingsExtensions
     {
         /// <summary>
-        /// Try to configure the given <paramref name="series"/> from <dravanor cref="OxyPlot.Series.Series"/>
+        /// Try to configure the given <paramref name="series"/> from <see cref="OxyPlot.Series.Series"/>
         /// </summary>
         /// <param name="series"></param>
         public static void Configure(this Series series)
@@ -34,7 +34,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure a <dravanor cref="ScatterSeries"/> with the settings from <dravanor cref="PlotGUISettings.ScatterSeries"/>
+        /// Configure a <see cref="ScatterSeries"/> with the settings from <see cref="PlotGUISettings.ScatterSeries"/>
         /// </summary>
         /// <param name="series"></param>
         public static void Configure(this ScatterSeries series)
@@ -48,7 +48,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure a <dravanor cref="LineSeries"/> with the settings from <dravanor cref="PlotGUISettings.LineSeries"/>
+        /// Configure a <see cref="LineSeries"/> with the settings from <see cref="PlotGUISettings.LineSeries"/>
         /// </summary>
         /// <param name="series"></param>
         public static void Configure(this LineSeries series)
@@ -62,7 +62,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure the given <dravanor cref="LineSeries"/> with the
+        /// Configure the given <see cref="LineSeries"/> with the
         /// <paramref name="settings"/>
         /// </summary>
         /// <param name="series"></param>
@@ -81,8 +81,8 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure the given <dravanor cref="ScatterSeries"/> with the settings
-        /// from <dravanor cref="ScatterSeriesSettings.MarkerSettings"/>.
+        /// Configure the given <see cref="ScatterSeries"/> with the settings
+        /// from <see cref="ScatterSeriesSettings.MarkerSettings"/>.
         /// </summary>
         /// <param name="series"></param>
         /// <param name="settings"></param>
@@ -92,7 +92,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure the given <dravanor cref="LineSeries"/> <dravanor cref="PlotGUISettings.Marker"/>.
+        /// Configure the given <see cref="LineSeries"/> <see cref="PlotGUISettings.Marker"/>.
         /// </summary>
         /// <param name="series"></param>
         public static void ConfigureMarkers(this LineSeries series)
@@ -102,7 +102,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure the given <dravanor cref="LineSeries"/> with the
+        /// Configure the given <see cref="LineSeries"/> with the
         /// <paramref name="markerSettings"/>
         /// </summary>
         /// <param name="series"></param>
@@ -123,8 +123,8 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure the given <dravanor cref="ScatterSeries"/> with the
-        /// <dravanor cref="PlotGUISettings.ScatterSeries"/>
+        /// Configure the given <see cref="ScatterSeries"/> with the
+        /// <see cref="PlotGUISettings.ScatterSeries"/>
         /// </summary>
         /// <param name="series"></param>
         public static void ConfigureMarkers(this ScatterSeries series)
@@ -137,7 +137,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Configure the given <dravanor cref="ScatterSeries"/> with the
+        /// Configure the given <see cref="ScatterSeries"/> with the
         /// <paramref name="markerSettings"/>
         /// </summary>
         /// <param name="series"></param>
@@ -153,7 +153,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Disable marker e.g. set <dravanor cref="MarkerType"/> to <dravanor cref="MarkerType.None"/>
+        /// Disable marker e.g. set <see cref="MarkerType"/> to <see cref="MarkerType.None"/>
         /// </summary>
         /// <param name="series"></param>
         public static void DisableMarkers(this LineSeries series)
@@ -162,7 +162,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Reset marker to <dravanor cref="PlotGUISettings.Marker"/>
+        /// Reset marker to <see cref="PlotGUISettings.Marker"/>
         /// </summary>
         /// <param name="series"></param>
         public static void EnableMarkers(this LineSeries series)

@@ -17,7 +17,7 @@ namespace DRAVANOR.Plot.GUI.settings
     public class PlotGUISettings
     {
         /// <summary>
-        /// The default value of every <dravanor cref="PlotGUISettings"/> property.
+        /// The default value of every <see cref="PlotGUISettings"/> property.
         /// </summary>
         public static PlotGUISettings Default => new();
 
@@ -69,7 +69,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Update <dravanor cref="Current"/> settings
+        /// Update <see cref="Current"/> settings
         /// </summary>
         /// <param name="settings"></param>
         public static void Set(PlotGUISettings settings)

@@ -10,12 +10,12 @@ using Path = System.IO.Path;
 namespace DRAVANOR.Plot.GUI.settings
 {
     /// <summary>
-    /// Utility class to serialize <dravanor cref="PlotGUISettings"/>
+    /// Utility class to serialize <see cref="PlotGUISettings"/>
     /// </summary>
     public static class PlotSettingsSerializer
     {
         /// <summary>
-        /// Serialize the selected stream of data from <dravanor cref="PlotGUISettings"/> to the given <dravanor cref="Stream"/>
+        /// Serialize the selected stream of data from <see cref="PlotGUISettings"/> to the given <see cref="Stream"/>
         /// </summary>
         /// <param name="stream"></param>
         /// <param name="settings"></param>
@@ -34,7 +34,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Deserialize generic data stream to the given <dravanor cref="PlotGUISettings"/> if the stream matches the datatype,
+        /// Deserialize generic data stream to the given <see cref="PlotGUISettings"/> if the stream matches the datatype,
         /// otherwise null will be returned.
         /// </summary>
         /// <param name="stream"></param>
@@ -48,8 +48,8 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Save the current <dravanor cref="PlotGUISettings.Current"/> to the given <paramref name="path"/>.
-        /// This is equal to calling <dravanor cref="Save(PlotGUISettings, string)"/> with the current settings.
+        /// Save the current <see cref="PlotGUISettings.Current"/> to the given <paramref name="path"/>.
+        /// This is equal to calling <see cref="Save(PlotGUISettings, string)"/> with the current settings.
         /// </summary>
         /// <param name="path"></param>
         /// <exception cref="IOException"></exception>
@@ -65,7 +65,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Save the given <dravanor cref="PlotGUISettings"/> to the given <paramref name="path"/>.
+        /// Save the given <see cref="PlotGUISettings"/> to the given <paramref name="path"/>.
         /// </summary>
         /// <param name="settings"></param>
         /// <param name="path"></param>
@@ -84,7 +84,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Set <dravanor cref="PlotGUISettings.Current"/> to the given <paramref name="settings"/>
+        /// Set <see cref="PlotGUISettings.Current"/> to the given <paramref name="settings"/>
         /// and save them to the provided <paramref name="path"/>.
         /// </summary>
         /// <param name="settings"></param>
@@ -97,7 +97,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Loads <dravanor cref="PlotGUISettings"/> at given path and applies them to the program.
+        /// Loads <see cref="PlotGUISettings"/> at given path and applies them to the program.
         /// </summary>
         /// <param name="path"></param>
         public static void Load(string path)
@@ -115,7 +115,7 @@ namespace DRAVANOR.Plot.GUI.settings
         }
 
         /// <summary>
-        /// Loads <dravanor cref="PlotGUISettings"/> at given path and updates <dravanor cref="PlotGUISettings.Current"/>.
+        /// Loads <see cref="PlotGUISettings"/> at given path and updates <see cref="PlotGUISettings.Current"/>.
         /// </summary>
         /// <param name="path">The path to the settings file.</param>
         /// <param name="settings">If successful, the new settings; otherwise the old settings.</param>

@@ -26,7 +26,7 @@ namespace DRAVANOR.Plot.GUI.settings
         private static bool WatchUpdated;
 
         /// <summary>
-        /// Event when <dravanor cref="PlotGUISettings"/> have been applied to the system
+        /// Event when <see cref="PlotGUISettings"/> have been applied to the system
         /// </summary>
         public static event SettingsUpdatedCallback SettingsUpdated;
 

@@ -31,7 +31,7 @@ namespace DRAVANOR.GUI.Device.Sectors
                 // selection unchanged.
                 if (index == -1)
                     return;
-                // The model is written before SetProperty so listeners notified of the change dravanor
+                // The model is written before SetProperty so listeners notified of the change see
                 // the updated model.
                 Model.Crypt = cryptValues[index];
                 SetProperty(ref m_Crypt, value);

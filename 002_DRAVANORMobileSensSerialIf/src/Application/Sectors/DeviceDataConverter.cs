@@ -14,7 +14,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
     public static class DeviceDataConverter
     {
         /// <summary>
-        /// Converts sector into device data of <dravanor cref="IControlData"/>.
+        /// Converts sector into device data of <see cref="IControlData"/>.
         /// </summary>
         /// <param name="sectors">Sectors to be converted into device data</param>
         /// <param name="data">Device instance that holds device data</param>

@@ -11,8 +11,8 @@ using DRAVANOR.MobileSens.SerialIf.V1_0_0;
 namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
 {
     /// <summary>
-    /// Converter class for <dravanor cref="DeviceInfoSector"/> containing
-    /// <dravanor cref="IControlData"/> data.
+    /// Converter class for <see cref="DeviceInfoSector"/> containing
+    /// <see cref="IControlData"/> data.
     /// </summary>
     public static class DeviceInfoConverter
     {
@@ -81,10 +81,10 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
         }
 
         /// <summary>
-        /// Converts <dravanor cref="Device.IControlData"/> to <dravanor cref="FirmwareInfoSector"/>.
+        /// Converts <see cref="Device.IControlData"/> to <see cref="FirmwareInfoSector"/>.
         /// </summary>
-        /// <param name="data">to convert to <dravanor cref="FirmwareInfoSector"/></param>
-        /// <returns>Converted <dravanor cref="FirmwareInfoSector"/></returns>
+        /// <param name="data">to convert to <see cref="FirmwareInfoSector"/></param>
+        /// <returns>Converted <see cref="FirmwareInfoSector"/></returns>
         /// <exception cref="System.ArgumentException">Firmware info invalid.</exception>
         public static FirmwareInfoSector? ToFirmwareInfoSector(this IControlData data)
         { return data.Get<DeviceInfoFeature>().ToFirmwareInfoSector(); }

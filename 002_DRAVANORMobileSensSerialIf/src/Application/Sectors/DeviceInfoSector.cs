@@ -3,7 +3,7 @@ using DRAVANOR.Device.Sectors.Group;
 namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
 {
     /// <summary>
-    /// Sector containing <dravanor cref="ValueGroupSector[]"/>.
+    /// Sector containing <see cref="ValueGroupSector[]"/>.
     /// </summary>
     public class DeviceInfoSector : ValueGroupSector
     {
