@@ -129,14 +129,13 @@ public static class CFSHelpers {
         var binaryReader = new BinaryReader(stream);
         var start = stream.Position;
 
-        Header cfsHeader = new(binaryReader.ReadMagicNumber(4), binaryReader.ReadVersion());
         Header dataHeaderRead = new(binaryReader.ReadMagicNumber(4), binaryReader.ReadVersion());
+        Header cfsHeader = new(binaryReader.ReadMagicNumber(4), binaryReader.ReadVersion());
 
         var chunkSize = binaryReader.ReadUInt32();
 
-        // The read data header and the CFS header go into each other's parameters, so the fixed
-        // magic "CFSY" is compared against the data header that was read.
-        var valid = HeaderValid(dataHeaderRead, cfsHeader, dataHeader);
+        // The data header comes first, then the CFS header with the fixed magic "CFSY".
+        var valid = HeaderValid(cfsHeader, dataHeaderRead, dataHeader);
 
         if (valid) {
             // All ones means the field was never written, so the default chunk size is used.
@@ -258,12 +257,12 @@ public static class CFSHelpers {
     public static void AssertSectorSize(this Stream stream) => Debug.Assert(stream.Length >= sectorSize);
 
     public static CFSHeader ReadCFSHeader(this BinaryReader reader, Header dataHeader) {
-        var cfsHeader = reader.ReadHeader();
         var dataHeaderRead = reader.ReadHeader();
+        var cfsHeader = reader.ReadHeader();
 
-        if (!HeaderValid(dataHeaderRead, cfsHeader, dataHeader))
+        if (!HeaderValid(cfsHeader, dataHeaderRead, dataHeader))
             throw new IOException("Invalid Header Version");
 
-        return new(cfsHeader, dataHeaderRead, reader.ReadUInt16(), reader.ReadUInt16(), reader.ReadUInt32());
+        return new(dataHeaderRead, cfsHeader, reader.ReadUInt16(), reader.ReadUInt16(), reader.ReadUInt32());
     }
 }
