@@ -1,5 +1,5 @@
 // Stand-in for the FTDI D2XX driver's .NET wrapper (class FTDI): just the members and nested types that
-// 006_DRAVANORSerialIfFTDI calls. Instead of USB hardware it talks to the emulated MobileSens devices on UsbBus.
+// DRAVANORSerialIfFTDI calls. Instead of USB hardware it talks to the emulated MobileSens devices on UsbBus.
 // One instance (Instance) holds at most one open device, like one D2XX handle.
 using DRAVANOR.SerialIf.FTDI.D2XX.Emulation;
 
