@@ -81,7 +81,7 @@ public static class CFSHelpers {
             cur_stream.Position = 0;
         }
 
-        return new(cur_stream, 1024 * 32);
+        return new(cur_stream, sectorSize);
     }
 
     public static SegmentedStream GetSectorStream(this Stream stream) => new(stream, sectorSize);
