@@ -316,7 +316,7 @@ namespace DRAVANOR.Plot.GUI
     /// <summary>
     /// An immutable source of points and their colors.
     /// </summary>
-    /// Dravanor <see cref="ColorEventDataSourceBase"/>
+    /// See <see cref="ColorEventDataSourceBase"/>
     public class ColorEventDataSource : ColorEventDataSourceBase
     {
         /// <summary>
