@@ -35,6 +35,7 @@ namespace DRAVANOR.GUI
         public void Set(VersionExt version)
         {
             Serial = version.Serial;
+            VersionVM.Set(version.Version);
             Ext = version.Ext;
         }
 

@@ -57,10 +57,11 @@ namespace DRAVANOR.MobileSens.SerialIf
             if (exportDataRes.IsError) return exportDataRes;
 
             var control = CreatePriControl(path, priInfo, exportDataRes.Value, options);
+            if (control.IsError) return control;
 
             using (var ad = actionGroup?.AddProgressAction("Write Sector File"))
             {
-                return ControlDataWriter.Write(control, ad) ? Result.Ok
+                return ControlDataWriter.Write(control.Value, ad) ? Result.Ok
                     : Result.FromError("Failed to write sector file");
             }
         }
@@ -90,11 +91,12 @@ namespace DRAVANOR.MobileSens.SerialIf
             }
         }
 
-        private static ISectorFileControl CreatePriControl(string path, PriInfo priInfo, DeviceExportData exportData, SectorCollectionOptions options)
+        private static Result<ISectorFileControl, IString> CreatePriControl(string path, PriInfo priInfo, DeviceExportData exportData, SectorCollectionOptions options)
         {
             var data = new ControlData(MobileSens.DeviceBrand);
-            FillPriControl(priInfo, exportData, data);
-            return SectorFileControlFactory.CreateFromData(path, data, SectorFileType.PRI, options);
+            var fillRes = FillPriControl(priInfo, exportData, data);
+            if (fillRes.IsError) return Result.FromError(fillRes.Error);
+            return Result<ISectorFileControl, IString>.FromResult(SectorFileControlFactory.CreateFromData(path, data, SectorFileType.PRI, options));
         }
 
         /// <summary>
@@ -472,9 +474,8 @@ namespace DRAVANOR.MobileSens.SerialIf
 
             var alarmStateMemInfoRaw = alarmStateRawResult.Value;
 
-            // Unlike the other raw memory-info reads, this result is not checked for an error
-            // before its Value is taken.
             var ltlRawResult = await mobileSens.ApplProto.LTLGetInfoRawAsync(LogMemory.LongTermLog);
+            if (ltlRawResult.IsError) { return ltlRawResult.Error.GetResult<DeviceExportData>(); }
             var ltlMemInfoRaw = ltlRawResult.Value;
             return new DeviceExportData(versionRes.Value, recData, statData, countData, ltlData, configData, firmwareInfoDataRes.Value, factoryDataRes.IsError ? null : factoryDataRes.Value, userDataRes.IsError ? null : userDataRes.Value, countMemInfoRaw, alarmStateMemInfoRaw, statMemInfoRaw, ltlMemInfoRaw);
 

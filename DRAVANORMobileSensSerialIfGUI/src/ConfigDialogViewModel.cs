@@ -80,9 +80,9 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
             var r = await proto.ConfigSetAsync(ConfigM);
             if (r.IsError)
             {
-                // The flags are updated even when the set fails, so a failed set is not retried on
-                // OK unless further edits occur.
+                // The flags stay as they are, so a failed set is retried on OK.
                 MessageService.Current.Send(MessageType.Error, $"Failed to set config {Errors.GetErrorMessage(r)}".ToFixedString());
+                return;
             }
             HasUnsetChanges = false;
             HasUnsavedChanges = true;
@@ -182,8 +182,7 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
         {
             return TaskHandler.Execute(async (device, token) =>
             {
-                // With no pending changes nothing is sent, and base OK is never reached, so the
-                // dialog does not close through this path.
+                // With no pending changes nothing is sent and the dialog closes.
                 if (HasUnsetChanges | HasUnsavedChanges)
                 {
                     var r = await RecordDeleteHelpers.ExecRecordQuickEraseAsync(
@@ -195,6 +194,10 @@ namespace DRAVANOR.MobileSens.SerialIf.GUI
                         // it stays open for another attempt.
                         await base.OnOkAsync();
                     }
+                }
+                else
+                {
+                    await base.OnOkAsync();
                 }
             });
         }

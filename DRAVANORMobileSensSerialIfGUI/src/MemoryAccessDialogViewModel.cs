@@ -311,7 +311,13 @@ public class MemoryAccessDialogViewModel : DeviceCtrlDialogViewModel
 
         using IProgressAction action = group.AddProgressByteHumanAction("Write".ToFixedString(), this.Size);
 
-        // Only the first Size bytes are sent; a Size larger than the buffer makes the range throw.
+        // Only the first Size bytes are sent; a Size larger than the buffer is an error.
+        if (this.Size > this.Data.Length)
+        {
+            action.SetError("Size exceeds the loaded data".ToFixedString());
+            return;
+        }
+
         Result<SerialIfError> result = this.Target switch
         {
             MemoryAccessTarget.Internal => await proto.MemoryDataFlashWriteAsync(

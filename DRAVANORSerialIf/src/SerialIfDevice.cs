@@ -187,6 +187,9 @@ namespace DRAVANOR.SerialIf
                     Logger.WriteLine("Failed to set Target Mode");
 
                     await SerialIf.CloseAsync();
+                    Mode = Maybe<SerialIfMode>.Nothing;
+                    OnDeviceStateChanged(DeviceStateEvent.ModeChanged);
+                    OnDeviceStateChanged(DeviceStateEvent.Closed);
                 }
             }
 
@@ -552,6 +555,8 @@ namespace DRAVANOR.SerialIf
                 return SerialIfError.IfClosed;
             }
 
+            Mode = Maybe<SerialIfMode>.Nothing;
+            OnDeviceStateChanged(DeviceStateEvent.ModeChanged);
             OnDeviceStateChanged(DeviceStateEvent.Closed);
 
             return Result<SerialIfError>.Ok;

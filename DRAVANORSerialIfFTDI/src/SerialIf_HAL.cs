@@ -103,7 +103,7 @@ namespace DRAVANOR.SerialIf.FTDI
       // leaves err non-OK, but the logged code can be a mix of several statuses.
       err |= ftdi.SetBaudRate(baudrate);
       err |= ftdi.SetDataCharacteristics(ToDataBits(dataBits), ToStopBits(stopBits), ToParity(parity));
-      err |= ftdi.SetFlowControl(ToFlowControl(flowControl), 0, 0);
+      err |= ftdi.SetFlowControl(ToFlowControl(flowControl), 0x11, 0x13);
       // The 50 ms read timeout makes an empty Read return quickly. The Read loops depend on that
       // to check cancellation between driver calls.
       err |= ftdi.SetTimeouts(50, 2000);
@@ -151,7 +151,7 @@ namespace DRAVANOR.SerialIf.FTDI
       uint buflen = 0;
       uint length = 0;
       if (IsOpen && cts != null && !token.IsCancellationRequested) {
-        var cts2 = CancellationTokenSource.CreateLinkedTokenSource(token, cts.Token);
+        using var cts2 = CancellationTokenSource.CreateLinkedTokenSource(token, cts.Token);
         // Each pass reads into the start of the buffer. The loop stops at the first non-empty
         // read, so length is the size of that one chunk.
         while (IsOpen) {
@@ -176,7 +176,7 @@ namespace DRAVANOR.SerialIf.FTDI
       bool ctsQuery = false;
       Stopwatch timer = new();
       if (IsOpen && cts != null) {
-        var cts2 = CancellationTokenSource.CreateLinkedTokenSource(token, cts.Token);
+        using var cts2 = CancellationTokenSource.CreateLinkedTokenSource(token, cts.Token);
         // Returns -1 once CTS has been continuously not Asserted for 500 ms with no data. A failed
         // CTS query counts as not Asserted. Unlike Read, a token already cancelled still allows one
         // read.
@@ -212,7 +212,7 @@ namespace DRAVANOR.SerialIf.FTDI
     {
       uint buflen = 0;
       if (IsOpen && cts != null) {
-        var cts2 = CancellationTokenSource.CreateLinkedTokenSource(token, cts.Token);
+        using var cts2 = CancellationTokenSource.CreateLinkedTokenSource(token, cts.Token);
         var err = ftdi.Write(buffer, ref buflen);
         if (err != OS.FT_STATUS.FT_OK) {
           return -1;
@@ -291,10 +291,10 @@ namespace DRAVANOR.SerialIf.FTDI
       if (res.IsError) {
         return (int)res.Error;
       }
-      // Bit 0x10 of the modem status is the CTS line. A set bit is reported as Deasserted and a
-      // clear bit as Asserted.
+      // Bit 0x10 of the modem status is the CTS line. A set bit is reported as Asserted and a
+      // clear bit as Deasserted.
       var status = (modemStatus & 16) == 16;
-      return status ? CTSState.Deasserted : CTSState.Asserted;
+      return status ? CTSState.Asserted : CTSState.Deasserted;
     }
 
     public Task<Result<CTSState, int>> CTSGetAsync()

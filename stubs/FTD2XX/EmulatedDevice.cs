@@ -60,7 +60,7 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX.Emulation
 
         /// <summary>
         /// CTS to the host is deasserted (device busy): set while a stream runs, until the host drops RTS.
-        /// The adapter shows it as modem status bit 0x10 (0x00 = ready).
+        /// The adapter shows it as modem status bit 0x10 (0x10 = ready).
         /// </summary>
         public bool CtsBusy { get; private set; }
 

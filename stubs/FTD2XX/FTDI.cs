@@ -319,13 +319,13 @@ namespace DRAVANOR.SerialIf.FTDI.D2XX
             return status;
         }
 
-        /// <summary>Low byte of the modem status: 0x10 (CTS bit) while the device is busy streaming, else 0x00.</summary>
+        /// <summary>Low byte of the modem status: 0x10 (CTS bit) while the device is ready, 0x00 while it is busy streaming.</summary>
         public FT_STATUS GetModemStatus(ref byte ModemStatus)
         {
             var status = Target(out var target);
             if (status == FT_STATUS.FT_OK)
             {
-                ModemStatus = target!.CtsBusy ? ModemStatusCts : (byte)0;
+                ModemStatus = target!.CtsBusy ? (byte)0 : ModemStatusCts;
             }
             return status;
         }

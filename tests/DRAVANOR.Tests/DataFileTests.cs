@@ -251,24 +251,38 @@ public class DataFileTests
 
         // An older PRI file without the long-term log opens, and its data can be written again.
         string older = Path.Combine(Dir, $"{s.Emu.SerialNumber}_old.ms_pri");
-        File.WriteAllBytes(older, WithoutSubSectors(File.ReadAllBytes(path), 0x30, 0xA4, 0xA5));
+        File.WriteAllBytes(older, EditSubSectors(File.ReadAllBytes(path), 0x30, sub => sub.Type is not (0xA4 or 0xA5)));
         IControlData oldData = DeviceExportHelpers.ParsePriFile(older).Value.Data;
         Assert.Empty(oldData.Get<LogFeature>().LTLs);
         Assert.True(ControlDataWriter.Write(SectorFileControlFactory.CreateFromData(older, oldData, SectorFileType.PRI, null), null));
+
+        // A PRI file whose record image is cut is refused, not opened without its records.
+        string cut = Path.Combine(Dir, $"{s.Emu.SerialNumber}_cut.ms_pri");
+        File.WriteAllBytes(cut, EditSubSectors(File.ReadAllBytes(path), 0x30, sub =>
+        {
+            if (sub.Type == 0x92) sub.Payload = sub.Payload[..16];
+            return true;
+        }));
+        Assert.True(DeviceExportHelpers.ParsePriFile(cut).IsError);
+
+        // A device that does not give the long-term-log memory info fails the export.
+        s.Emu.RegisterGroup(EmulatedDevice.GrpLTL, r => r.Sub == 0 ? DeviceReply.Stream(app.LongTermLog.Image().Chunk(4096))
+            : DeviceReply.Error(DeviceErrors.Failed), DeviceState.ServiceModeId);
+        Assert.True((await s.Handler.Execute((d, t) => DeviceExportHelpers.CreatePriFile(d, path, pri, null!))).IsError);
     }
 
     /// <summary>
-    /// A sector file (stored as is) whose group sector <paramref name="group"/> lacks the sub-sectors
-    /// of the types <paramref name="drop"/>. Layout: "SECF", u16, VersionExt, u8 type, u16 + brand,
+    /// A sector file (stored as is) whose group sector <paramref name="group"/> keeps the sub-sectors
+    /// that <paramref name="keep"/> keeps (it may change their payload). Layout: "SECF", u16, VersionExt, u8 type, u16 + brand,
     /// 3 option bytes, u32 body length, body of sectors (u8 type, u16 version, u32 length, payload).
     /// </summary>
-    private static byte[] WithoutSubSectors(byte[] file, byte group, params byte[] drop)
+    private static byte[] EditSubSectors(byte[] file, byte group, Func<RawSector, bool> keep)
     {
         int head = 4 + 2 + VersionExt.Size + 1;
         head += 2 + BitConverter.ToUInt16(file, head) + 3;
         byte[] body = Sectors(file[(head + 4)..], s =>
         {
-            if (s.Type == group) s.Payload = Sectors(s.Payload, sub => !drop.Contains(sub.Type));
+            if (s.Type == group) s.Payload = Sectors(s.Payload, keep);
             return true;
         });
         return [.. file.AsSpan(0, head), .. BitConverter.GetBytes((uint)body.Length), .. body];

@@ -81,6 +81,8 @@ public class SerialTests
         Assert.True((await dev.OpenAsync(SerialIfProtocol.BootMode, null!)).IsOk);
         Assert.True(dev.Mode.Equals(SerialIfProtocol.BootMode));
         Assert.True(emu.Dtr);
+        // The idle device asserts CTS, which the adapter shows as the set CTS bit of its modem status.
+        Assert.Equal(CTSState.Asserted, dev.SerialIf.HAL!.CTSGet().Value);
 
         // Service mode, no password set: unlocked without one.
         Assert.True((await dev.SetStateAsync(Service, null!)).IsOk);
@@ -92,6 +94,7 @@ public class SerialTests
         var wrong = await dev.ResetAsync(Service, new PasswordAuth("falsch"), true);
         Assert.Equal(SerialIfError.AuthFailed, wrong.Error);
         Assert.False(dev.IsOpen);
+        Assert.True(dev.Mode.IsNothing);
 
         // Challenge response: challenge XOR the device key.
         Assert.True((await dev.OpenAsync()).IsOk);
@@ -109,6 +112,11 @@ public class SerialTests
         Assert.True((await dev.ResetAsync()).IsOk);
         Assert.True(dev.Mode.Equals(Service));
         Assert.True(emu.State.ModeId == 0x01 && emu.State.ModeOpen);
+
+        // The plain close forgets the mode too, so a reset into it is not taken as done.
+        Assert.True(dev.Close().IsOk);
+        Assert.True((await dev.ResetAsync(Service, false)).IsError);
+        Assert.True((await dev.OpenAsync(Service, new PasswordAuth("geheim"))).IsOk);
 
         states.Clear();
         await dev.DisposeAsync();

@@ -59,8 +59,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
             if (priSector.StatMemInfo == null)
             { return "Pri FileDataSector Missing Stat MemInfo Data".ToFixedResult(); }
 
-            // Runs only after all required sub-sectors are confirmed, so a failure result never
-            // leaves data half filled.
+            // Runs only after all required sub-sectors are confirmed.
             PriInfo priInfo = PriSectorConverterHelper.CreatePriInfo(sectors);
 
             DeviceExportData priData = new DeviceExportData(
@@ -70,9 +69,7 @@ namespace DRAVANOR.MobileSens.SerialIf.Application.Sectors
                 factoryData, userData,
                 priSector.CountMemInfo.Data, priSector.AlarmStateMemInfo.Data, priSector.StatMemInfo.Data, priSector.LTLMemInfo?.Data ?? []);
 
-            DeviceExportHelpers.FillPriControl(priInfo, priData, data);
-
-            return Result<IString>.Ok;
+            return DeviceExportHelpers.FillPriControl(priInfo, priData, data);
         }
 
         /// <summary>
